@@ -1,0 +1,9 @@
+namespace Selririx.Moefan.Models.Entities
+{
+    public class UserAreaKey : BaseEntity
+    {
+        public int count;
+        public AreaKey areaKey;
+    }
+
+}

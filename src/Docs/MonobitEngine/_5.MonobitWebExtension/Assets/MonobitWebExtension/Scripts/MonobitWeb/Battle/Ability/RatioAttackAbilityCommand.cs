@@ -1,0 +1,28 @@
+using UnityEngine;
+using Selririx.Moefan.Utils;
+using Selririx.Moefan.Models.Entities;
+using Selririx.Moefan.Models.Enums;
+using Selririx.Moefan.Models.Battle.Ability;
+
+namespace Selririx.Moefan.Models.Battle.Ability
+{
+	public class RatioAttackAbilityCommand : AbilityCommand {
+
+		public RatioAttackAbilityCommand()
+		{
+		}
+
+		public ActionDetail Execute(BattleMonsterAction action, AbilityParameter parameter)
+		{
+			var executor = action.Client;
+			var power = new Rate(parameter.Power); 
+			var result = parameter.TargetObject.ReceiveRatioAttack(executor, power, parameter.IsDefenseThrough);
+			return ActionDetail.CreateForAttack(result, parameter);
+		}
+
+		public AbilityType GetAbilityType()
+		{
+			return AbilityType.Attack;
+		}
+	}
+}

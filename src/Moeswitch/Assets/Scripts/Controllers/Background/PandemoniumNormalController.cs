@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Selririx.Moefan.Managers;
+using Selririx.Moefan.Utils;
+using Selririx.Moefan.Utils.Extensions;
+using Selririx.Moefan.Views;
+
+namespace Selririx.Moefan.Controllers.Background
+{
+    public class PandemoniumNormalController : BackgroundController
+    {
+        public Image back;
+        public Image middle;
+        public Image fore;
+        public Image cloud;
+        public Image fountainAnimation;
+
+        private enum ResourceNames
+        {
+            fore,
+            back,
+            cloud,
+            middle,
+            fountain_1,
+            fountain_2,
+            fountain_3,
+            fountain_4
+        }
+
+        protected override long GetId()
+        {
+            return 0;
+        }
+
+        protected override AreaResourceManager.BackgroundType GetBackgroundType()
+        {
+            return AreaResourceManager.BackgroundType.Normal;
+        }
+
+        protected override List<string> LoadResourceTargets()
+        {
+            var pathList = new List<string>();
+            foreach (var r in Enum<ResourceNames>.GetValues())
+            {
+                pathList.Add(r.ToString());
+            }
+
+            return pathList;
+        }
+
+        protected override void OnLoaded(Dictionary<string, UnityEngine.Texture> resources)
+        {
+            SetImageByTexture(fore, resources.GetValueOption(ResourceNames.fore.ToString()).Get());
+            SetImageByTexture(back, resources.GetValueOption(ResourceNames.back.ToString()).Get());
+            SetImageByTexture(middle, resources.GetValueOption(ResourceNames.middle.ToString()).Get());
+
+            // クラウド部分のアニメーション開始
+            cloud.material.mainTexture = resources.GetValueOption(ResourceNames.cloud.ToString()).Get();
+            ImageMaterialOffsetAnimation imageMaterialOffsetAnimation = cloud.gameObject.AddComponent<ImageMaterialOffsetAnimation>();
+            imageMaterialOffsetAnimation.uSpeed = 0.01f;
+            imageMaterialOffsetAnimation.vSpeed = 0.0f;
+            imageMaterialOffsetAnimation.defaultU = 0;
+            imageMaterialOffsetAnimation.defaultV = 0;
+
+            var fountainResources = new UnityEngine.Texture[]
+            {
+                resources.GetValueOption(ResourceNames.fountain_1.ToString()).Get(),
+                resources.GetValueOption(ResourceNames.fountain_2.ToString()).Get(),
+                resources.GetValueOption(ResourceNames.fountain_3.ToString()).Get(),
+                resources.GetValueOption(ResourceNames.fountain_4.ToString()).Get()
+            };
+            SpriteAnimation spriteAnimation = new SpriteAnimation(fountainAnimation, fountainResources, 0.1f, 0, false);
+            StartCoroutine(spriteAnimation.Animation());
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using Selririx.Moefan.Utils;
+
+namespace Selririx.Moefan.Utils
+{
+    public abstract class WrappedStruct<T> {
+        public T Value;
+    }
+    public class WrappedInt : WrappedStruct<int>
+    {
+        public int Value {
+            get;
+            private set;
+        }
+        public WrappedInt(int value) {
+            this.Value = value;
+        }
+    }
+    public class WrappedLong : WrappedStruct<long>
+    {
+        public long Value {
+            get;
+            private set;
+        }
+        public WrappedLong(long value) {
+            this.Value = value;
+        }
+    }
+    public class WrappedFloat : WrappedStruct<float>
+    {
+        public float Value {
+            get;
+            private set;
+        }
+        public WrappedFloat(float value) {
+            this.Value = value;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Selririx.Moefan.Models.Entities
+{
+	public class AlbumInfo
+	{
+		public long myWifeRaceCount;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Selririx.Moefan.Models.Entities
+{
+	public class BannerMessage
+	{
+		public string voiceId;
+		public string timeline;
+		public string body;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Selririx.Moefan.Models.Entities
+{
+	public class ClearedQuest
+	{
+		public long id;
+	}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Selririx.Moefan.Models.Entities
+{
+	public class GachaResult
+	{
+		public List<Banner> banners;
+		public List<Gacha> gachas;
+	}
+}
