@@ -1,0 +1,91 @@
+// Stand-in for the MsgPack plug-in's ObjectPacker: Pack/Unpack<T> handed on to the MessagePack package; plain objects are packed as maps of their public fields.
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using MessagePack;
+using MessagePack.Formatters;
+using MessagePack.Resolvers;
+
+namespace MsgPack
+{
+	public class ObjectPacker
+	{
+		private static readonly MessagePackSerializerOptions Options = MessagePackSerializerOptions.Standard.WithResolver(
+			CompositeResolver.Create(BuiltinResolver.Instance, DynamicEnumResolver.Instance, DynamicGenericResolver.Instance, PublicFieldsResolver.Instance));
+
+		public byte[] Pack(object o)
+		{
+			Type type = o == null ? typeof(object) : o.GetType();
+			return MessagePackSerializer.Serialize(type, o, Options);
+		}
+
+		public T Unpack<T>(byte[] buf)
+		{
+			return MessagePackSerializer.Deserialize<T>(buf, Options);
+		}
+
+		private class PublicFieldsResolver : IFormatterResolver
+		{
+			public static readonly PublicFieldsResolver Instance = new PublicFieldsResolver();
+
+			public IMessagePackFormatter<T> GetFormatter<T>()
+			{
+				return PublicFieldsFormatter<T>.Instance;
+			}
+		}
+
+		private class PublicFieldsFormatter<T> : IMessagePackFormatter<T>
+		{
+			public static readonly PublicFieldsFormatter<T> Instance = new PublicFieldsFormatter<T>();
+
+			private readonly FieldInfo[] fields = Array.FindAll(typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance), f => (f.Attributes & FieldAttributes.NotSerialized) == 0);
+
+			public void Serialize(ref MessagePackWriter writer, T value, MessagePackSerializerOptions options)
+			{
+				if (value == null || typeof(T).IsAbstract || typeof(T).IsInterface)
+				{
+					writer.WriteNil();
+					return;
+				}
+				writer.WriteMapHeader(fields.Length);
+				foreach (FieldInfo field in fields)
+				{
+					writer.Write(field.Name);
+					MessagePackSerializer.Serialize(field.FieldType, ref writer, field.GetValue(value), options);
+				}
+			}
+
+			public T Deserialize(ref MessagePackReader reader, MessagePackSerializerOptions options)
+			{
+				if (reader.TryReadNil())
+				{
+					return default(T);
+				}
+				if (typeof(T).IsAbstract || typeof(T).IsInterface)
+				{
+					reader.Skip();
+					return default(T);
+				}
+				object result = RuntimeHelpers.GetUninitializedObject(typeof(T));
+				ConstructorInfo ctor = typeof(T).GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null);
+				if (ctor != null)
+				{
+					ctor.Invoke(result, null);
+				}
+				int count = reader.ReadMapHeader();
+				for (int i = 0; i < count; i++)
+				{
+					string name = reader.ReadString();
+					FieldInfo field = Array.Find(fields, f => f.Name == name);
+					if (field == null)
+					{
+						reader.Skip();
+						continue;
+					}
+					field.SetValue(result, MessagePackSerializer.Deserialize(field.FieldType, ref reader, options));
+				}
+				return (T)result;
+			}
+		}
+	}
+}
