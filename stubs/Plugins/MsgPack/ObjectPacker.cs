@@ -38,7 +38,7 @@ namespace MsgPack
 		{
 			public static readonly PublicFieldsFormatter<T> Instance = new PublicFieldsFormatter<T>();
 
-			private readonly FieldInfo[] fields = Array.FindAll(typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance), f => (f.Attributes & FieldAttributes.NotSerialized) == 0);
+			private readonly FieldInfo[] fields = typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance);
 
 			public void Serialize(ref MessagePackWriter writer, T value, MessagePackSerializerOptions options)
 			{
