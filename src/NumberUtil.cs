@@ -7,11 +7,11 @@ namespace Selririx.Moefan.Utils {
     public static class NumberUtil {
         public static readonly string WithCommaFormat = "{0:#,0}";
 
-        public static string ToStringWithComma(long num) {
+        public static string ToStringWithComma(this long num) {
             return WithCommaFormat.Formats(num);
         }
 
-        public static string ToStringWithComma(int num) {
+        public static string ToStringWithComma(this int num) {
             return WithCommaFormat.Formats(num);
         }
 

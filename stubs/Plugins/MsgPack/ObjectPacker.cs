@@ -1,5 +1,6 @@
-// Stand-in for the MsgPack plug-in's ObjectPacker: Pack/Unpack<T> handed on to the MessagePack package; plain objects are packed as maps of their public fields.
+// Stand-in for the MsgPack plug-in's ObjectPacker: Pack/Unpack<T> handed on to the MessagePack package; plain objects are packed as maps of their instance fields.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using MessagePack;
@@ -38,7 +39,30 @@ namespace MsgPack
 		{
 			public static readonly PublicFieldsFormatter<T> Instance = new PublicFieldsFormatter<T>();
 
-			private readonly FieldInfo[] fields = typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance);
+			private readonly FieldInfo[] fields = FindFields();
+
+			// 値を持つフィールド（基底クラスの private も含む）。デリゲートと抽象型のフィールドは持ち越さない
+			private static FieldInfo[] FindFields()
+			{
+				List<FieldInfo> result = new List<FieldInfo>();
+				for (Type type = typeof(T); type != null && type != typeof(object); type = type.BaseType)
+				{
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+					{
+						Type fieldType = field.FieldType;
+						if (typeof(Delegate).IsAssignableFrom(fieldType) || (fieldType.IsAbstract && !fieldType.IsInterface))
+						{
+							continue;
+						}
+						if (result.Exists(f => f.Name == field.Name))
+						{
+							continue;
+						}
+						result.Add(field);
+					}
+				}
+				return result.ToArray();
+			}
 
 			public void Serialize(ref MessagePackWriter writer, T value, MessagePackSerializerOptions options)
 			{

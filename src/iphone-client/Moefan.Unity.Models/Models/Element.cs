@@ -5,6 +5,16 @@ using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Models
 {
+	public enum Element
+	{
+		None,
+		Fire,
+		Water,
+		Air,
+		Earth,
+		All
+	}
+
 	public class Elements
 	{
 		public static Element GetElement(string name)

@@ -15,22 +15,22 @@ namespace Selririx.Moefan.Utils
 
     public static class StructUtil
     {
-        public static WrappedInt Wrap(int value)
+        public static WrappedInt Wrap(this int value)
         {
             return new WrappedInt(value);
         }
 
-        public static WrappedLong Wrap(long value)
+        public static WrappedLong Wrap(this long value)
         {
             return new WrappedLong(value);
         }
 
-        public static WrappedFloat Wrap(float value)
+        public static WrappedFloat Wrap(this float value)
         {
             return new WrappedFloat(value);
         }
 
-        public static WrappedBool Wrap(bool value)
+        public static WrappedBool Wrap(this bool value)
         {
             return new WrappedBool(value);
         }
