@@ -84,8 +84,8 @@ namespace Selririx.Moefan.Controllers.Payment {
 
         void queryInventorySucceededEvent(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) {
             Debug.Log(string.Format("queryInventorySucceededEvent. total purchases: {0}, total skus: {1}", purchases.Count, skus.Count));
-            Utils.logObject(purchases);
-            Utils.logObject(skus);
+            Prime31.Utils.logObject(purchases);
+            Prime31.Utils.logObject(skus);
 
             if (purchases.Count > 0) {
                 ApplicationSelririxMonoBehaviour<GlobalMenuManager>.Instance.OpenDialogPopupWindow(

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Linq;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils;

@@ -21,6 +21,7 @@ using UniLinq;
 
 namespace Selririx.Moefan.Controllers.Gacha
 {
+    using GachaResult = Selririx.Moefan.Models.Entities.GachaResult;
     public class GachaController : SelririxMonoBehaviour
     {
         public CharacterTalkBalloonController characterTalkBalloonController;

@@ -55,7 +55,7 @@ namespace Selririx.Moefan.Controllers.GachaDirector
 
         public void InitializeBackground()
         {
-            if (result.DrawTradePatternMethod == GachaTradePatternType.Method.FREE)
+            if (result.DrawTradePatternMethod == GachaTradePatternType.Method.GachaPoint)
             {
                 backgroundImage.color = freeBackgroundColor;
             }
@@ -93,7 +93,7 @@ namespace Selririx.Moefan.Controllers.GachaDirector
 
         private void CreateStarDust()
         {
-            if (result.DrawTradePatternMethod == GachaTradePatternType.Method.FREE)
+            if (result.DrawTradePatternMethod == GachaTradePatternType.Method.GachaPoint)
             {
                 starDustEffectObj = Instantiate(freeStarDustEffectPrefab);
             }

@@ -60,7 +60,7 @@ namespace Selririx.Moefan.Controllers.GachaDirector
 
         private Sprite SelectSprite()
         {
-            if (method == GachaTradePatternType.Method.FREE)
+            if (method == GachaTradePatternType.Method.GachaPoint)
             {
                 return freeSprite;
             }
@@ -72,7 +72,7 @@ namespace Selririx.Moefan.Controllers.GachaDirector
 
         public void RenderIdling()
         {
-            if (method == GachaTradePatternType.Method.FREE)
+            if (method == GachaTradePatternType.Method.GachaPoint)
             {
                 haloEffectObj = Instantiate(freeHaloEffectPrefab);
             }
@@ -125,7 +125,7 @@ namespace Selririx.Moefan.Controllers.GachaDirector
             tweenPlayer.Play("FadeOut", () =>
             {
                 AudioManager.PlayForSE(SEKey.GachaSE1);
-                if (method == GachaTradePatternType.Method.FREE)
+                if (method == GachaTradePatternType.Method.GachaPoint)
                 {
                     GameObject starsEffectObj = Instantiate(freeStarsEffectPrefab);
                     gameObject.AppendChild(starsEffectObj);

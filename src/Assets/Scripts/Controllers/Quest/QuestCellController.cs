@@ -8,6 +8,7 @@ using Selririx.Moefan.Models.Entities;
 
 namespace Selririx.Moefan.Controllers.Quest
 {
+	using Quest = Selririx.Moefan.Models.Entities.Quest;
 	public class QuestCellController : SelririxMonoBehaviour
 	{
 		public Text nameText;

@@ -7,6 +7,7 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Models.Entities.User;
 using UnityEngine;
 using UnityEngine.UI;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Tutorial
 {

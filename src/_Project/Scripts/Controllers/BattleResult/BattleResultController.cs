@@ -22,6 +22,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 namespace Selririx.Moefan.Controllers.BattleResult {
+  using Quest = Selririx.Moefan.Models.Entities.Quest;
   public class BattleResultController : SelririxMonoBehaviour {
     public BattleMonsterResultContoller battleMonsterResultContoller;
     public BattleUserResultController battleUserResultController;
@@ -188,12 +189,12 @@ namespace Selririx.Moefan.Controllers.BattleResult {
 
     IEnumerator RenderMissionResultCoroutine() {
       var beforeMissions = selectedQuest.missions;
-      var afterMissions = questFinishResult.missions;
+      var afterMissions = questFinishResult.afterQuest.missions;
       var notCompletedMissions = beforeMissions.FindAll(m => !m.isCompleted);
       var clearedMissions = notCompletedMissions.ConvertAll(m => {
         return afterMissions.FindOption(mm => mm.id == m.id && mm.isCompleted);
       });
-      var gotFirstMonsters = questFinishResult.firstGetMonsters.FindAll(delegate(GotUserMonster m) {
+      var gotFirstMonsters = questFinishResult.missionUserMonsters.FindAll(delegate(GotUserMonster m) {
         return m.isFirst && !m.monster.monster.IsCategorySkillHeartOrAllSkillHeart();
       });
       var isRendered = false;

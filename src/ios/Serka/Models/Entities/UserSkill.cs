@@ -163,7 +163,7 @@ namespace Selririx.Moefan.Models.Entities {
     public bool HasAbilityAttack () {
       return this.skillParameters.Exists (delegate(SkillParameter l) {
         SkillParameter.Ability a = l.GetAbility ();
-        if (a == SkillParameter.Ability.PhysicAttack) {
+        if (a == SkillParameter.Ability.Attack) {
           return true;
         } else if (a == SkillParameter.Ability.CurePowerAttack) {
           return true;
@@ -179,7 +179,7 @@ namespace Selririx.Moefan.Models.Entities {
         this.skillParameters.ForEach (delegate(SkillParameter l) {
           SkillParameter.Ability a = l.GetAbility ();
           Element e = Element.None;
-          if (a == SkillParameter.Ability.PhysicAttack) {
+          if (a == SkillParameter.Ability.Attack) {
             e = l.GetElement ();
           } else if (a == SkillParameter.Ability.CurePowerAttack) {
             e = l.GetElement ();

@@ -13,7 +13,7 @@ namespace Selririx.Moefan.Models.Entities
 		{
 			get
 			{
-                global::Debug.Log("drawTradePatternMethod: " + this.drawTradePatternMethod);
+                UnityEngine.Debug.Log("drawTradePatternMethod: " + this.drawTradePatternMethod);
 				return GachaTradePatternType.GetMethod(this.drawTradePatternMethod);
 			}
 		}

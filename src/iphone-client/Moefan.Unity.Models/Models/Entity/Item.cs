@@ -8,7 +8,7 @@ namespace Selririx.Moefan.Models.Entities
 	{
 		public enum Kind
 		{
-			Gold, Stone, GachaTicket, GachaPoint, QuestPoint, Monster, AreaKey
+			Gold, Stone, GachaTicket, GachaPoint, QuestPoint, Monster, AreaKey, None
 		}
 
 		public static Kind GetKind(string name)
@@ -29,6 +29,8 @@ namespace Selririx.Moefan.Models.Entities
 					return Kind.Monster;
 				case "AreaKey":
 					return Kind.AreaKey;
+				case "None":
+					return Kind.None;
 				default:
 					throw new InvalidEnumArgumentException(name);
 			}

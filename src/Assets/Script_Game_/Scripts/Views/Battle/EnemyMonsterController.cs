@@ -15,6 +15,7 @@ using Selririx.Moefan.Managers.Battle;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Battle;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Battle
 {

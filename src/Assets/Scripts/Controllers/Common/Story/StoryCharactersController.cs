@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Models.Entities.Story;
+using static Selririx.Moefan.Models.Entities.Story;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 

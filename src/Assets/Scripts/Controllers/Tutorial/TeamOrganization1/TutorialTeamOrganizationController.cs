@@ -7,6 +7,7 @@ using Selririx.Moefan.Utils.Extensions;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Tutorial.TeamOrganization1
 {

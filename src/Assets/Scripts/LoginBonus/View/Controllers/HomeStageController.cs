@@ -14,6 +14,7 @@ using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Home
 {

@@ -1,11 +1,10 @@
 using Selririx.Moefan.Models.Entities;
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Models.Infos;
-using Selririx.Moefan.Models.Resources;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using UniLinq;
+using UnityEngine;
 
 namespace Selririx.Moefan.Data.Dao
 {

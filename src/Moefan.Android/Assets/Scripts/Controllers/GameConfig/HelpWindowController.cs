@@ -11,6 +11,7 @@ using Selririx.Moefan.Models;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Models.Entities;
+using Help = Selririx.Moefan.Models.Entities.Help;
 using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.GameConfig

@@ -21,6 +21,7 @@ using UnityEngine.UI;
 
 namespace Selririx.Moefan.Controllers.Quest
 {
+    using Quest = Selririx.Moefan.Models.Entities.Quest;
     /// <summary>
     /// クエストトップ
     /// </summary>

@@ -96,6 +96,19 @@ namespace Selririx.Moefan.Utils.Extensions
             return result;
         }
 
+        /// <summary>
+        /// 値のある Option の値だけを集める
+        /// </summary>
+        public static List<T> Flatten<T>(this List<Option<T>> list)
+        {
+            List<T> result = new List<T>();
+            foreach (Option<T> value in list)
+            {
+                value.ForEach(v => result.Add(v));
+            }
+            return result;
+        }
+
         public static bool IsEmpty<T>(this List<T> list)
         {
             return list.Count == 0;

@@ -6,6 +6,7 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Utils;
 using UnityEngine;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Tutorial.Battle
 {

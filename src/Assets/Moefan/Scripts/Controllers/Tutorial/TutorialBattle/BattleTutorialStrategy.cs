@@ -11,6 +11,7 @@ using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Battle;
 using JsonFx.Json;
 using UnityEngine;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Tutorial.Battle
 {

@@ -13,6 +13,7 @@ using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using JsonFx.Json;
 using UnityEngine;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Tutorial.Date1
 {

@@ -598,7 +598,7 @@ namespace Selririx.Moefan.Controllers.MonsterList
                     : (Option<Sprite>)new None<Sprite>());
 
                 nameText.text = "{0}".Formats(baseUserMonster.UserMonster.monster.name);
-                raceText.text = baseUserMonster.UserMonster.monster.GetCategory() == Monster.Category.Default ?
+                raceText.text = baseUserMonster.UserMonster.monster.GetCategory() == Monster.Category.Normal ?
                     "({0})".Formats(baseUserMonster.UserMonster.monster.race)
                     : string.Empty;
 

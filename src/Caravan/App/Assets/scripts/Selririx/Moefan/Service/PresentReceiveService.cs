@@ -80,7 +80,7 @@ namespace Selririx.Moefan.Services
 				var hasArea = false;
 				foreach (var result in data.entry.results)
 				{
-					if (result.GetStatus() == UserPresentReceiveResult.Result.Status.SUCCESS && result.userPresent.GetItemKind() == Item.Kind.AreaKey)
+					if (result.GetStatus() == UserPresentReceiveResult.Result.Status.Receive && result.userPresent.GetItemKind() == Item.Kind.AreaKey)
 					{
 						hasArea = true;
 						break;
@@ -96,7 +96,7 @@ namespace Selririx.Moefan.Services
 				bool hasSuccess = true;
 				foreach (var result in data.entry.results)
 				{
-					if (result.GetStatus() == UserPresentReceiveResult.Result.Status.SUCCESS)
+					if (result.GetStatus() == UserPresentReceiveResult.Result.Status.Receive)
 					{
 						hasSuccess = false;
 						break;
