@@ -20,9 +20,17 @@ namespace MsgPack
 			return MessagePackSerializer.Serialize(type, o, Options);
 		}
 
+		// Broken data surfaces as FormatException, which the callers catch
 		public T Unpack<T>(byte[] buf)
 		{
-			return MessagePackSerializer.Deserialize<T>(buf, Options);
+			try
+			{
+				return MessagePackSerializer.Deserialize<T>(buf, Options);
+			}
+			catch (MessagePackSerializationException e)
+			{
+				throw new FormatException(e.Message, e);
+			}
 		}
 
 		private class PublicFieldsResolver : IFormatterResolver
@@ -41,7 +49,7 @@ namespace MsgPack
 
 			private readonly FieldInfo[] fields = FindFields();
 
-			// 値を持つフィールド（基底クラスの private も含む）。デリゲートと抽象型のフィールドは持ち越さない
+			// Instance fields, private ones of base classes too; delegate and abstract-typed fields are not carried
 			private static FieldInfo[] FindFields()
 			{
 				List<FieldInfo> result = new List<FieldInfo>();
