@@ -1,0 +1,83 @@
+// Stand-in for the part of Unity that runs the game: the host (the Player, tests) builds scenes, runs frames and resets the engine here.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		// set by the host: builds the named scene's root objects (called by Application.LoadLevel*)
+		public static Action<string> SceneBuilder;
+
+		// folder Resources.Load reads
+		public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+		// a root object of the scene: components added while inactive, serialized fields filled, then activated (Awake, OnEnable)
+		public static GameObject BuildSceneObject(string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name, false, true);
+			go.SetActiveQuietly(false);
+			foreach (Type t in components) {
+				go.AddComponent(t);
+			}
+			foreach (Component c in go.components.ToArray()) {
+				Placeholders.Fill(c);
+			}
+			go.SetActive(true);
+			return go;
+		}
+
+		// one frame: Time.deltaTime = 1/30 s times Time.timeScale
+		public static void Step()
+		{
+			PlayerLoop.Frame();
+		}
+
+		// frames until that much simulated time has passed
+		public static void Run(float seconds)
+		{
+			float end = Time.time + seconds - 0.0001f;
+			int limit = (int)(seconds * 30f * 10f) + 1;
+			for (int i = 0; i < limit && Time.time < end; i++) {
+				Step();
+			}
+		}
+
+		// frames, with a short real sleep, while a coroutine waits on a WaitUntil (outside work such as a request in flight);
+		// false if it still waits after maxRealSeconds
+		public static bool RunWhileWaiting(float maxRealSeconds)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (Coroutines.AnyWaitingUntil(false)) {
+				if (watch.Elapsed.TotalSeconds > maxRealSeconds) {
+					return false;
+				}
+				Step();
+				if (Coroutines.AnyWaitingUntil(true)) {
+					Thread.Sleep(5);
+				}
+			}
+			return true;
+		}
+
+		// destroys every object and clears scenes, time, coroutines, loaded resources and log listeners
+		public static void Reset()
+		{
+			foreach (GameObject go in GameObject.SceneObjects()) {
+				if ((object)go.transform.parent == null) {
+					PlayerLoop.DestroyNow(go);
+				}
+			}
+			GameObject.all.Clear();
+			Coroutines.Clear();
+			PlayerLoop.Reset();
+			SceneLoader.Reset();
+			Resources.Reset();
+			Application.Reset();
+			Time.Reset();
+			Random.generator = new System.Random(12345);
+		}
+	}
+}

@@ -1,0 +1,43 @@
+// Stand-in for Unity's Debug, LogType and the log events: one line on standard output per message, and Application.logMessageReceived raised.
+using System;
+
+namespace UnityEngine
+{
+	public enum LogType
+	{
+		Error,
+		Assert,
+		Warning,
+		Log,
+		Exception
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message)
+		{
+			Write(LogType.Log, message == null ? "Null" : message.ToString(), "");
+		}
+
+		public static void LogWarning(object message)
+		{
+			Write(LogType.Warning, message == null ? "Null" : message.ToString(), "");
+		}
+
+		public static void LogError(object message)
+		{
+			Write(LogType.Error, message == null ? "Null" : message.ToString(), "");
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+		}
+
+		static void Write(LogType type, string text, string stackTrace)
+		{
+			Console.WriteLine("[" + type + "] " + text.Replace("\r", "").Replace("\n", " | "));
+			Application.RaiseLog(text, stackTrace, type);
+		}
+	}
+}

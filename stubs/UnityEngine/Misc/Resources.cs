@@ -1,0 +1,97 @@
+// Stand-in for Unity's Resources: reads EngineHost.ResourcesRoot/path.* (text and bytes as TextAsset, .png as Texture2D/Sprite); a missing path gives a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static Object Load(string path, Type type)
+		{
+			string key = type.FullName + ":" + path;
+			Object asset;
+			if (loaded.TryGetValue(key, out asset) && asset) {
+				return asset;
+			}
+			asset = Read(path, type);
+			if ((object)asset == null) {
+				asset = Placeholder(path, type);
+			}
+			loaded[key] = asset;
+			return asset;
+		}
+
+		static Object Read(string path, Type type)
+		{
+			string file = null;
+			string dir = Path.GetDirectoryName(Path.Combine(EngineHost.ResourcesRoot, path));
+			if (Directory.Exists(dir)) {
+				foreach (string f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*")) {
+					if (!f.EndsWith(".meta")) {
+						file = f;
+						break;
+					}
+				}
+			}
+			if (file == null) {
+				return null;
+			}
+			string name = Path.GetFileNameWithoutExtension(file);
+			string ext = Path.GetExtension(file).ToLowerInvariant();
+			if (ext == ".png" || ext == ".jpg") {
+				Texture2D texture = new Texture2D(2, 2);
+				texture.LoadImage(File.ReadAllBytes(file));
+				texture.name = name;
+				if (type == typeof(Sprite)) {
+					return Sprite.Create(texture);
+				}
+				return type.IsAssignableFrom(typeof(Texture2D)) ? texture : null;
+			}
+			if (!type.IsAssignableFrom(typeof(TextAsset))) {
+				return null;
+			}
+			TextAsset text = new TextAsset();
+			text.data = File.ReadAllBytes(file);
+			text.name = name;
+			return text;
+		}
+
+		static Object Placeholder(string path, Type type)
+		{
+			string name = Path.GetFileName(path);
+			if (type == typeof(GameObject) || type == typeof(Object)) {
+				return Placeholders.NewObject(name, true);
+			}
+			if (typeof(Component).IsAssignableFrom(type)) {
+				return Placeholders.NewObject(name, true).GetComponent(type);
+			}
+			return Placeholders.Blank(type, name);
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation op = new AsyncOperation();
+			op.progress = 1f;
+			op.isDone = true;
+			return op;
+		}
+
+		internal static void Reset()
+		{
+			loaded.Clear();
+		}
+	}
+}
