@@ -92,6 +92,13 @@ namespace UnityEngine
 			m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
 		}
 
+		// rotates by euler angles: z about forward, then x about right, then y about up
+		public void Rotate(Vector3 eulerAngles)
+		{
+			Quaternion q = Quaternion.AngleAxis(eulerAngles.y, Vector3.up) * Quaternion.AngleAxis(eulerAngles.x, Vector3.right) * Quaternion.AngleAxis(eulerAngles.z, Vector3.forward);
+			m_LocalRotation = m_LocalRotation * q;
+		}
+
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, axis);

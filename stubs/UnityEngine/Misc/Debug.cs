@@ -34,6 +34,11 @@ namespace UnityEngine
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 		}
 
+		public static void LogException(Exception exception, Object context)
+		{
+			LogException(exception);
+		}
+
 		static void Write(LogType type, string text, string stackTrace)
 		{
 			Console.WriteLine("[" + type + "] " + text.Replace("\r", "").Replace("\n", " | "));
