@@ -1,0 +1,8 @@
+namespace Selririx.Moefan.Data
+{
+    // レスポンスbodyをデータに変換する
+    public interface ApiParser<T>
+    {
+        T Parse(byte[] content);
+    }
+}

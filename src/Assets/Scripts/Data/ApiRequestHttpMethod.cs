@@ -1,0 +1,9 @@
+namespace Selririx.Moefan.Data
+{
+    public enum ApiRequestHttpMethod
+    {
+        Get,
+        Post,
+        Put,
+    }
+}
