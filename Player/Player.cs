@@ -1,0 +1,253 @@
+// The Player: does Unity's part for this game and no more: the data folder, the table of scenes, frames, typed commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Moefan.Player
+{
+	public static class Host
+	{
+		static readonly string GameManager = "Selririx.Moefan.Managers.GameManager";
+
+		/// <summary>
+		/// Scene name (SceneNames value, or the name the code loads) → the root components its scene file holds,
+		/// besides GameManager which every scene holds. Types that do not compile yet are skipped with a log line.
+		/// </summary>
+		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]> {
+			{ "Boot", new[] { "Selririx.Moefan.Controllers.Boot.BootStageController" } },
+			{ "Title", new[] { "Selririx.Moefan.Controllers.Title.TitleController" } },
+			{ "ResourceDownload", new[] { "Selririx.Moefan.Controllers.ResourceDownload.ResourceDownloadStageController" } },
+			{ "Load", new[] { "Selririx.Moefan.Controllers.Load.LoadStageController" } },
+			{ "GameStart", new[] { "Selririx.Moefan.Controllers.GameStart.GameStartController" } },
+			{ "TutorialStory1", new[] { "Selririx.Moefan.Controllers.Tutorial.Story1.TutorialStory1Controller" } },
+			{ "TutorialDate1", new[] { "Selririx.Moefan.Controllers.Tutorial.Date1.TutorialDateController" } },
+			{ "Home", new[] { "Selririx.Moefan.Controllers.Home.HomeStageController" } },
+			{ "QuestTop", new[] { "Selririx.Moefan.Controllers.Quest.QuestTopController" } },
+			{ "QuestPreparation", new[] { "Selririx.Moefan.Controllers.QuestPreparation.QuestPreparationController" } },
+			{ "Battle", new[] { "Selririx.Moefan.Controllers.Battle.BattleController" } },
+			{ "BattleResult", new[] { "Selririx.Moefan.Controllers.BattleResult.BattleResultController" } },
+			{ "BattleStory", new[] { "Selririx.Moefan.Controllers.BattleStory.BattleStoryStageController" } },
+			{ "DateTop", new[] { "Selririx.Moefan.Controllers.Date.DateTopStageController" } },
+			{ "DateTalk", new[] { "Selririx.Moefan.Controllers.Date.DateTalkStageController" } },
+			{ "DateResult", new[] { "Selririx.Moefan.Controllers.Date.DateResultStageController" } },
+			{ "Gacha", new[] { "Selririx.Moefan.Controllers.Gacha.GachaController" } },
+			{ "GachaDirector", new[] { "Selririx.Moefan.Controllers.GachaDirector.GachaDirectorStageController" } },
+			{ "GachaResult", new[] { "Selririx.Moefan.Controllers.GachaResult.GachaResultStageController" } },
+			{ "MonsterList", new[] { "Selririx.Moefan.Controllers.MonsterList.MonsterCatalogController" } },
+			{ "EnhancementMonster", new[] { "Selririx.Moefan.Controllers.MonsterList.MonsterEnhancementController" } },
+			{ "EvolutionMonster", new[] { "Selririx.Moefan.Controllers.MonsterList.Evolution.MonsterEvolutionController" } },
+			{ "EvolutionDirector", new[] { "Selririx.Moefan.Controllers.MonsterList.Evolution.EvolutionDirectorStageController" } },
+			{ "Friend", new[] { "Selririx.Moefan.Controllers.Friend.FriendStageController" } },
+			{ "SerialCode", new[] { "Selririx.Moefan.Controllers.SerialCode.SerialCodeStageController" } },
+			{ "MonsterTest", new[] { "Selririx.Moefan.Controllers.MonsterTest.MonsterTestController" } },
+			{ "MonsterPositionCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.MonsterPositionCheckController" } },
+		};
+
+		static readonly Assembly Game = typeof(Selririx.Moefan.SceneNames).Assembly;
+
+		/// <summary>Sets the data folder (null: the engine's default) and hands scene building to the table.</summary>
+		public static void Start(string dataFolder)
+		{
+			if (dataFolder != null) {
+				Directory.CreateDirectory(dataFolder);
+				Application.persistentDataPath = Path.GetFullPath(dataFolder);
+			}
+			EngineHost.SceneBuilder = BuildScene;
+		}
+
+		static void BuildScene(string name)
+		{
+			string[] roots;
+			if (!Scenes.TryGetValue(name, out roots)) {
+				Debug.LogWarning("scene " + name + ": not in the scene table");
+				roots = new string[0];
+			}
+			var types = new List<Type>();
+			foreach (var typeName in roots.Concat(new[] { GameManager })) {
+				var type = Game.GetType(typeName);
+				if (type == null) {
+					Debug.LogWarning("scene " + name + ": " + typeName + " does not compile yet, skipped");
+				} else {
+					types.Add(type);
+				}
+			}
+			EngineHost.BuildSceneObject(name, types.ToArray());
+		}
+
+		/// <summary>Runs one typed command; false on quit.</summary>
+		public static bool Execute(string line, TextWriter output)
+		{
+			var words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) {
+				return true;
+			}
+			var rest = words.Length > 1 ? words[1].Trim() : "";
+			switch (words[0]) {
+			case "scene":
+				Application.LoadLevel(rest);
+				break;
+			case "wait":
+				Wait(float.Parse(rest, CultureInfo.InvariantCulture));
+				break;
+			case "call":
+				Call(rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), output);
+				break;
+			case "press":
+				Press(rest, output);
+				break;
+			case "type":
+				var nameAndText = rest.Split(new[] { ' ' }, 2);
+				TypeText(nameAndText[0], nameAndText.Length > 1 ? nameAndText[1] : "", output);
+				break;
+			case "texts":
+				foreach (var text in Active<Text>()) {
+					output.WriteLine(PathOf(text.transform) + ": " + (text.text ?? "").Replace("\n", "\\n"));
+				}
+				break;
+			case "quit":
+				return false;
+			default:
+				output.WriteLine("commands: scene NAME, wait SECONDS, call TYPE.METHOD [ARGS], press NAME, type NAME TEXT, texts, quit");
+				break;
+			}
+			return true;
+		}
+
+		/// <summary>Runs frames for that much simulated time; while a request is in flight, waits for it.</summary>
+		static void Wait(float seconds)
+		{
+			float frame = 1f / 30f;
+			for (float t = 0; t < seconds; t += frame) {
+				EngineHost.Run(frame);
+				EngineHost.RunWhileWaiting(30f);
+			}
+		}
+
+		/// <summary>Calls a method on the scene's component of that type, as a button wired in the scene's file would.</summary>
+		static void Call(string[] words, TextWriter output)
+		{
+			var dot = words[0].LastIndexOf('.');
+			var typeName = words[0].Substring(0, dot);
+			var methodName = words[0].Substring(dot + 1);
+			var args = words.Skip(1).ToArray();
+			var type = Game.GetTypes().FirstOrDefault(t => t.FullName == typeName || t.Name == typeName);
+			var target = type == null ? null : Active(type).LastOrDefault();
+			if (target == null && type != null) {
+				// an application-wide manager that nothing has made yet: made on first use, as the game does
+				var instance = type.GetProperty("Instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+				target = instance == null ? null : (Component)instance.GetValue(null);
+			}
+			if (target == null) {
+				output.WriteLine("no " + typeName + " in the scene");
+				return;
+			}
+			var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+			if (method == null) {
+				output.WriteLine("no " + typeName + "." + methodName + " with " + args.Length + " arguments");
+				return;
+			}
+			var parameters = method.GetParameters();
+			var values = new object[args.Length];
+			for (int i = 0; i < args.Length; i++) {
+				var p = parameters[i].ParameterType;
+				values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
+			}
+			try {
+				var result = method.Invoke(target, values);
+				if (result is IEnumerator) {
+					((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
+				}
+			} catch (TargetInvocationException e) {
+				Debug.LogException(e.InnerException);
+			}
+		}
+
+		/// <summary>A tap on the active button (or toggle) whose object has that name.</summary>
+		static void Press(string name, TextWriter output)
+		{
+			var button = Active<Button>().LastOrDefault(b => b.gameObject.name == name && b.interactable);
+			if (button != null) {
+				Invoke(() => button.onClick.Invoke());
+				return;
+			}
+			var toggle = Active<Toggle>().LastOrDefault(b => b.gameObject.name == name);
+			if (toggle != null) {
+				Invoke(() => toggle.isOn = !toggle.isOn);
+				return;
+			}
+			output.WriteLine("no active button " + name);
+		}
+
+		static void TypeText(string name, string text, TextWriter output)
+		{
+			var field = Active<InputField>().LastOrDefault(f => f.gameObject.name == name);
+			if (field == null) {
+				output.WriteLine("no active input field " + name);
+				return;
+			}
+			Invoke(() => field.text = text);
+		}
+
+		static void Invoke(Action action)
+		{
+			try {
+				action();
+			} catch (Exception e) {
+				Debug.LogException(e);
+			}
+		}
+
+		static IEnumerable<T> Active<T>() where T : Component
+		{
+			return Active(typeof(T)).Cast<T>();
+		}
+
+		static IEnumerable<Component> Active(Type type)
+		{
+			var find = typeof(UnityEngine.Object).GetMethod("FindObjectsOfType", Type.EmptyTypes).MakeGenericMethod(type);
+			return ((IEnumerable)find.Invoke(null, null)).Cast<Component>().Where(c => c.gameObject.activeInHierarchy);
+		}
+
+		static string PathOf(Transform transform)
+		{
+			var names = new List<string>();
+			for (var t = transform; t != null; t = t.parent) {
+				names.Insert(0, t.gameObject.name);
+			}
+			return string.Join("/", names);
+		}
+
+		public static void Main(string[] args)
+		{
+			string data = null;
+			var commands = new List<string>();
+			for (int i = 0; i < args.Length; i++) {
+				if (args[i] == "--data" && i + 1 < args.Length) {
+					data = args[++i];
+				} else {
+					commands.Add(args[i]);
+				}
+			}
+			Start(data);
+			Application.LoadLevel("Boot");
+			foreach (var command in commands) {
+				if (!Execute(command, Console.Out)) {
+					return;
+				}
+			}
+			string line;
+			while ((line = Console.ReadLine()) != null) {
+				if (!Execute(line, Console.Out)) {
+					return;
+				}
+			}
+		}
+	}
+}
