@@ -121,7 +121,11 @@ namespace GameServer
 			u.gold += quest.gold;
 			u.datePoint = Math.Min(State.DatePointMax, u.datePoint + 1);
 			s.Tick(u);
-			if (u.currentLevel.level > oldLevel) u.questPoint = Math.Max(u.questPoint, u.currentLevel.maxQuestPoint);
+			if (u.currentLevel.level > oldLevel)
+			{
+				u.questPoint = Math.Max(u.questPoint, u.currentLevel.maxQuestPoint);
+				s.Tick(u);
+			}
 			foreach (var m in party)
 			{
 				var param = s.Seed.ParameterOf(m.monster);
