@@ -125,6 +125,7 @@ namespace GameServer
 			QuestEndpoints.Map(host);
 			SocialEndpoints.Map(host);
 			ShopEndpoints.Map(host);
+			Resources.Map(host);
 			host.App.StartAsync().Wait();
 			host.Url = host.App.Urls.First().TrimEnd('/') + "/";
 			return host;
