@@ -192,7 +192,7 @@ namespace Selririx.Moefan.Controllers.Battle
                 abilityParameter.TargetObject = GetPlayerTeam();
                 var command = new AddedExtraStatusAbiliityCommand(abilityParameter.Ability);
                 var tuple = new Tuple<Models.Battle.Ability.AbilityParameter, Models.Battle.Ability.AddedExtraStatusAbiliityCommand>(abilityParameter, command);
-                if (command.GetAbilityType() == ExtraStatusAbilityType.Buff)
+                if (command.GetAbilityType() == AbilityType.Buff)
                 {
                     buffs.Add(tuple);
                 }

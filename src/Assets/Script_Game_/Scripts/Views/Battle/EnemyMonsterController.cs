@@ -166,7 +166,7 @@ namespace Selririx.Moefan.Controllers.Battle
                 abilityCommand.SetOverrideDuration(l.effectCount);
 
                 Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand> tuple = new Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>(param, abilityCommand);
-                if (abilityCommand.GetAbilityType() == AbilityClassifications.AbilityType.Buff)
+                if (abilityCommand.GetAbilityType() == AbilityType.Buff)
                 {
                     buffs.Add(tuple);
                 }

@@ -141,7 +141,7 @@ namespace Selririx.Moefan.Controllers.Battle
 					abii,
 					command
 				);
-				if (command.GetAbilityType() == BattleMonsterAbilityType.Buff)
+				if (command.GetAbilityType() == AbilityType.Buff)
 				{
 					buffs.Add(pair);
 				}

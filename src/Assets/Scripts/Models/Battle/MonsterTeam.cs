@@ -1,0 +1,9 @@
+namespace Selririx.Moefan.Models.Battle
+{
+  /// <summary>
+  /// モンスターのチーム
+  /// </summary>
+  public interface MonsterTeam
+  {
+  }
+}

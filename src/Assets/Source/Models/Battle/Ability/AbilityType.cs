@@ -1,0 +1,21 @@
+namespace Selririx.Moefan.Models.Battle.Ability
+{
+	/// <summary>
+	/// アビリティの分類
+	/// </summary>
+	public enum AbilityType
+	{
+		Attack,
+		Buff,
+		Debuff,
+		Heal,
+		DispelBuff,
+		DispelDebuff,
+		ATK,
+		ATK_MAGIC,
+		DEF,
+		DEF_MAGIC,
+		HP,
+		MP,
+	}
+}

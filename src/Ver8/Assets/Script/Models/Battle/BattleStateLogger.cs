@@ -1,0 +1,7 @@
+namespace Selririx.Moefan.Models.Battle {
+    /// <summary>
+    /// バトルステートの記録
+    /// </summary>
+    public interface BattleStateLogger {
+    }
+}

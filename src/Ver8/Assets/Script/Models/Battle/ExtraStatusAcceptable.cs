@@ -1,0 +1,7 @@
+namespace Selririx.Moefan.Models.Battle {
+    /// <summary>
+    /// 状態異常・強化を受け付けるもの
+    /// </summary>
+    public interface ExtraStatusAcceptable {
+    }
+}
