@@ -1,5 +1,4 @@
 using Selririx.Framework;
-using Selririx.Moefan.Controllers.Common.Annotation;
 using Selririx.Moefan.Views.Tween.Animation.Impl;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Utils.Extensions;

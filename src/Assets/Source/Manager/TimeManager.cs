@@ -1,7 +1,6 @@
 using UnityEngine;
 using Selririx.Framework;
 
-using BattleType = Selririx.Moefan.Managers.BattleManager.Type;
 
 namespace Selririx.Moefan.Managers
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.CrashLog; // クラッシュレポート用
 using Selririx.Framework;
 
-using BattleType = Selririx.Moefan.Managers.BattleManager.Type;
 
 namespace Selririx.Moefan.Managers
 {

@@ -4,9 +4,6 @@ using Selririx.Framework;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Net;
-using Selririx.Moefan.Net.Commands;
-using Selririx.Moefan.Net.Models;
 
 namespace Selririx.Moefan.Managers
 {

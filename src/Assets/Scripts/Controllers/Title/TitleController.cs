@@ -14,7 +14,6 @@ using Selririx.Moefan.Views.UI;
 using Selririx.Moefan.Views.UI.PopupWindow;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Models.Configs;
 using System;
 using System.Collections;
 using System.Collections.Generic;

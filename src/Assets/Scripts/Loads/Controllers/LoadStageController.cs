@@ -6,7 +6,7 @@ using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.Configuration;
+using static Selririx.Moefan.Models.Entities.Configuration;
 using UnityEngine;
 using UnityEngine.UI;
 

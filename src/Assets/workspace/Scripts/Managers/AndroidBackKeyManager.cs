@@ -6,7 +6,6 @@ using Selririx.Framework;
 using Selririx.Moefan.Views.UI;
 using Selririx.Moefan.Views.UI.PopupWindow;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Types;
 
 namespace Selririx.Moefan.Managers
 {

@@ -1,7 +1,7 @@
 using System;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
-using Selririx.Moefan.Data.Model.Environment;
+using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.UI.PopupWindow;
 using UnityEngine;
