@@ -1,0 +1,13 @@
+// Stand-in for UniRx's Unit: the value of a notification that carries nothing.
+namespace UniRx
+{
+	public struct Unit
+	{
+		public static readonly Unit Default = new Unit();
+
+		public override string ToString()
+		{
+			return "()";
+		}
+	}
+}
