@@ -1,6 +1,5 @@
 using JsonFx.Json;
 using System.Collections.Generic;
-using System;
 using UniRx;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Managers;

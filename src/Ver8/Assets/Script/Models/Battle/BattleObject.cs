@@ -267,7 +267,7 @@ namespace Selririx.Moefan.Models.Battle {
             var realDamage = DoReceiveDamage(attacker, damage);
 
             var damageDetail = DamageDetail.Create(this, attackInfo.AttackBase, damage, realDamage, isEnhanced, isWeaken, isCritical);
-            return new AttackResult(damageDetail);
+            return new AttackResult(new List<DamageDetail> { damageDetail });
         }
 
         public virtual AttackResult ReceiveFixedAttack(BattleObject attacker, int power, bool isDefenseThrough) {
@@ -286,7 +286,7 @@ namespace Selririx.Moefan.Models.Battle {
             var realDamage = DoReceiveDamage(attacker, damage);
 
             var damageDetail = DamageDetail.Create(this, damage, damage, realDamage, false, false, false);
-            return new AttackResult(damageDetail);
+            return new AttackResult(new List<DamageDetail> { damageDetail });
         }
 
         public virtual AttackResult ReceiveRatioAttack(BattleObject attacker, Rate rate, bool isDefenseThrough) {
