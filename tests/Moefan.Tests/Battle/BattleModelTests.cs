@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using Selririx.Moefan.Controllers.Battle;
+using Selririx.Moefan.Managers;
+using Selririx.Moefan.Models;
+using Selririx.Moefan.Models.Battle;
+using Selririx.Moefan.Models.Battle.Ability;
+using Selririx.Moefan.Models.Battle.Status;
+using Selririx.Moefan.Models.Entities;
+using Selririx.Moefan.Utils;
+using UnityEngine;
+using Xunit;
+
+namespace Moefan.Tests
+{
+    // The battle model as the battle screen drives it: teams built from user and quest monsters, each action
+    // run by BattleMonsterActionExecutor with both teams set, then the action's after-handlers.
+    public class BattleModelTests
+    {
+        static UserMonster NewUserMonster(long id, string element, long life, long attack, long cure, long defense, Skill skill1)
+        {
+            var monster = new Monster();
+            monster.id = id;
+            monster.name = "monster" + id;
+            monster.category = "Normal";
+            monster.element = element;
+            monster.minLifePoint = monster.maxLifePoint = life;
+            monster.minAttackPower = monster.maxAttackPower = attack;
+            monster.minCurePower = monster.maxCurePower = cure;
+            monster.minSpeed = monster.maxSpeed = 100;
+            monster.defensePower = defense;
+            monster.skill1 = skill1;
+            var userMonster = new UserMonster();
+            userMonster.id = id;
+            userMonster.level = 1;
+            userMonster.skill1Level = 1;
+            userMonster.monster = monster;
+            userMonster.currentLoveLevel = new MonsterLoveLevel();
+            userMonster.currentLoveLevel.level = 1;
+            return userMonster;
+        }
+
+        static MonsterParameter OneLevel()
+        {
+            var parameter = new MonsterParameter();
+            parameter.levels = new List<MonsterLevel> { new MonsterLevel() };
+            parameter.levels[0].level = 1;
+            return parameter;
+        }
+
+        static Skill NewSkill(string ability, string target, int power, int duration)
+        {
+            var parameter = new SkillParameter();
+            parameter.ability = ability;
+            parameter.target = target;
+            parameter.power = power;
+            parameter.duration = duration;
+            var level = new SkillLevel();
+            level.level = 1;
+            var skill = new Skill();
+            skill.id = 1;
+            skill.name = ability;
+            skill.iconPattern = "1";
+            skill.skillParameter1 = parameter;
+            skill.levels = new List<SkillLevel> { level };
+            return skill;
+        }
+
+        static PlayerBattleMonster Player(string element, long life, long attack, long cure, Skill skill1 = null)
+        {
+            return new PlayerBattleMonster(new WrappedUserMonster(NewUserMonster(1, element, life, attack, cure, 0, skill1), OneLevel()));
+        }
+
+        static EnemyBattleMonster Enemy(long id, string element, long life, long attack, long defense)
+        {
+            var questMonster = new QuestMonster();
+            questMonster.priority = (int)id;
+            questMonster.monster = NewUserMonster(id, element, life, attack, 0, defense, null);
+            questMonster.strategies = new List<QuestMonsterStrategy>();
+            return new EnemyBattleMonster(questMonster, OneLevel());
+        }
+
+        static EnemyMonsterTeam EnemyTeam(params EnemyBattleMonster[] enemies)
+        {
+            var wave = new GameObject("wave").AddComponent<BattleWaveController>();
+            wave.Intialize(1, false);
+            return new EnemyMonsterTeam(new List<EnemyBattleMonster>(enemies), wave);
+        }
+
+        static ActionResult Run(BattleMonsterAction action, BattleObject selfTeam, BattleObject otherTeam)
+        {
+            action.SetSelfTeam(selfTeam);
+            action.SetOtherTeam(otherTeam);
+            var result = new BattleMonsterActionExecutor().Execute(action);
+            action.OnActionAfter(result);
+            return result;
+        }
+
+        static DamageDetail Damage(ActionResult result)
+        {
+            return result.ActionDetails[0].AttackResult.DamageDetails[0];
+        }
+
+        // The damage rule of BattleObject.ReceiveAttack: attack Rate (critical, element) on the attack, less defense,
+        // then the defender's resist for the attack's element, at least 1.
+        static long Expected(DamageDetail detail, long attack, long defense, Rate resist)
+        {
+            var rate = new Rate();
+            if (detail.IsCritical) rate += GlobalSetting.BattleCriticalEnhanced;
+            if (detail.IsEnhanceElement) rate += GlobalSetting.BattleElementEnhanced;
+            if (detail.IsWeakElement) rate += GlobalSetting.BattleElementWeaken;
+            var damage = Math.Max(rate.convert(attack) - (int)defense, 1);
+            return Math.Max(resist.convert(damage), 1);
+        }
+
+        [Fact]
+        public void AttackDamageFollowsElementAdvantageWeaknessAndResist()
+        {
+            EngineHost.Reset();
+            // attack 15: the attack's random spread (attack/16) is 0
+            var fire = Player("Fire", 1000, 15, 0);
+            var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { fire });
+            var earth = Enemy(11, "Earth", 1000, 10, 2);
+            var water = Enemy(12, "Water", 1000, 10, 2);
+            var air = Enemy(13, "Air", 1000, 10, 2);
+            var enemyTeam = EnemyTeam(earth, water, air);
+
+            foreach (var enemy in new[] { earth, water, air })
+            {
+                enemyTeam.SetNormalTarget(enemy);
+                var detail = Damage(Run(fire.Action(), playerTeam, enemyTeam));
+                Assert.Same(enemy, detail.Target);
+                Assert.Equal(enemy == earth, detail.IsEnhanceElement);
+                Assert.Equal(enemy == water, detail.IsWeakElement);
+                Assert.Equal(Expected(detail, 15, 2, new Rate()), detail.FinalDamage);
+                Assert.Equal(1000 - detail.FinalDamage, enemy.CurrentLifePoint);
+            }
+            Assert.True(GlobalSetting.BattleElementEnhanced.Value > 0 && GlobalSetting.BattleElementWeaken.Value < 0);
+
+            // fire resist on the air monster cuts fire damage by its rate
+            var resist = new AbilityParameter();
+            resist.Ability = SkillParameter.Ability.ResistUp;
+            resist.Element = Element.Fire;
+            resist.Power = -5000;
+            resist.Duration = 3;
+            resist.Target = SkillParameter.Target.Self;
+            resist.TargetObject = air;
+            resist.Bonus = new Rate();
+            new AddedExtraStatusAbiliityCommand(SkillParameter.Ability.ResistUp).Execute(null, resist);
+            var before = air.CurrentLifePoint;
+            enemyTeam.SetNormalTarget(air);
+            var resisted = Damage(Run(fire.Action(), playerTeam, enemyTeam));
+            Assert.Equal(Expected(resisted, 15, 2, new Rate(-5000)), resisted.FinalDamage);
+            Assert.True(resisted.FinalDamage < Expected(resisted, 15, 2, new Rate()));
+            Assert.Equal(before - resisted.FinalDamage, air.CurrentLifePoint);
+        }
+
+        [Fact]
+        public void ExtraStatusIsAppliedRefusedWhenDuplicateAndWearsOff()
+        {
+            EngineHost.Reset();
+            var player = Player("Fire", 1000, 100, 0, NewSkill("AttackUp", "Self", 5000, 2));
+            var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { player });
+            var enemyTeam = EnemyTeam(Enemy(11, "Air", 100000, 10, 0));
+            var skill = player.Skills[0];
+
+            var applied = Run(player.SkillAttack(skill), playerTeam, enemyTeam).ActionDetails[0].StatusChangeResult;
+            Assert.Equal(new List<ExtraStatusAcceptable> { player }, applied.Targets);
+            Assert.IsType<AttackUpStatus>(Assert.Single(player.GetEnableExtraStatus()).ExtraStatus);
+            Assert.Equal(5000, player.ApplyExtraStatus().attackPower.Value);
+
+            var again = Run(player.SkillAttack(skill), playerTeam, enemyTeam).ActionDetails[0].StatusChangeResult;
+            Assert.Empty(again.Targets);
+            Assert.Single(player.GetEnableExtraStatus());
+
+            // each normal attack counts one turn down
+            Run(player.Action(), playerTeam, enemyTeam);
+            Assert.Equal(1, Assert.Single(player.GetEnableExtraStatus()).EffectCount);
+            Run(player.Action(), playerTeam, enemyTeam);
+            Assert.Empty(player.GetEnableExtraStatus());
+            Assert.Equal(0, player.ApplyExtraStatus().attackPower.Value);
+        }
+    }
+}
