@@ -180,5 +180,73 @@ namespace Moefan.Tests
             Assert.Empty(player.GetEnableExtraStatus());
             Assert.Equal(0, player.ApplyExtraStatus().attackPower.Value);
         }
+
+        [Fact]
+        public void HealStopsAtMaxLifeAndLifeStopsAtZero()
+        {
+            EngineHost.Reset();
+            var healer = Player("Water", 1000, 100, 200, NewSkill("Heal", "Self", 0, 0));
+            var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { healer });
+            var first = Enemy(11, "Air", 50, 15, 0);
+            var second = Enemy(12, "Air", 50, 15, 0);
+            var enemyTeam = EnemyTeam(first, second);
+            var died = new List<ActionObject>();
+            first.AddOnDiedListener(died.Add);
+
+            Run(first.Action(), enemyTeam, playerTeam);
+            Assert.Equal(1000 - 15, playerTeam.LifePoint);
+            var heal = Run(healer.SkillAttack(healer.Skills[0]), playerTeam, enemyTeam).ActionDetails[0].RecoverResult;
+            Assert.True(heal.Recover > 15);
+            Assert.Equal(1000, playerTeam.LifePoint);
+
+            var hit = Damage(Run(healer.Action(), playerTeam, enemyTeam));
+            Assert.Same(first, hit.Target);
+            Assert.True(hit.FinalDamage > 50);
+            Assert.Equal(0, first.CurrentLifePoint);
+            Assert.False(first.IsAlive());
+            Assert.Equal(new List<ActionObject> { first }, died);
+            Assert.Same(second, enemyTeam.GetCurrentNormalTarget());
+            Run(healer.Action(), playerTeam, enemyTeam);
+            Assert.False(enemyTeam.IsAlive());
+
+            var strong = Enemy(13, "Air", 1000, 5000, 0);
+            Run(strong.Action(), EnemyTeam(strong), playerTeam);
+            Assert.Equal(0, playerTeam.LifePoint);
+            Assert.False(playerTeam.IsAlive());
+        }
+
+        [Fact]
+        public void StunSkipsTheActionAndBarrierTakesTheDamage()
+        {
+            EngineHost.Reset();
+            var player = Player("Fire", 1000, 15, 0, NewSkill("Stun", "Other", 0, 1));
+            var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { player });
+            var enemy = Enemy(11, "Air", 1000, 15, 0);
+            var enemyTeam = EnemyTeam(enemy);
+
+            Run(player.SkillAttack(player.Skills[0]), playerTeam, enemyTeam);
+            Assert.True(enemy.IsStun());
+            Assert.Empty(Run(enemy.Action(), enemyTeam, playerTeam).ActionDetails);
+            Assert.Equal(1000, playerTeam.LifePoint);
+            // the skipped turn wore the stun off
+            Run(enemy.Action(), enemyTeam, playerTeam);
+            Assert.Equal(1000 - 15, playerTeam.LifePoint);
+
+            var barrier = new AbilityParameter();
+            barrier.Ability = SkillParameter.Ability.Barrier;
+            barrier.Power = 20;
+            barrier.Target = SkillParameter.Target.Self;
+            barrier.TargetObject = enemy;
+            barrier.Bonus = new Rate();
+            new AddedExtraStatusAbiliityCommand(SkillParameter.Ability.Barrier).Execute(null, barrier);
+            var absorbed = Damage(Run(player.Action(), playerTeam, enemyTeam));
+            Assert.Equal(0, absorbed.LifeDamage);
+            Assert.Equal(1000, enemy.CurrentLifePoint);
+            Assert.Equal(20 - absorbed.FinalDamage, enemy.GetBarrierStatus().Get().EffectCount);
+            Run(player.Action(), playerTeam, enemyTeam);
+            Assert.False(enemy.UseBarrier());
+            var hit = Damage(Run(player.Action(), playerTeam, enemyTeam));
+            Assert.Equal(1000 - hit.FinalDamage, enemy.CurrentLifePoint);
+        }
     }
 }
