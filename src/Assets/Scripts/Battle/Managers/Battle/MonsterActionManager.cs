@@ -8,7 +8,7 @@ using Selririx.Moefan.Services.EventHandler;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
-using Time = Selririx.Framework.TimeManager;
+using Time = Selririx.Moefan.Managers.TimeManager;
 
 namespace Selririx.Moefan.Managers.Battle
 {
@@ -84,7 +84,7 @@ namespace Selririx.Moefan.Managers.Battle
             var current = 0;
 
             var newObjects =
-                actionObjects.Filter((l) => !actionProgresses.Exists((ap) => ap.actionObject == l));
+                actionObjects.Filter((l) => !actionProgresses.Exists((ap) => ap.actionObject == (ActionObject)l));
             newObjects.Sort((a, b) => (int)(a.GetSpeed() - b.GetSpeed()));
             newObjects.ForEach(e => AddActionObject(e, current++));
         }
