@@ -69,11 +69,6 @@ namespace UnityEngine
 		{
 			return owner.GetComponentsInChildren<T>(includeInactive);
 		}
-
-		public T GetComponentInParent<T>()
-		{
-			return owner.GetComponentInParent<T>();
-		}
 	}
 
 	public class Behaviour : Component
@@ -91,11 +86,6 @@ namespace UnityEngine
 				isEnabled = value;
 				PlayerLoop.EnabledChanged(this);
 			}
-		}
-
-		public bool isActiveAndEnabled
-		{
-			get { return isEnabled && (object)owner != null && owner.activeInHierarchy; }
 		}
 	}
 }

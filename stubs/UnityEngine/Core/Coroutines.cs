@@ -15,7 +15,7 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waitingOn;
-		internal float resumeTime;
+		internal double resumeTime;
 		internal bool finished;
 	}
 
@@ -123,7 +123,7 @@ namespace UnityEngine
 				return true;
 			}
 			if (w is WaitForSeconds) {
-				return Time.time >= co.resumeTime;
+				return Time.clock >= co.resumeTime - 1E-06;
 			}
 			if (w is WaitUntil) {
 				return ((WaitUntil)w).predicate();
@@ -165,7 +165,7 @@ namespace UnityEngine
 				}
 				co.waitingOn = y;
 				if (y is WaitForSeconds) {
-					co.resumeTime = Time.time + ((WaitForSeconds)y).seconds;
+					co.resumeTime = Time.clock + ((WaitForSeconds)y).seconds;
 				}
 				return;
 			}

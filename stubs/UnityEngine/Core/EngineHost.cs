@@ -38,9 +38,9 @@ namespace UnityEngine
 		// frames until that much simulated time has passed
 		public static void Run(float seconds)
 		{
-			float end = Time.time + seconds - 0.0001f;
+			double end = Time.clock + seconds - 1E-06;
 			int limit = (int)(seconds * 30f * 10f) + 1;
-			for (int i = 0; i < limit && Time.time < end; i++) {
+			for (int i = 0; i < limit && Time.clock < end; i++) {
 				Step();
 			}
 		}

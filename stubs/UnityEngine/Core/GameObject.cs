@@ -218,34 +218,6 @@ namespace UnityEngine
 			}
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; (object)t != null; t = t.parent) {
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null) {
-					return c;
-				}
-			}
-			return default(T);
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in SceneObjects()) {
-				if (!go.activeInHierarchy) {
-					continue;
-				}
-				if (name.Contains("/")) {
-					if (go.transform.Path().EndsWith(name.TrimStart('/')) && (!name.StartsWith("/") || go.transform.Path() == name.TrimStart('/'))) {
-						return go;
-					}
-				} else if (go.name == name) {
-					return go;
-				}
-			}
-			return null;
-		}
-
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			GameObject[] found = FindGameObjectsWithTag(tag);

@@ -9,7 +9,7 @@ namespace UnityEngine
 		class PendingDestroy
 		{
 			internal Object target;
-			internal float time;
+			internal double time;
 		}
 
 		static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
@@ -95,7 +95,7 @@ namespace UnityEngine
 		{
 			PendingDestroy p = new PendingDestroy();
 			p.target = obj;
-			p.time = Time.time + delay;
+			p.time = Time.clock + delay;
 			pendingDestroys.Add(p);
 		}
 
@@ -213,7 +213,7 @@ namespace UnityEngine
 				Coroutines.Resume(false);
 				Coroutines.Resume(true);
 				foreach (PendingDestroy p in new List<PendingDestroy>(pendingDestroys)) {
-					if (p.time <= Time.time) {
+					if (p.time <= Time.clock + 1E-06) {
 						pendingDestroys.Remove(p);
 						DestroyNow(p.target);
 					}

@@ -17,7 +17,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && t != typeof(Object); t = t.BaseType) {
 				bool engine = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsNotSerialized) {
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0) {
 						continue;
 					}
 					if (engine || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType))) {
@@ -42,7 +42,7 @@ namespace UnityEngine
 			if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface) {
 				return false;
 			}
-			return t.IsSerializable || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
+			return (t.Attributes & TypeAttributes.Serializable) != 0 || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
 		}
 
 		internal static Type ElementType(Type t)
@@ -86,7 +86,7 @@ namespace UnityEngine
 				}
 				return copy;
 			}
-			if (type.IsSerializable && !(value is Delegate)) {
+			if ((type.Attributes & TypeAttributes.Serializable) != 0 && !(value is Delegate)) {
 				object copy = RuntimeHelpers.GetUninitializedObject(type);
 				foreach (FieldInfo f in Fields(type)) {
 					f.SetValue(copy, Copy(f.GetValue(value), map, depth + 1));
@@ -252,10 +252,12 @@ namespace UnityEngine
 				return Child(name, owner);
 			}
 			if (typeof(Component).IsAssignableFrom(type)) {
-				if (sceneInstance) {
+				// the game's own components (controllers, managers) and cameras are looked up in the scene;
+				// engine parts such as a Text or a RectTransform belong to the object that holds the field
+				if (sceneInstance && (type.Assembly != typeof(Object).Assembly || type == typeof(Camera))) {
 					foreach (GameObject go in GameObject.SceneObjects()) {
 						Component found = go.GetComponent(type, false);
-						if ((object)found != null && (object)found != (object)owner) {
+						if ((object)found != null) {
 							return found;
 						}
 					}

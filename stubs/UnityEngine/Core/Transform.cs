@@ -23,7 +23,7 @@ namespace UnityEngine
 			set { SetParent(value); }
 		}
 
-		public Transform root
+		internal Transform root
 		{
 			get
 			{
@@ -44,12 +44,6 @@ namespace UnityEngine
 		{
 			get { return m_LocalPosition; }
 			set { m_LocalPosition = value; }
-		}
-
-		public Quaternion localRotation
-		{
-			get { return m_LocalRotation; }
-			set { m_LocalRotation = value; }
 		}
 
 		public Vector3 localScale
@@ -179,7 +173,7 @@ namespace UnityEngine
 			return children[index];
 		}
 
-		public Transform Find(string name)
+		public Transform FindChild(string name)
 		{
 			Transform t = this;
 			foreach (string part in name.Split('/')) {
@@ -198,19 +192,9 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Transform FindChild(string name)
-		{
-			return Find(name);
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return new List<Transform>(children).GetEnumerator();
-		}
-
-		internal string Path()
-		{
-			return (object)parentTransform == null ? gameObject.name : parentTransform.Path() + "/" + gameObject.name;
 		}
 
 		// AddComponent<RectTransform> on an object with a plain Transform puts a RectTransform in its place

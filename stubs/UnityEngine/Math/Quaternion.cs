@@ -61,7 +61,5 @@ namespace UnityEngine
 			m.scale = s;
 			return m;
 		}
-
-		public Vector3 MultiplyPoint(Vector3 p) { return rotation * Vector3.Scale(p, scale) + translation; }
 	}
 }

@@ -72,8 +72,7 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
+		float pixelsPerUnit;
 
 		public Bounds bounds
 		{
@@ -85,7 +84,6 @@ namespace UnityEngine
 			Sprite s = new Sprite();
 			s.texture = texture;
 			s.rect = rect;
-			s.pivot = pivot;
 			s.pixelsPerUnit = pixelsPerUnit;
 			s.name = texture.name;
 			return s;
@@ -143,17 +141,14 @@ namespace UnityEngine
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
-		public Shader shader;
 		public Texture mainTexture;
 
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
 		public Material(Material source)
 		{
-			shader = source.shader;
 			mainTexture = source.mainTexture;
 			name = source.name;
 			colors = new Dictionary<string, Color>(source.colors);

@@ -12,12 +12,12 @@ namespace UnityEngine
 		public bool loop;
 		public bool playOnAwake = true;
 
-		float endTime;
+		double endTime;
 		bool playing;
 
 		public bool isPlaying
 		{
-			get { return playing && (loop || Time.time < endTime) && isActiveAndEnabled; }
+			get { return playing && (loop || Time.clock < endTime) && enabled && gameObject.activeInHierarchy; }
 		}
 
 		public void Play()
@@ -28,7 +28,7 @@ namespace UnityEngine
 		public void PlayDelayed(float delay)
 		{
 			playing = (object)clip != null;
-			endTime = Time.time + delay + (playing ? clip.length : 0f);
+			endTime = Time.clock + delay + (playing ? clip.length : 0f);
 		}
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)

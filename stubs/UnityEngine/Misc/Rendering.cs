@@ -149,17 +149,9 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController;
 	}
 
-	public enum RenderMode
-	{
-		ScreenSpaceOverlay,
-		ScreenSpaceCamera,
-		WorldSpace
-	}
-
 	public class Canvas : Behaviour
 	{
 		public Camera worldCamera;
-		public RenderMode renderMode;
 	}
 
 	// Stand-in for Unity's AnimationCurve and Keyframe: keys joined by straight lines.

@@ -7,7 +7,13 @@ namespace UnityEngine
 
 		static float scale = 1f;
 
-		public static float time { get; private set; }
+		// the clock is kept in double so that 1/30 steps add up without drift
+		internal static double clock;
+
+		public static float time
+		{
+			get { return (float)clock; }
+		}
 
 		public static float deltaTime { get; private set; }
 
@@ -24,14 +30,14 @@ namespace UnityEngine
 		internal static void Advance()
 		{
 			deltaTime = FrameSeconds * scale;
-			time += deltaTime;
+			clock += (double)FrameSeconds * scale;
 			realtimeSinceStartup += FrameSeconds;
 			frameCount++;
 		}
 
 		internal static void Reset()
 		{
-			time = 0f;
+			clock = 0.0;
 			deltaTime = 0f;
 			realtimeSinceStartup = 0f;
 			frameCount = 0;

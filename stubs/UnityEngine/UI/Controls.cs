@@ -7,18 +7,25 @@ namespace UnityEngine.UI
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
 
-		// the target graphic as an Image; a button's own Image when none is set
-		public Image image
+		Graphic m_TargetGraphic;
+
+		// the control's own Image unless another graphic was set
+		public Graphic targetGraphic
 		{
 			get
 			{
-				if (!targetGraphic) {
-					targetGraphic = GetComponent<Image>();
+				if (!m_TargetGraphic) {
+					m_TargetGraphic = GetComponent<Image>();
 				}
-				return targetGraphic as Image;
+				return m_TargetGraphic;
 			}
+			set { m_TargetGraphic = value; }
+		}
+
+		public Image image
+		{
+			get { return targetGraphic as Image; }
 			set { targetGraphic = value; }
 		}
 	}
