@@ -25,6 +25,8 @@ namespace UnityEngine
 				if ((object)parentRect != null) {
 					Vector2 parentSize = parentRect.rect.size;
 					size = new Vector2(size.x + parentSize.x * (anchorMax.x - anchorMin.x), size.y + parentSize.y * (anchorMax.y - anchorMin.y));
+				} else if ((object)gameObject.GetComponent(typeof(Canvas), false) != null) {
+					size = new Vector2(Screen.width, Screen.height);
 				} else if (anchorMax != anchorMin) {
 					size = new Vector2(size.x + Screen.width * (anchorMax.x - anchorMin.x), size.y + Screen.height * (anchorMax.y - anchorMin.y));
 				}

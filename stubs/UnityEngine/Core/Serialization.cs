@@ -17,7 +17,7 @@ namespace UnityEngine
 			for (Type t = type; t != null && t != typeof(Object); t = t.BaseType) {
 				bool engine = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if ((f.Attributes & FieldAttributes.NotSerialized) != 0) {
+					if (f.IsDefined(typeof(NonSerializedAttribute), false)) {
 						continue;
 					}
 					if (engine || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && Serializable(f.FieldType))) {
@@ -42,7 +42,7 @@ namespace UnityEngine
 			if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface) {
 				return false;
 			}
-			return (t.Attributes & TypeAttributes.Serializable) != 0 || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
+			return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
 		}
 
 		internal static Type ElementType(Type t)
@@ -86,7 +86,7 @@ namespace UnityEngine
 				}
 				return copy;
 			}
-			if ((type.Attributes & TypeAttributes.Serializable) != 0 && !(value is Delegate)) {
+			if (type.IsDefined(typeof(SerializableAttribute), false) && !(value is Delegate)) {
 				object copy = RuntimeHelpers.GetUninitializedObject(type);
 				foreach (FieldInfo f in Fields(type)) {
 					f.SetValue(copy, Copy(f.GetValue(value), map, depth + 1));
