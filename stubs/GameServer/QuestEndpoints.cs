@@ -35,18 +35,16 @@ namespace GameServer
 				var party = r.List("monsters").Select(id => MonsterEndpoints.Owned(r, id)).ToList();
 				var capacity = area.capacities.Where(c => c.level == quest.level).Select(c => c.capacity).FirstOrDefault();
 				if (party.Count == 0 || party.Count > capacity || party.Distinct().Count() != party.Count) return Req.Error("invalid_request");
-				long helperUserId = 0;
-				if (r.Str("friendMonster") != null)
-				{
-					UserMonster helper;
-					if (!s.UserMonsters.TryGetValue(r.Long("friendMonster"), out helper) || helper.userId == u.id) return Req.Error("invalid_request");
-					helperUserId = helper.userId;
-				}
+				UserMonster helper = null;
+				if (r.Str("friendMonster") != null && (!s.UserMonsters.TryGetValue(r.Long("friendMonster"), out helper) || helper.userId == u.id))
+					return Req.Error("invalid_request");
 				if (u.questPoint < quest.questPoint) return Req.Error("shortage_quest_point");
 				foreach (var old in s.Transactions.Values.Where(t => t.userId == u.id).ToList()) s.Transactions.Remove(old.id);
 				s.SpendQuestPoint(u, quest.questPoint);
+				// the battle team is the transaction's monsters: the party, then the helper's monster
+				if (helper != null) party.Add(helper);
 				var tx = new QuestTransaction { id = s.NextId(), expiryTime = State.Format(DateTime.Now.AddDays(1)), user = u, monsters = party,
-					quest = quest, area = area, userId = u.id, helperUserId = helperUserId };
+					quest = quest, area = area, userId = u.id, helperUserId = helper != null ? helper.userId : 0 };
 				s.Transactions[tx.id] = tx;
 				return Req.Created(tx);
 			});
@@ -113,7 +111,7 @@ namespace GameServer
 			var quest = tx.quest;
 			var openedBefore = s.OpenedQuests(u).Select(q => q.id).ToList();
 			var beforeUser = State.Clone(u);
-			var party = tx.monsters.Where(m => s.UserMonsters.ContainsKey(m.id)).ToList();
+			var party = tx.monsters.Where(m => m.userId == u.id && s.UserMonsters.ContainsKey(m.id)).ToList();
 			var beforeMonsters = State.Clone(party);
 			var oldLevel = u.currentLevel.level;
 
@@ -185,14 +183,16 @@ namespace GameServer
 			var bonuses = new List<object>();
 			for (int level = oldLove + 1; level <= um.currentLoveLevel.level; level++)
 			{
-				if (level <= 4) bonuses.Add(new { kind = "Skill" + level + "Open", value = "" + level, userMonster = (object)null });
+				// love levels 2, 3 and 4 open skill2, skill3 and the leader skill ("Skill4Open"); otherwise stones
+				var opened = level == 2 ? um.monster.skill2 : level == 3 ? um.monster.skill3 : level == 4 ? um.monster.leaderSkill : null;
+				if (opened != null) bonuses.Add(new { kind = "Skill" + level + "Open", value = opened.name, userMonster = (object)null });
 				else { s.GrantItem(u, "Stone", 0, 5, 0); bonuses.Add(new { kind = "Stone", value = "5", userMonster = (object)null }); }
 			}
 			var area = s.Seed.Areas[0];
 			return Req.Created(new
 			{
 				result = great ? "Great" : "Good", gotMonsterLoveExp = loveExp, gotMonsterExp = monsterExp, gotGold = gold, gotBonuses = bonuses,
-				playScenarioLevel = um.currentLoveLevel.level, beforeUser = beforeUser, afterUser = u, beforeUserMonster = before, afterUserMonster = um,
+				playScenarioLevel = um.currentLoveLevel.level > oldLove ? um.currentLoveLevel.level : 0, beforeUser = beforeUser, afterUser = u, beforeUserMonster = before, afterUserMonster = um,
 				treasureUserMonsters = new object[0], treasureQuestPoint = 0,
 				dateSpot = new { id = area.id, name = area.name, level = um.currentLoveLevel.level, area = area }
 			});

@@ -69,11 +69,11 @@ namespace GameServer
 				displayOrder = 2, backgroundImageId = 2, openTime = OpenTime, closeTime = CloseTime, capacities = capacities,
 				areaKey = new AreaKey { id = 1, name = "竜の鍵", description = "竜の洞窟を開く鍵" }, unlockSeconds = 3600 });
 
-			AddQuest(101, 1, 1, "森の入口", 2, new[] { new long[] { 20 }, new long[] { 20, 20 } }, 30, 50, 100, 0);
-			AddQuest(102, 1, 1, "森の小道", 3, new[] { new long[] { 20, 21 }, new long[] { 21, 21 } }, 40, 60, 150, 0);
-			AddQuest(103, 1, 2, "森の奥", 5, new[] { new long[] { 21, 21 }, new long[] { 20, 21, 20 }, new long[] { 22 } }, 60, 80, 300, 2);
-			AddQuest(201, 2, 2, "洞窟の入口", 5, new[] { new long[] { 21, 21, 21 }, new long[] { 22 } }, 80, 100, 400, 0);
-			AddQuest(202, 2, 3, "竜の巣", 8, new[] { new long[] { 21, 22 }, new long[] { 22, 22 } }, 120, 150, 800, 0);
+			AddQuest(101, 1, 1, 1, "森の入口", 2, new[] { new long[] { 20 }, new long[] { 20, 20 } }, 30, 50, 100, 0);
+			AddQuest(102, 1, 1, 2, "森の小道", 3, new[] { new long[] { 20, 21 }, new long[] { 21, 21 } }, 40, 60, 150, 0);
+			AddQuest(103, 1, 2, 1, "森の奥", 5, new[] { new long[] { 21, 21 }, new long[] { 20, 21, 20 }, new long[] { 22 } }, 60, 80, 300, 2);
+			AddQuest(201, 2, 1, 1, "洞窟の入口", 5, new[] { new long[] { 21, 21, 21 }, new long[] { 22 } }, 80, 100, 400, 0);
+			AddQuest(202, 2, 2, 1, "竜の巣", 8, new[] { new long[] { 21, 22 }, new long[] { 22, 22 } }, 120, 150, 800, 0);
 
 			Gachas.Add(new Gacha { id = 1, name = "精霊召喚", description = "精霊たちを呼び出す",
 				tradePatternType = new GachaTradePatternType { method = "Stone", name = "魔鉱石", cost = 5, firstCost = 1 },
@@ -124,9 +124,9 @@ namespace GameServer
 			return new MaterialMonster { id = m.id, name = m.name, rarity = m.rarity, element = m.element };
 		}
 
-		void AddQuest(long id, long areaId, int level, string name, int questPoint, long[][] waves, int userExp, int monsterExp, int gold, long keyAreaId)
+		void AddQuest(long id, long areaId, int level, int priority, string name, int questPoint, long[][] waves, int userExp, int monsterExp, int gold, long keyAreaId)
 		{
-			var q = new Quest { id = id, areaId = areaId, level = level, priority = (int)(id % 100), name = name, questPoint = questPoint,
+			var q = new Quest { id = id, areaId = areaId, level = level, priority = priority, name = name, questPoint = questPoint,
 				waves = new List<QuestWave>(), missions = new List<QuestMission>(), userExp = userExp, monsterExp = monsterExp, gold = gold, keyAreaId = keyAreaId };
 			for (int w = 0; w < waves.Length; w++)
 			{

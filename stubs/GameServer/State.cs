@@ -247,13 +247,13 @@ namespace GameServer
 			return list;
 		}
 
-		/// <summary>A normal area's quests open one by one as the one before is cleared; a special area's quests are all open.</summary>
+		/// <summary>A normal area's quests open one by one (by level, then priority) as the one before is cleared; a special area's quests are all open.</summary>
 		public List<Quest> OpenedQuests(User u)
 		{
 			var list = new List<Quest>();
 			foreach (var area in Seed.Areas)
 			{
-				var quests = Seed.Quests.Where(q => q.areaId == area.id).OrderBy(q => q.priority).ToList();
+				var quests = Seed.Quests.Where(q => q.areaId == area.id).OrderBy(q => q.level).ThenBy(q => q.priority).ToList();
 				for (int i = 0; i < quests.Count; i++)
 				{
 					if (area.category == "Normal" && i > 0 && !u.clearedQuestIds.Contains(quests[i - 1].id)) break;
