@@ -146,6 +146,11 @@ namespace GameServer
 					var form = await ctx.Request.ReadFormAsync();
 					foreach (var f in form) req.Params[f.Key] = f.Value.ToString();
 				}
+				else if (ctx.Request.ContentType != null && ctx.Request.ContentType.StartsWith("application/json"))
+				{
+					var body = await JsonSerializer.DeserializeAsync<Dictionary<string, JsonElement>>(ctx.Request.Body);
+					foreach (var f in body) req.Params[f.Key] = f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString() : f.Value.GetRawText();
+				}
 				IResult result;
 				lock (State)
 				{
