@@ -117,6 +117,13 @@ namespace GameServer
 					await Req.Json(new { message = host.MaintenanceMessage }, 503).ExecuteAsync(ctx);
 					return;
 				}
+				Version version;
+				var min = host.State.MinAppVersion;
+				if (min != null && (!Version.TryParse(ctx.Request.Headers["X-App-Version"].ToString(), out version) || version < Version.Parse(min)))
+				{
+					await Req.Error("unsupported_app_version").ExecuteAsync(ctx);
+					return;
+				}
 				await next();
 			});
 			AccountEndpoints.Map(host);

@@ -60,10 +60,11 @@ namespace GameServer
 					var name = string.Format("{0:d10}_{1}", long.Parse(s.iconPattern), size);
 					icons["ROOT/" + name + "_cmp.png"] = Zip(name + ".png", png, CompressPassword);
 				}
+			// monsters and NPCs: what MonsterResourceManager reads from DirectoryPath(Monster|NPC, id) (voices are left out: callers take null)
 			var monsters = packages["Monster"] = new Dictionary<string, byte[]>();
-			foreach (var m in seed.Monsters.Values)
-				foreach (var image in new[] { "icon", "battle", "battle_icon" })
-					monsters[m.id + "/" + image + "_cmp.png"] = Zip(image + ".png", png, CompressPassword);
+			foreach (var m in seed.Monsters.Values) AddCharacter(monsters, m.id, m.name, png);
+			var npcs = packages["NPC"] = new Dictionary<string, byte[]>();
+			foreach (var id in new long[] { 1, 2, 3 }) AddCharacter(npcs, id, "リネア", png);
 
 			var result = new List<DownloadResource>();
 			foreach (var p in packages)
@@ -74,6 +75,36 @@ namespace GameServer
 			}
 			list = result;
 			return list;
+		}
+
+		static void AddCharacter(Dictionary<string, byte[]> files, long id, string name, byte[] png)
+		{
+			Action<string, string, byte[]> add = (file, suffix, data) => files[id + "/" + file + "_cmp" + suffix] = Zip(file + suffix, data, CompressPassword);
+			Func<string, string> action = talk => "{\"timeLine\":\"talk\",\"talk\":\"" + talk + "\",\"voice\":\"001\"}";
+			var rect = "{\"x\":0,\"y\":0,\"width\":200,\"height\":300}";
+			var position = Encoding.UTF8.GetBytes("{\"w\":200,\"h\":300,\"x\":0,\"y\":0}");
+			var stage = "{\"first\":[" + action("えへへ") + "],\"second\":[" + action("もう…") + "],\"third\":[" + action("きゃっ") + "]}";
+			var operation = "{\"touch\":" + stage + ",\"swipe\":" + stage + "}";
+			foreach (var image in new[] { "battle", "icon", "battle_icon", "battle_attack_icon", "stand" }) add(image, ".png", png);
+			add("emote", ".psb", Encoding.UTF8.GetBytes("E-mote placeholder " + id));
+			add("home", ".json", Encoding.UTF8.GetBytes("{\"touchRect\":{\"all\":" + rect + ",\"bust\":" + rect + "},\"reactions\":{\"all\":["
+				+ action("どうしたの？") + "],\"bust\":[" + action("きゃっ！") + "]},\"specialReaction\":" + action("ずっと一緒だよ") + ",\"sexual\":"
+				+ action("もう、えっち！") + ",\"greetings\":[" + action("おかえりなさい、" + name + "です。") + "]}"));
+			add("first_get", ".json", Encoding.UTF8.GetBytes("{\"talk\":\"" + name + "です。よろしくね！\",\"voice\":\"001\"}"));
+			foreach (var talk in new[] { "quest_finish_result", "date_result_good", "date_result_great" })
+				add(talk, ".json", Encoding.UTF8.GetBytes(action("楽しかったね！")));
+			for (int level = 0; level <= 5; level++)
+			{
+				foreach (var part in new[] { "before", "after" })
+					add("date_osawari_" + part + "_" + level, ".json", Encoding.UTF8.GetBytes("{\"setting\":{\"backgroundId\":1,\"characters\":[{\"id\":" + id
+						+ ",\"name\":\"" + name + "\",\"type\":\"Monster\",\"position\":\"Center\"}]},\"scenario\":{\"commands\":[{\"type\":\"Talk\",\"no\":1,\"value\":\""
+						+ (part == "before" ? "今日はどこに行く？" : "また一緒に来ようね。") + "\",\"tag\":\"" + name + "\"}]}}"));
+				add("date_osawari_" + level, ".json", Encoding.UTF8.GetBytes("{\"kind\":\"Nadenade\",\"character\":{\"position\":{\"zoomInMoveY\":0,\"zoomUpMoveY\":0},"
+					+ "\"touchRect\":{\"all\":" + rect + ",\"face\":" + rect + ",\"bust\":" + rect + "}},\"word\":{\"entry\":{\"first\":" + action("なでなでして？")
+					+ ",\"second\":" + action("もっと") + ",\"third\":" + action("うれしい") + ",\"fourth\":" + action("ありがとう")
+					+ "},\"reaction\":{\"all\":" + operation + ",\"face\":" + operation + ",\"bust\":" + operation + "}}}"));
+			}
+			foreach (var setting in new[] { "cutin_short", "cutin_large", "battle_result", "battle_pose" }) add(setting, ".json", position);
 		}
 
 		static byte[] Zip(string name, byte[] data, string password)

@@ -37,6 +37,8 @@ namespace GameServer
 		public readonly Dictionary<string, object> TokenResults = new Dictionary<string, object>();
 		public readonly Random Random = new Random(1234);
 		public bool PurchaseVerificationAllowed;
+		/// <summary>When set, every call whose X-App-Version header is missing or lower answers 400 unsupported_app_version.</summary>
+		public string MinAppVersion;
 		long nextId = 1000;
 
 		public long NextId()
