@@ -4,7 +4,6 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Data.Dao;
 using JsonFx.Json;
-using Selririx.Moefan.Data.Request;
 
 namespace Selririx.Moefan.Managers
 {

@@ -7,7 +7,6 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils.Images;
-using Selririx.Moefan.Utils.Logs;
 using Selririx.Moefan.Views.Battle;
 using Selririx.Moefan.Views.UI.PopupWindow;
 using JsonFx.Json;

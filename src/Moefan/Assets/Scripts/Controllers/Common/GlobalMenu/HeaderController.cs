@@ -3,7 +3,6 @@ using Selririx.Moefan.Controllers.Date;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Views.Date;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,10 @@
+namespace Selririx.Moefan.Controllers.Common.GlobalMenu
+{
+    /// <summary>
+    /// グローバルメニューのサブコマンド（フッターのボタンから開くメニュー）
+    /// </summary>
+    public enum SubCommand
+    {
+        Monster,
+    }
+}
