@@ -11,6 +11,10 @@ namespace UnityEngine
 		// set by the host: builds the named scene's root objects (called by Application.LoadLevel*)
 		public static Action<string> SceneBuilder;
 
+		// set by the host (optional): fills the placeholder prefab that Resources.Load makes for a path with no file,
+		// as the prefab file would hold it; called once per path, before the game gets the placeholder
+		public static Action<string, GameObject> PrefabBuilder;
+
 		// folder Resources.Load reads
 		public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 

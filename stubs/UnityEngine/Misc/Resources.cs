@@ -21,16 +21,20 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type type)
 		{
-			string key = type.FullName + ":" + path;
+			// one placeholder prefab per path, whatever component is asked of it
+			bool prefab = type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type);
+			string key = (prefab ? "prefab" : type.FullName) + ":" + path;
 			Object asset;
-			if (loaded.TryGetValue(key, out asset) && asset) {
-				return asset;
+			if (!loaded.TryGetValue(key, out asset) || !asset) {
+				asset = Read(path, type);
+				if ((object)asset == null) {
+					asset = Placeholder(path, type, prefab);
+				}
+				loaded[key] = asset;
 			}
-			asset = Read(path, type);
-			if ((object)asset == null) {
-				asset = Placeholder(path, type);
+			if (typeof(Component).IsAssignableFrom(type) && asset is GameObject) {
+				return ((GameObject)asset).GetComponent(type);
 			}
-			loaded[key] = asset;
 			return asset;
 		}
 
@@ -69,16 +73,17 @@ namespace UnityEngine
 			return text;
 		}
 
-		static Object Placeholder(string path, Type type)
+		static Object Placeholder(string path, Type type, bool prefab)
 		{
 			string name = Path.GetFileName(path);
-			if (type == typeof(GameObject) || type == typeof(Object)) {
-				return Placeholders.NewObject(name, true);
+			if (!prefab) {
+				return Placeholders.Blank(type, name);
 			}
-			if (typeof(Component).IsAssignableFrom(type)) {
-				return Placeholders.NewObject(name, true).GetComponent(type);
+			GameObject go = Placeholders.NewObject(name, true);
+			if (EngineHost.PrefabBuilder != null) {
+				EngineHost.PrefabBuilder(path, go);
 			}
-			return Placeholders.Blank(type, name);
+			return go;
 		}
 
 		public static AsyncOperation UnloadUnusedAssets()
