@@ -23,7 +23,21 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public Material material;
+
+		Material m_Material;
+
+		// a graphic without its own material draws with a default one
+		public Material material
+		{
+			get
+			{
+				if ((object)m_Material == null) {
+					m_Material = new Material((Shader)null);
+				}
+				return m_Material;
+			}
+			set { m_Material = value; }
+		}
 
 		// the alpha CrossFadeAlpha last asked for (it is reached at once here)
 		internal float fadeAlpha = 1f;
