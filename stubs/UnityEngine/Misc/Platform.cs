@@ -88,11 +88,3 @@ namespace UnityEngine.SceneManagement
 	{
 	}
 }
-
-namespace UnityEngine.UI.Extensions
-{
-	// Stand-in for the UI Extensions namespace: the game imports it and calls nothing from it
-	static class Unused
-	{
-	}
-}
