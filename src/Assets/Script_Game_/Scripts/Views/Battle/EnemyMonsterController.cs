@@ -15,6 +15,7 @@ using Selririx.Moefan.Managers.Battle;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Battle;
+using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Battle
 {
@@ -166,7 +167,7 @@ namespace Selririx.Moefan.Controllers.Battle
                 abilityCommand.SetOverrideDuration(l.effectCount);
 
                 Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand> tuple = new Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>(param, abilityCommand);
-                if (abilityCommand.GetAbilityType() == AbilityClassifications.AbilityType.Buff)
+                if (abilityCommand.GetAbilityType() == AbilityType.Buff)
                 {
                     buffs.Add(tuple);
                 }
