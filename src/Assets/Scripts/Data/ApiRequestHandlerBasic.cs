@@ -2,6 +2,7 @@ using System;
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils.Extensions;
+using UnityEngine;
 #pragma warning disable 1591
 
 namespace Selririx.Moefan.Data

@@ -67,7 +67,8 @@ namespace Selririx.Moefan.Services
 
         public Banner FindOpenedByCategory(Banner.Category category)
         {
-            return FindOpenedListByCategory(category).FirstOrDefault();
+            var banners = FindOpenedListByCategory(category);
+            return banners.Count > 0 ? banners[0] : null;
         }
 
         public bool HasResource(long id, string hash)

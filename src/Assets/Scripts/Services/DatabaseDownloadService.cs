@@ -4,10 +4,7 @@ namespace Selririx.Moefan.Services
     using Selririx.Moefan.Data.Dao;
     using Selririx.Moefan.Data.Api;
     using Selririx.Moefan.Data;
-    using Selririx.Moefan.Models.Api;
     using Selririx.Moefan.Models.Entities;
-    using Selririx.Moefan.Data.Entity;
-    using Selririx.Moefan.Models.Reset;
     using Selririx.Moefan.Controllers.Battle;
     using Selririx.Moefan.Managers;
     using Selririx.Moefan.Managers.Battle;
