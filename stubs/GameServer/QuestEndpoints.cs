@@ -92,7 +92,8 @@ namespace GameServer
 
 		static QuestTransaction Open(Req r, long? id)
 		{
-			return r.State.Transactions.Values.FirstOrDefault(t => t.userId == r.User.id && (id == null || t.id == id.Value));
+			var now = State.Format(DateTime.Now);
+			return r.State.Transactions.Values.FirstOrDefault(t => t.userId == r.User.id && (id == null || t.id == id.Value) && string.CompareOrdinal(t.expiryTime, now) > 0);
 		}
 
 		static IResult Finish(Req r)
