@@ -211,8 +211,7 @@ namespace Moefan.Player
 
 		static IEnumerable<Component> Active(Type type)
 		{
-			var find = typeof(UnityEngine.Object).GetMethod("FindObjectsOfType", Type.EmptyTypes).MakeGenericMethod(type);
-			return ((IEnumerable)find.Invoke(null, null)).Cast<Component>().Where(c => c.gameObject.activeInHierarchy);
+			return UnityEngine.Object.FindObjectsOfType(type).Cast<Component>();
 		}
 
 		static string PathOf(Transform transform)
