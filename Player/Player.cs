@@ -59,6 +59,7 @@ namespace Moefan.Player
 				Application.persistentDataPath = Path.GetFullPath(dataFolder);
 			}
 			EngineHost.SceneBuilder = BuildScene;
+			EngineHost.PrefabBuilder = BuildPrefab;
 		}
 
 		static void BuildScene(string name)
@@ -78,6 +79,72 @@ namespace Moefan.Player
 				}
 			}
 			EngineHost.BuildSceneObject(name, types.ToArray());
+			GiveTweensToPlayers();
+		}
+
+		// What the scene and prefab files hold where the game's flow rests on it (the rest stays blank placeholders):
+		// the game waits on its tween players' callbacks, which come only after the tweens they hold have played.
+
+		/// <summary>Each tween player of the scene that holds no tween gets the one its scene file gives it: a short appearance.</summary>
+		static void GiveTweensToPlayers()
+		{
+			var playerType = Game.GetType("Selririx.Moefan.Views.Tween.Player.AbstractTweenPlayer");
+			var tweenType = Game.GetType("Selririx.Moefan.Views.Tween.Animation.AbstractTween");
+			if (playerType == null || tweenType == null) {
+				return;
+			}
+			foreach (var player in Active(playerType).ToList()) {
+				var container = (GameObject)playerType.GetField("animationContainer").GetValue(player) ?? player.gameObject;
+				if (!container.GetComponents<Component>().Any(c => tweenType.IsInstanceOfType(c))) {
+					AddTween(container, "ScaleCurveTween", null, 0.5f, 0f, 1f);
+				}
+			}
+		}
+
+		/// <summary>The GlobalMenu prefab holds the fade (image, tween player, the tweens played by group) and the popup window holder.</summary>
+		static void BuildPrefab(string path, GameObject prefab)
+		{
+			if (path != "Prefabs/UI/GlobalMenu") {
+				return;
+			}
+			var fade = Resources.Load<GameObject>(path + "/GlobalFade");
+			fade.transform.SetParent(prefab.transform, false);
+			fade.AddComponent<Image>();
+			var player = AddComponent(fade, "Selririx.Moefan.Views.Tween.Player.Impl.BasicTweenPlayer");
+			if (player != null) {
+				player.GetType().GetField("animationContainer").SetValue(player, fade);
+			}
+			AddTween(fade, "UIImageAlphaCurveTween", "FadeIn", 1f, 1f, 0f);
+			AddTween(fade, "UIImageAlphaCurveTween", "FadeOut", 1f, 0f, 1f);
+			AddComponent(fade, "Selririx.Moefan.Controllers.Common.GlobalMenu.GlobalFadeController");
+
+			var popups = Resources.Load<GameObject>(path + "/PopupWindow");
+			popups.transform.SetParent(prefab.transform, false);
+			var holder = AddComponent(popups, "Selririx.Moefan.Controllers.Common.PopupWindowController");
+			if (holder != null) {
+				holder.GetType().GetField("popupWindowPrefab").SetValue(holder, Resources.Load<GameObject>("Prefabs/UI/PopupWindow/PopupWindow"));
+			}
+		}
+
+		static void AddTween(GameObject container, string type, string group, float time, float from, float to)
+		{
+			var tween = AddComponent(container, "Selririx.Moefan.Views.Tween.Animation.Impl." + type);
+			if (tween != null) {
+				var t = tween.GetType();
+				t.GetField("group").SetValue(tween, group);
+				t.GetField("time").SetValue(tween, time);
+				t.GetField("curve").SetValue(tween, new AnimationCurve(new Keyframe(0f, from), new Keyframe(1f, to)));
+			}
+		}
+
+		static Component AddComponent(GameObject go, string typeName)
+		{
+			var type = Game.GetType(typeName);
+			if (type == null) {
+				Debug.LogWarning("prefab " + go.name + ": " + typeName + " does not compile yet, skipped");
+				return null;
+			}
+			return go.AddComponent(type);
 		}
 
 		/// <summary>Runs one typed command; false on quit.</summary>
