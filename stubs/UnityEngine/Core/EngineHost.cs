@@ -81,6 +81,8 @@ namespace UnityEngine
 			Resources.Reset();
 			Application.Reset();
 			Time.Reset();
+			Screen.Reset();
+			AndroidJavaObject.calls.Clear();
 			Random.generator = new System.Random(12345);
 		}
 	}

@@ -138,7 +138,23 @@ namespace UnityEngine
 			}
 		}
 
+		static bool loading;
+
 		internal static void LoadPending()
+		{
+			// a load asked for while a scene is being built waits for that build to end
+			if (loading) {
+				return;
+			}
+			loading = true;
+			try {
+				LoadAll();
+			} finally {
+				loading = false;
+			}
+		}
+
+		static void LoadAll()
 		{
 			while (pending.Count > 0) {
 				KeyValuePair<string, bool> next = pending[0];
@@ -185,6 +201,7 @@ namespace UnityEngine
 			loadedName = "";
 			operations.Clear();
 			pending.Clear();
+			loading = false;
 		}
 	}
 }

@@ -13,6 +13,11 @@ namespace UnityEngine
 			Screen.height = height;
 			Screen.fullScreen = fullscreen;
 		}
+
+		internal static void Reset()
+		{
+			SetResolution(640, 1136, false);
+		}
 	}
 
 	public enum TouchPhase
