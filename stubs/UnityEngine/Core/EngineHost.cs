@@ -58,10 +58,12 @@ namespace UnityEngine
 				if (watch.Elapsed.TotalSeconds > maxRealSeconds) {
 					return false;
 				}
-				Step();
-				if (Coroutines.AnyWaitingUntil(true)) {
-					Thread.Sleep(5);
+				// up to one frame of real time for the outside work, so simulated time does not run ahead of it
+				Stopwatch frame = Stopwatch.StartNew();
+				while (Coroutines.AnyWaitingUntil(true) && frame.Elapsed.TotalSeconds < Time.FrameSeconds) {
+					Thread.Sleep(1);
 				}
+				Step();
 			}
 			return true;
 		}
