@@ -52,12 +52,13 @@ namespace UnityEngine
 			if (before == after) {
 				return;
 			}
-			Walk(go, after);
+			Walk(go, after, true);
 		}
 
-		static void Walk(GameObject go, bool activating)
+		// the root's own flag has just changed; below it, objects switched off themselves are left alone
+		static void Walk(GameObject go, bool activating, bool root)
 		{
-			if (!go.activeSelf) {
+			if (!root && !go.activeSelf) {
 				return;
 			}
 			foreach (Component c in new List<Component>(go.components)) {
@@ -74,7 +75,7 @@ namespace UnityEngine
 				}
 			}
 			foreach (Transform child in new List<Transform>(go.transform.children)) {
-				Walk(child.gameObject, activating);
+				Walk(child.gameObject, activating, false);
 			}
 		}
 
@@ -107,7 +108,7 @@ namespace UnityEngine
 			GameObject go = obj as GameObject;
 			if ((object)go != null) {
 				if (go.activeInHierarchy) {
-					Walk(go, false);
+					Walk(go, false, true);
 				}
 				Tear(go);
 				if ((object)go.transform.parent != null) {
