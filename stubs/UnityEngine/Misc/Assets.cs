@@ -101,7 +101,12 @@ namespace UnityEngine
 
 		public string text
 		{
-			get { return new System.Text.UTF8Encoding(false).GetString(data); }
+			get
+			{
+				// a byte order mark is not part of the text
+				bool bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF;
+				return System.Text.Encoding.UTF8.GetString(data, bom ? 3 : 0, bom ? data.Length - 3 : data.Length);
+			}
 		}
 
 		public byte[] bytes
