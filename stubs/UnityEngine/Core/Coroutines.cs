@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waitingOn;
 		internal double resumeTime;
+		internal int yieldFrame;
 		internal bool finished;
 	}
 
@@ -112,7 +113,8 @@ namespace UnityEngine
 					co.finished = true;
 					continue;
 				}
-				if ((co.waitingOn is WaitForEndOfFrame) != endOfFrame || !Ready(co)) {
+				// a routine that yielded during this frame waits at least for the next one (but for WaitForEndOfFrame)
+				if ((co.waitingOn is WaitForEndOfFrame) != endOfFrame || (!endOfFrame && co.yieldFrame == Time.frameCount) || !Ready(co)) {
 					continue;
 				}
 				Advance(co);
@@ -168,6 +170,7 @@ namespace UnityEngine
 					continue;
 				}
 				co.waitingOn = y;
+				co.yieldFrame = Time.frameCount;
 				if (y is WaitForSeconds) {
 					co.resumeTime = Time.clock + ((WaitForSeconds)y).seconds;
 				}
