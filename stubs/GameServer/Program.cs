@@ -117,6 +117,13 @@ namespace GameServer
 					await Req.Json(new { message = host.MaintenanceMessage }, 503).ExecuteAsync(ctx);
 					return;
 				}
+				Version version;
+				var min = host.State.MinAppVersion;
+				if (min != null && (!Version.TryParse(ctx.Request.Headers["X-App-Version"].ToString(), out version) || version < Version.Parse(min)))
+				{
+					await Req.Error("unsupported_app_version").ExecuteAsync(ctx);
+					return;
+				}
 				await next();
 			});
 			AccountEndpoints.Map(host);
@@ -145,6 +152,11 @@ namespace GameServer
 				{
 					var form = await ctx.Request.ReadFormAsync();
 					foreach (var f in form) req.Params[f.Key] = f.Value.ToString();
+				}
+				else if (ctx.Request.ContentType != null && ctx.Request.ContentType.StartsWith("application/json"))
+				{
+					var body = await JsonSerializer.DeserializeAsync<Dictionary<string, JsonElement>>(ctx.Request.Body);
+					foreach (var f in body) req.Params[f.Key] = f.Value.ValueKind == JsonValueKind.String ? f.Value.GetString() : f.Value.GetRawText();
 				}
 				IResult result;
 				lock (State)
