@@ -15,7 +15,7 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waitingOn;
-		internal float resumeTime;
+		internal double resumeTime;
 		internal bool finished;
 	}
 
@@ -49,6 +49,10 @@ namespace UnityEngine
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
+			if (!owner.gameObject.activeInHierarchy) {
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
 			Coroutine co = new Coroutine();
 			co.owner = owner;
 			co.routine = routine;
@@ -123,7 +127,7 @@ namespace UnityEngine
 				return true;
 			}
 			if (w is WaitForSeconds) {
-				return Time.time >= co.resumeTime;
+				return Time.clock >= co.resumeTime - 1E-06;
 			}
 			if (w is WaitUntil) {
 				return ((WaitUntil)w).predicate();
@@ -165,7 +169,7 @@ namespace UnityEngine
 				}
 				co.waitingOn = y;
 				if (y is WaitForSeconds) {
-					co.resumeTime = Time.time + ((WaitForSeconds)y).seconds;
+					co.resumeTime = Time.clock + ((WaitForSeconds)y).seconds;
 				}
 				return;
 			}
