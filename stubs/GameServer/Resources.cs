@@ -49,10 +49,19 @@ namespace GameServer
 					scenarios[q.id + "/" + part + "_title_cmp.json"] = Zip(part + "_title.json", Encoding.UTF8.GetBytes(title), CompressPassword);
 				}
 			}
+			// area backgrounds: "<type>_<layer>_cmp.png" as the background controllers of ids 1 (sky tree) and 2 (graveyard) read them
 			var backgrounds = packages["AreaBackground"] = new Dictionary<string, byte[]>();
-			foreach (var a in seed.Areas)
-				foreach (var type in new[] { "Normal", "Boss" })
-					backgrounds[a.backgroundImageId + "/" + type + "_cmp.png"] = Zip(type + ".png", png, CompressPassword);
+			var skyTree = "fore back cloud middle waterfall_base waterfall_1 waterfall_2 waterfall_3 waterfall_4";
+			var layers = new Dictionary<string, string> {
+				{ "1/Normal", skyTree }, { "1/Boss", skyTree }, { "2/Normal", "back cloud" },
+				{ "2/Boss", "middle back cloud fire_back_1 fire_back_2 fire_fore_1 fire_fore_2 fire_fore_3 illumination_1 illumination_2 illumination_3 illumination_4 lantern_1 lantern_2 lantern_3 lantern_base" } };
+			foreach (var l in layers)
+			{
+				var type = l.Key.Split('/')[1];
+				backgrounds[l.Key + "_cmp.png"] = Zip(type + ".png", png, CompressPassword);
+				foreach (var layer in l.Value.Split(' '))
+					backgrounds[l.Key + "_" + layer + "_cmp.png"] = Zip(type + "_" + layer + ".png", png, CompressPassword);
+			}
 			var icons = packages["SkillIcon"] = new Dictionary<string, byte[]>();
 			foreach (var s in seed.Monsters.Values.SelectMany(m => new[] { m.skill1, m.skill2, m.skill3, m.leaderSkill }).Where(s => s != null).Distinct())
 				foreach (var size in new[] { "large", "mini" })
