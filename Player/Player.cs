@@ -69,6 +69,8 @@ namespace Moefan.Player
 				Debug.LogWarning("scene " + name + ": not in the scene table");
 				roots = new string[0];
 			}
+			// every scene file holds its main camera
+			EngineHost.BuildSceneObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 			var types = new List<Type>();
 			foreach (var typeName in roots.Concat(new[] { GameManager })) {
 				var type = Game.GetType(typeName);

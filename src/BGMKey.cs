@@ -1,4 +1,4 @@
-namespace Selririx.Moefan
+namespace Selririx.Moefan.Managers
 {
 	/// <summary>
 	/// 再生するBGMの種類（値はシナリオ等で指定されるBGM ID）

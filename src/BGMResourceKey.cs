@@ -1,4 +1,4 @@
-namespace Selririx.Moefan
+namespace Selririx.Moefan.Managers
 {
 	/// <summary>
 	/// BGMの音源ファイル

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Selririx.Framework;
-using Selririx.Moefan.Constants;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.Common.MonsterCell;

@@ -4,7 +4,7 @@ using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using UnityEngine;
 using UnityEngine.UI;
 using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;

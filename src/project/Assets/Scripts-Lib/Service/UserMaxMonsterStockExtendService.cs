@@ -7,7 +7,6 @@ namespace Selririx.Moefan.Services
     using Selririx.Moefan.Managers;
     using Selririx.Moefan.Models.Entities;
     using Selririx.Moefan.Utils.Extensions;
-    using Selririx.Moefan.Views.Popup;
     using System;
 
     public class UserMaxMonsterStockExtendService

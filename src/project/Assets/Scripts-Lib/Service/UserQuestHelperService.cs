@@ -4,7 +4,6 @@ using Selririx.Framework;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data;
-using Selririx.Moefan.Views.View;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Entities;
 

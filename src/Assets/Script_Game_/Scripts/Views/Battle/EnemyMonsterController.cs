@@ -7,7 +7,7 @@ using UniRx;
 using Selririx.Framework;
 using Selririx.Moefan.Models;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Battle.Ability;
 using Selririx.Moefan.Managers;

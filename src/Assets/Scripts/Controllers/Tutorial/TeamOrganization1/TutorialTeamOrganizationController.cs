@@ -2,7 +2,7 @@ using System.Collections;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.QuestPreparation;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Utils.Extensions;
 using UniRx;
 using UnityEngine;

@@ -9,7 +9,7 @@ using Selririx.Moefan.Controllers.Tutorial.Home2;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;

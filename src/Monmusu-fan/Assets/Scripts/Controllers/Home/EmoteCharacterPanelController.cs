@@ -4,7 +4,7 @@ using Selririx.Framework;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Services.DateTransactionService;
+using static Selririx.Moefan.Services.DateTransactionService;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Views.Tween.Player;
 using Selririx.Moefan.Views.Tween.Player.Impl;

@@ -4,7 +4,7 @@ using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Views.Battle;
 using JsonFx.Json;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Utils;
 using UnityEngine;
 using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;

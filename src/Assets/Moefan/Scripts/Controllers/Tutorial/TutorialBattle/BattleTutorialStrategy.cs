@@ -5,7 +5,7 @@ using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Battle;

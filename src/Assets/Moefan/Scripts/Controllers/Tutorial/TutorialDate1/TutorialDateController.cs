@@ -7,7 +7,7 @@ using Selririx.Moefan.Controllers.Date;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
-using Selririx.Moefan.Data.Entities;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Services;
 using Selririx.Moefan.Data.Dao;

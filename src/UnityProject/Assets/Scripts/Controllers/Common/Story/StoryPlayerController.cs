@@ -7,7 +7,6 @@ using Selririx.Moefan.Utils;
 using Command = Selririx.Moefan.Models.Entities.Story.Command;
 using Character = Selririx.Moefan.Models.Entities.Story.Character;
 using System.Collections;
-using Selririx.Moefan.Controllers.Common.Quest;
 using Selririx.Moefan.Controllers.Quest;
 
 namespace Selririx.Moefan.Controllers.Common.Story

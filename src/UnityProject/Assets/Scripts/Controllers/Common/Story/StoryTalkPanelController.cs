@@ -1,6 +1,4 @@
 using Selririx.Framework;
-using Selririx.Moefan.Controllers.Common.Dialog;
-using Selririx.Moefan.Controllers.Dialog;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models;
 using Selririx.Moefan.Utils;
