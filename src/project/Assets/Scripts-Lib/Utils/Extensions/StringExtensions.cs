@@ -20,6 +20,14 @@ namespace Selririx.Moefan.Utils.Extensions
             return MD5Util.digest(Encoding.UTF8.GetBytes(value));
         }
 
+        /// <summary>
+        /// UTF-8 のバイト列
+        /// </summary>
+        public static byte[] ToBytes(this string value)
+        {
+            return Encoding.UTF8.GetBytes(value);
+        }
+
         public static bool IsEmpty(this string value)
         {
             return string.IsNullOrEmpty(value);
