@@ -12,7 +12,7 @@ namespace MsgPack
 	public class ObjectPacker
 	{
 		private static readonly MessagePackSerializerOptions Options = MessagePackSerializerOptions.Standard.WithResolver(
-			CompositeResolver.Create(BuiltinResolver.Instance, DynamicEnumResolver.Instance, DynamicGenericResolver.Instance, PublicFieldsResolver.Instance));
+			CompositeResolver.Create(NativeDateTimeResolver.Instance, BuiltinResolver.Instance, DynamicEnumResolver.Instance, DynamicGenericResolver.Instance, PublicFieldsResolver.Instance));
 
 		public byte[] Pack(object o)
 		{
