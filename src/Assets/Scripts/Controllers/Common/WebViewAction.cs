@@ -51,7 +51,7 @@ namespace Selririx.Moefan.Controllers.Common
                 var uri = new Uri(UnityEngine.WWW.UnEscapeURL(Args.GetValueOption("url").Get()));
                 Args.Remove ("url");
 
-                Type = uri.DnsSafeHost == Managers.GlobalSetting.Api.Host.DnsSafeHost ? WebViewActionType.ApiAccessing : WebViewActionType.HybridAccessing;
+                Type = uri.DnsSafeHost == Managers.GlobalSetting.Api.Host.DnsSafeHost ? WebViewActionType.RequestingApi : WebViewActionType.OpeningUri;
     			Uri = uri;
 
                 break;

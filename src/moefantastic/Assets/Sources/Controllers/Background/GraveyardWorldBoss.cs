@@ -7,7 +7,6 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Views;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Debug;
 
 namespace Selririx.Moefan.Controllers.Background
 {

@@ -9,7 +9,6 @@ using Selririx.Moefan.Views;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Debug;
 
 namespace Selririx.Moefan.Controllers.Background
 {

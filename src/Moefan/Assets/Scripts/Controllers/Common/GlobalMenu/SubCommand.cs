@@ -1,0 +1,10 @@
+namespace Selririx.Moefan.Controllers.Common.GlobalMenu
+{
+    /// <summary>
+    /// グローバルメニューから開くサブコマンド.
+    /// </summary>
+    public enum SubCommand
+    {
+        Monster,
+    }
+}
