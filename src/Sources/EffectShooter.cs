@@ -1,4 +1,5 @@
 using Selririx.Framework;
+using Selririx.Moefan.Managers;
 using UnityEngine;
 using System.Collections;
 

@@ -12,6 +12,7 @@ namespace Selririx.Moefan.Views
     {
         public Image gauge;
         public Image damagedGauge;
+        public float fadeOutSecond = 0.5f;
 
         public float currentValue { get; private set; }
 
@@ -68,12 +69,21 @@ namespace Selririx.Moefan.Views
             while (time < second)
             {
                 time += Time.deltaTime;
-                damagedValue = Mathf.Lerp(from, currentValue, time / second);
+                damagedValue = from + (currentValue - from) * Mathf.Min(time / second, 1f);
                 Render();
                 yield return null;
             }
             damagedValue = currentValue;
             Render();
+        }
+
+        /// <summary>
+        /// ゲージを fadeOutSecond 秒で消す.
+        /// </summary>
+        public void FadeOut()
+        {
+            gauge.CrossFadeAlpha(0f, fadeOutSecond, false);
+            damagedGauge.CrossFadeAlpha(0f, fadeOutSecond, false);
         }
 
         private IEnumerator MoveValue(float from, float to, float second)
@@ -82,7 +92,7 @@ namespace Selririx.Moefan.Views
             while (time < second)
             {
                 time += Time.deltaTime;
-                currentValue = Mathf.Lerp(from, to, time / second);
+                currentValue = from + (to - from) * Mathf.Min(time / second, 1f);
                 if (damagedValue < currentValue)
                 {
                     damagedValue = currentValue;
@@ -104,7 +114,7 @@ namespace Selririx.Moefan.Views
             {
                 return 0f;
             }
-            return Mathf.Clamp01((value - minValue) / (maxValue - minValue));
+            return Mathf.Clamp((value - minValue) / (maxValue - minValue), 0f, 1f);
         }
 
         private void Render()

@@ -13,7 +13,7 @@ namespace Selririx.Moefan.Views
 
         public void SetValue(float value)
         {
-            gauge.fillAmount = Mathf.Clamp01(value);
+            gauge.fillAmount = Mathf.Clamp(value, 0f, 1f);
         }
     }
 }

@@ -79,6 +79,11 @@ namespace Selririx.Moefan.Controllers.Battle
             yield return null;
         }
 
+        public void Disable ()
+        {
+            this.gameObject.SetActive (false);
+        }
+
         public IEnumerator Disappear ()
         {
             this.gameObject.SetActive (false);

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common.MonsterGet;
-using Selririx.Moefan.Controllers.Evolution;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;

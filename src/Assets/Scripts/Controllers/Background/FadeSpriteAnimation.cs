@@ -47,7 +47,7 @@ namespace Selririx.Moefan.Controllers.Background
         while (time < fadeSeconds)
         {
           time += Time.deltaTime;
-          var rate = Mathf.Clamp01(time / fadeSeconds);
+          var rate = Mathf.Clamp(time / fadeSeconds, 0f, 1f);
           SetAlpha(subImage, subColor, rate);
           SetAlpha(image, color, 1f - rate);
           yield return null;

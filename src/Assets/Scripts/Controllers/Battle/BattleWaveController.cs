@@ -27,6 +27,16 @@ namespace Selririx.Moefan.Controllers.Battle {
 		/// ボスWAVE演出
 		/// </summary>
 		public GameObject bossWarningFx;
+
+		/// <summary>
+		/// WAVE表示の旗
+		/// </summary>
+		public UnityEngine.UI.Image waveDisplayFlag;
+
+		/// <summary>
+		/// ボスのLPゲージ
+		/// </summary>
+		public Views.MyLifePointBar bossLifeGauge;
 		#endregion
 
 		//--------------------------------------------------------------
@@ -143,6 +153,21 @@ namespace Selririx.Moefan.Controllers.Battle {
 				float second = fx.GetComponent<EffectSecond>().effectSecond;
 				yield return new WaitForSeconds(second / 2);
 			}
+		}
+
+		/// <summary>
+		/// WAVE表示の旗の表示・色を変える
+		/// </summary>
+		public void SetWaveDisplayFlagActive(bool active, Color color) {
+			waveDisplayFlag.gameObject.SetActive(active);
+			waveDisplayFlag.color = color;
+		}
+
+		/// <summary>
+		/// ボスのLPゲージを取得する
+		/// </summary>
+		public Views.MyLifePointBar GetBossLifeGauge() {
+			return bossLifeGauge;
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using Selririx.Framework;
 using Selririx.Moefan.Controllers;
-using Selririx.Moefan.Data.Master;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Battle.Ability;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 using Selririx.Framework;
 using Selririx.Moefan.Managers.Battle;
-using Selririx.Moefan.Managers.Master;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Battle.Ability;
 using Selririx.Moefan.Utils.Extensions;

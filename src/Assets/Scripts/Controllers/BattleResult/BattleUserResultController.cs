@@ -16,6 +16,7 @@ using Selririx.Moefan.Views.Tween.Player;
 using Selririx.Moefan.Views.UI;
 
 namespace Selririx.Moefan.Controllers.BattleResult {
+  using Quest = Selririx.Moefan.Models.Entities.Quest;
   public class BattleUserResultController : SelririxMonoBehaviour {
     public TreasuresController treasuresController;
     public UnityEngine.UI.Text levelText;

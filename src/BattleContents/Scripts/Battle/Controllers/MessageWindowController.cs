@@ -16,9 +16,6 @@ using Selririx.Moefan.Utils.Repositories;
 using Selririx.Moefan.Utils.Managers;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Requests;
-using Selririx.Moefan.Unused;
-using Selririx.Moefan.Loaders.Data;
-using Selririx.Moefan.Extentions;
 using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.Battle {

@@ -6,7 +6,6 @@ using Selririx.Framework;
 using Selririx.Moefan.Utils.Repositories;
 using Selririx.Moefan.Models.Battle;
 using JsonFx.Json;
-using Selririx.Moefan.Views.Background;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Models.Battle.Status;
 using UniLinq;

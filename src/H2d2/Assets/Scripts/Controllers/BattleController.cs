@@ -6,7 +6,6 @@ using UniLinq;
 
 using UnityEngine.UI;
 using ICSharpCode.SharpZipLib.Zip;
-using Selririx.Moefan.Extensions.UnityEngine;
 
 using Selririx.Framework;
 using Selririx.Moefan.Managers;
@@ -158,7 +157,7 @@ namespace Selririx.Moefan.Controllers.Battle {
                 transaction = result.Get();
             }
             else {
-                transaction = ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.Load<QuestTransaction>("QuestTransaction").GetOrException(null);
+                transaction = ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.Load<QuestTransaction>(MemoryStorageManager.StorageKey.QuestTransaction).GetOrException(null);
             }
         }
 
@@ -630,11 +629,11 @@ namespace Selririx.Moefan.Controllers.Battle {
             battleWaveController.gameObject.SetActive(false);
             enemyTeamController.Disappear();
             enemyTeamController.gameObject.SetActive(false);
-            playerTeamController.GetPlayerInformationsController().Disappear(EffectUtils.NullAction);
+            playerTeamController.GetPlayerInformationsController().Disappear();
             playerTeamController.GetPlayerInformationsController().gameObject.SetActive(false);
             playerTeamController.GetPlayerMonsterControllers().ForEach(c => {
-                c.DisableMouseDown();
-                c.Escape();
+                c.ForbidMouseDown();
+                c.CloseSkillOverlay();
             });
             yield return null;
         }
@@ -650,11 +649,11 @@ namespace Selririx.Moefan.Controllers.Battle {
             battleWaveController.gameObject.SetActive(false);
             enemyTeamController.Disappear();
             enemyTeamController.gameObject.SetActive(false);
-            playerTeamController.GetPlayerInformationsController().Disappear(EffectUtils.NullAction);
+            playerTeamController.GetPlayerInformationsController().Disappear();
             playerTeamController.GetPlayerInformationsController().gameObject.SetActive(false);
             playerTeamController.GetPlayerMonsterControllers().ForEach(c => {
-                c.DisableMouseDown();
-                c.Escape();
+                c.ForbidMouseDown();
+                c.CloseSkillOverlay();
             });
         }
         

@@ -14,6 +14,7 @@ using Selririx.Moefan.Views.Tween.Player.Impl;
 
 namespace Selririx.Moefan.Controllers.QuestPreparation
 {
+	using Quest = Selririx.Moefan.Models.Entities.Quest;
 	/// <summary>
 	/// 出撃確認: 編成 (メンバー選択)、助っ人、任務を表示し、クエストを開始する
 	/// </summary>

@@ -8,6 +8,7 @@ using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Controllers.QuestPreparation
 {
+	using Quest = Selririx.Moefan.Models.Entities.Quest;
 	/// <summary>
 	/// クエスト準備シーン: 助っ人選択 → 出撃確認 (メンバー選択) → バトル
 	/// </summary>

@@ -14,6 +14,7 @@ using Selririx.Moefan.Controllers.MonsterList.Sort;
 
 namespace Selririx.Moefan.Controllers.QuestPreparation
 {
+	using Quest = Selririx.Moefan.Models.Entities.Quest;
 	public class QuestPreparationHelperSelectController : SelririxMonoBehaviour
 	{
 		public GameObject friendCharacterCellPrefab;

@@ -4,7 +4,6 @@ using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.MonsterGet;
 using Selririx.Moefan.Controllers.Common.Overlay;
 using Selririx.Moefan.Controllers.Date;
-using Selririx.Moefan.Controllers.LocalNotification;
 using Selririx.Moefan.Controllers.Tutorial.BattleResult;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;

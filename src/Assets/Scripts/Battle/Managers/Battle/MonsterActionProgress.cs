@@ -6,7 +6,6 @@ using Selririx.Moefan.Services.EventHandler;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Utils.Logs;
 using UnityEngine;
 using DebugLogger = Selririx.Moefan.Utils.Logs.DebugLogger;
 

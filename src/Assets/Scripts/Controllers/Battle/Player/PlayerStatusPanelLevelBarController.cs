@@ -1,9 +1,6 @@
 using UnityEngine;
 using Selririx.Framework;
 using Selririx.Framework.Views;
-using Selririx.Moefan.Dialogs;
-using Selririx.Moefan.Controllers.Battle.Dialogs;
-using Selririx.Moefan.Managers.Service;
 using Selririx.Moefan.Controllers.Battle;
 using Selririx.Moefan.Views.MonoBehaviours;
 using Selririx.Moefan.Models.Entities;

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UniRx;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Gacha;
-using Selririx.Moefan.Controllers.Page;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;

@@ -6,7 +6,6 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
-using Selririx.Moefan.Controllers.Scene;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Models.Entities;

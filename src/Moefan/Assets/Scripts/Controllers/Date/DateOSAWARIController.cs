@@ -3,7 +3,7 @@ using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Services.DateTransactionService;
+using static Selririx.Moefan.Services.DateTransactionService;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.ImageEffects;
 using Selririx.Moefan.Views.Tween.Animation.Impl;

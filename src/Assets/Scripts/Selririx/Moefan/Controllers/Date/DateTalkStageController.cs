@@ -7,10 +7,10 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Services;
-using Selririx.Moefan.Services.DateTransactionService;
+using static Selririx.Moefan.Services.DateTransactionService;
 using Selririx.Moefan.Controllers;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
+using static Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.Story;
 

@@ -289,6 +289,13 @@ namespace Selririx.Moefan.Controllers.Battle
 			canMouseDown = true;
 		}
 
+		public void SetPositionY(float positionY)
+		{
+			var position = transform.position;
+			position.y = positionY;
+			transform.position = position;
+		}
+
 		public void OnTap()
 		{
 			if (!canMouseDown)

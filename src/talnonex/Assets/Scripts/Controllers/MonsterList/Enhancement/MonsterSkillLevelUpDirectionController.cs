@@ -80,7 +80,7 @@ namespace Selririx.Moefan.Controllers.MonsterList.Enhancement
                     iconController.iconImage.material = new Material(iconMaterial);
                     var iconTweenPlayer = iconController.iconImage.gameObject.GetComponent<BasicTweenPlayer>();
                     iconTweenPlayer.StopCurrent();
-                    iconTweenPlayer.Play(null);
+                    iconTweenPlayer.Play();
                     var flashObj = Instantiate(flashPrefab);
                     iconTweenPlayer.gameObject.AppendChild(flashObj, false);
                     SkillChange(iconController);

@@ -2,7 +2,6 @@ using System.Reflection;
 using Selririx.Framework;
 using Selririx.Framework.Extensions;
 using Selririx.Moefan.Managers;
-using Selririx.Moefan.Utils.Io;
 using JsonFx.Json;
 using UnityEngine;
 using Selririx.Moefan.Models.Entities;

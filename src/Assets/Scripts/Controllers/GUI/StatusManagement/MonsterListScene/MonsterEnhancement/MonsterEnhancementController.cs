@@ -8,7 +8,6 @@ using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Services;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using System;

@@ -2,8 +2,6 @@ using UnityEngine;
 using JsonFx.Json;
 
 using Selririx.Miscellaneous;
-using DamageStatus = Selririx.Moefan.Models.Entities.Damage.Status;
-using ElementStatus = Selririx.Moefan.Models.Entities.Element.Status;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers;

@@ -9,7 +9,7 @@ using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Managers;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
-using Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
+using static Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
 
 namespace Selririx.Moefan.Controllers.MonsterList.Enhancement
 {

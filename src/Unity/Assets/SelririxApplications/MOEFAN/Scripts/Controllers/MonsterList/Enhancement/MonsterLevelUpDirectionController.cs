@@ -5,11 +5,9 @@ using Selririx.Framework;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Controllers.Definitions.GachaGot;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Controllers.Common;
-using Selririx.Moefan.Definitions;
-using Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
+using static Selririx.Moefan.Utils.Extensions.GameObjectExtensions;
 using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Controllers.MonsterList.Enhancement

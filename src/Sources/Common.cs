@@ -1,0 +1,8 @@
+// 画面のスクリプトが読み込む名前空間
+namespace Selririx.Moefan.Views.Common
+{
+}
+
+namespace Selririx.Moefan.Views.Common.Texts
+{
+}

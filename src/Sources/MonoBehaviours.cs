@@ -1,0 +1,4 @@
+// 画面のスクリプトが読み込む名前空間
+namespace Selririx.Moefan.Views.MonoBehaviours
+{
+}
