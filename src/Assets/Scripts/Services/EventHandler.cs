@@ -1,4 +1,0 @@
-// 画面のスクリプトが読み込む名前空間
-namespace Selririx.Moefan.Services.EventHandler
-{
-}
