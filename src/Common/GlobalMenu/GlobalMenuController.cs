@@ -90,7 +90,7 @@ public class GlobalMenuController : SelririxMonoBehaviour {
 					var action = b.GetAction();
 					var value = b.GetActionValue();
 					//SerialCode
-					return action == Banner.Action.OpenWindow && value.GetName() == Banner.ActionValue.Name.SerialCode;
+					return action == Banner.Action.Scene && value.GetName() == Banner.ActionValue.Name.SerialCode;
 				} else {
 					return false;
 				}

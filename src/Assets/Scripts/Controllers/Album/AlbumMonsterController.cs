@@ -63,7 +63,7 @@ namespace Selririx.Moefan.Controllers.Album {
       var currentUserId = UserDataManager.Instance.CurrentUser.id;
 
       albumMonsters = albumMonsterDao.SelectAll();
-      var monsters = albumMonsters.Map<AlbumMonster, Tuple<WrappedUserMonster, AlbumMonster>>(
+      var monsters = albumMonsters.Map<AlbumMonster, UniRx.Tuple<WrappedUserMonster, AlbumMonster>>(
         albumMonster => {
           var monsterParameter = monsterParameterDao.FindBy(albumMonster.monster).Get();
           var userMonster = new UserMonster();
@@ -78,7 +78,7 @@ namespace Selririx.Moefan.Controllers.Album {
           userMonster.skill1Level = 1;
           userMonster.skill2Level = 1;
           userMonster.skill3Level = 1;
-          return new Tuple<WrappedUserMonster, AlbumMonster>(new WrappedUserMonster(userMonster, monsterParameter), albumMonster);
+          return new UniRx.Tuple<WrappedUserMonster, AlbumMonster>(new WrappedUserMonster(userMonster, monsterParameter), albumMonster);
         }
       );
       albumMonsterCells = new List<AlbumMonsterCellController>();

@@ -188,7 +188,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell
                 }
             }
 
-            if (wum.Monster.GetCategory() == MonsterCategory.Musume && !isAlbumMode)
+            if (wum.Monster.GetCategory() == Monster.Category.Normal && !isAlbumMode)
             {
                 loveExpAreaObject.SetActive (true);
                 // 親愛度レベル
@@ -254,7 +254,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell
             }
 
             // スキルの内容をセット
-            if (wum.Monster.GetCategory() == MonsterCategory.Musume)
+            if (wum.Monster.GetCategory() == Monster.Category.Normal)
             {
                 skillAreaGameObject.SetActive(true);
 

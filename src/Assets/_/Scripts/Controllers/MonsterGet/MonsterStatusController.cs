@@ -90,7 +90,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
 			}
 			levelValue.text = levelText;
 
-			if (userMonster.UserMonster.monster.GetCategory() == MonsterCategory.Normal) {
+			if (userMonster.UserMonster.monster.GetCategory() == Monster.Category.Normal) {
 				loveLevelValue.text = GetLoveLevelText(userMonster.UserMonster.currentLoveLevel.level);
 				loveExpValue.text = userMonster.GetCurrentRemainExpToNextLoveLevel().ToString();
 

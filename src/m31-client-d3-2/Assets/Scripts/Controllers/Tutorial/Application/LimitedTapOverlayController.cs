@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Selririx.Framework;
+using Selririx.Moefan.Utils.Extensions;
 
 namespace Selririx.Moefan.Controllers.Tutorial
 {
