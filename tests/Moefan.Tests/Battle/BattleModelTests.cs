@@ -80,6 +80,17 @@ namespace Moefan.Tests
             return new EnemyBattleMonster(questMonster, OneLevel());
         }
 
+        static QuestMonsterStrategy Strategy(int threshold, string kind, int value)
+        {
+            var strategy = new QuestMonsterStrategy();
+            strategy.threshold = threshold;
+            strategy.rotationOrder = 1;
+            strategy.weight = 1;
+            strategy.kind = kind;
+            strategy.value = value;
+            return strategy;
+        }
+
         static EnemyMonsterTeam EnemyTeam(params EnemyBattleMonster[] enemies)
         {
             var wave = new GameObject("wave").AddComponent<BattleWaveController>();
@@ -213,6 +224,32 @@ namespace Moefan.Tests
             Run(strong.Action(), EnemyTeam(strong), playerTeam);
             Assert.Equal(0, playerTeam.LifePoint);
             Assert.False(playerTeam.IsAlive());
+        }
+
+        [Fact]
+        public void EnemyTurnsToItsSkillBelowTheLifeThreshold()
+        {
+            EngineHost.Reset();
+            var player = Player("Fire", 1000, 60, 0);
+            var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { player });
+            var questMonster = new QuestMonster();
+            questMonster.priority = 1;
+            questMonster.monster = NewUserMonster(11, "Air", 100, 15, 0, 0, NewSkill("FixedAttack", "Other", 77, 0));
+            questMonster.strategies = new List<QuestMonsterStrategy> { Strategy(100, "Attack", 0), Strategy(50, "Skill", 1) };
+            var enemy = new EnemyBattleMonster(questMonster, OneLevel());
+            var enemyTeam = EnemyTeam(enemy);
+
+            Run(enemy.Action(), enemyTeam, playerTeam);
+            Assert.Equal(1000 - 15, playerTeam.LifePoint);
+            Run(player.Action(), playerTeam, enemyTeam);
+            Assert.True(enemy.CurrentLifePoint <= 50 && enemy.IsAlive());
+            // the tactics for the next action were chosen before the hit: one more attack, then the skill
+            Run(enemy.Action(), enemyTeam, playerTeam);
+            Assert.Equal(1000 - 30, playerTeam.LifePoint);
+            Assert.Equal(QuestMonsterStrategy.ActionKind.Skill, enemy.GetNextTactics().actionKind);
+            var skill = Run(enemy.Action(), enemyTeam, playerTeam);
+            Assert.Same(enemy.Skills[0].Skill, skill.Skill);
+            Assert.Equal(1000 - 30 - 77, playerTeam.LifePoint);
         }
 
         [Fact]
