@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Selririx;
 using Selririx.Moefan.Controllers.Battle;
 using Selririx.Moefan.Managers;
+using Selririx.Moefan.Managers.Battle;
 using Selririx.Moefan.Models;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Battle.Ability;
@@ -17,7 +19,7 @@ namespace Moefan.Tests
     // run by BattleMonsterActionExecutor with both teams set, then the action's after-handlers.
     public class BattleModelTests
     {
-        static UserMonster NewUserMonster(long id, string element, long life, long attack, long cure, long defense, Skill skill1)
+        static UserMonster NewUserMonster(long id, string element, long life, long attack, long cure, long defense, Skill skill1, long speed = 100)
         {
             var monster = new Monster();
             monster.id = id;
@@ -27,7 +29,7 @@ namespace Moefan.Tests
             monster.minLifePoint = monster.maxLifePoint = life;
             monster.minAttackPower = monster.maxAttackPower = attack;
             monster.minCurePower = monster.maxCurePower = cure;
-            monster.minSpeed = monster.maxSpeed = 100;
+            monster.minSpeed = monster.maxSpeed = speed;
             monster.defensePower = defense;
             monster.skill1 = skill1;
             var userMonster = new UserMonster();
@@ -71,11 +73,11 @@ namespace Moefan.Tests
             return new PlayerBattleMonster(new WrappedUserMonster(NewUserMonster(1, element, life, attack, cure, 0, skill1), OneLevel()));
         }
 
-        static EnemyBattleMonster Enemy(long id, string element, long life, long attack, long defense)
+        static EnemyBattleMonster Enemy(long id, string element, long life, long attack, long defense, long speed = 100)
         {
             var questMonster = new QuestMonster();
             questMonster.priority = (int)id;
-            questMonster.monster = NewUserMonster(id, element, life, attack, 0, defense, null);
+            questMonster.monster = NewUserMonster(id, element, life, attack, 0, defense, null, speed);
             questMonster.strategies = new List<QuestMonsterStrategy>();
             return new EnemyBattleMonster(questMonster, OneLevel());
         }
@@ -224,6 +226,39 @@ namespace Moefan.Tests
             Run(strong.Action(), EnemyTeam(strong), playerTeam);
             Assert.Equal(0, playerTeam.LifePoint);
             Assert.False(playerTeam.IsAlive());
+        }
+
+        [Fact]
+        public void FasterGaugeActsFirstAndTheDeadStopActing()
+        {
+            EngineHost.Reset();
+            var player = Player("Fire", 1000, 1000, 0);
+            var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { player });
+            var slow = Enemy(11, "Air", 100, 15, 0, 100);
+            var fast = Enemy(12, "Air", 100, 15, 0, 600);
+            var enemyTeam = EnemyTeam(slow, fast);
+            var manager = new GameObject("actions").AddComponent<MonsterActionManager>();
+            manager.Initialize();
+            manager.AddActionObjects(new List<EnemyBattleMonster> { slow, fast });
+
+            var acted = new List<BattleMonster>();
+            for (int frame = 0; frame < 600 && acted.Count < 2; frame++)
+            {
+                EngineHost.Step();
+                foreach (var action in manager.Progress())
+                {
+                    acted.Add(action.Client);
+                    Run(action, enemyTeam, playerTeam);
+                    if (action.Client == fast)
+                    {
+                        enemyTeam.SetNormalTarget(fast);
+                        Run(player.Action(), playerTeam, enemyTeam);
+                    }
+                }
+            }
+            // the fast one acts first and is killed; the slow one acts next
+            Assert.Equal(new List<BattleMonster> { fast, slow }, acted);
+            Assert.Empty(manager.FindByActionObjectType(ActionObjectType.Enemy).FindAll(o => o == fast));
         }
 
         [Fact]
