@@ -15,7 +15,8 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waitingOn;
-		internal float resumeTime;
+		internal double resumeTime;
+		internal int yieldFrame;
 		internal bool finished;
 	}
 
@@ -49,6 +50,10 @@ namespace UnityEngine
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
+			if (!owner.gameObject.activeInHierarchy) {
+				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
 			Coroutine co = new Coroutine();
 			co.owner = owner;
 			co.routine = routine;
@@ -108,7 +113,8 @@ namespace UnityEngine
 					co.finished = true;
 					continue;
 				}
-				if ((co.waitingOn is WaitForEndOfFrame) != endOfFrame || !Ready(co)) {
+				// a routine that yielded during this frame waits at least for the next one (but for WaitForEndOfFrame)
+				if ((co.waitingOn is WaitForEndOfFrame) != endOfFrame || (!endOfFrame && co.yieldFrame == Time.frameCount) || !Ready(co)) {
 					continue;
 				}
 				Advance(co);
@@ -123,7 +129,7 @@ namespace UnityEngine
 				return true;
 			}
 			if (w is WaitForSeconds) {
-				return Time.time >= co.resumeTime;
+				return Time.clock >= co.resumeTime - 1E-06;
 			}
 			if (w is WaitUntil) {
 				return ((WaitUntil)w).predicate();
@@ -164,8 +170,9 @@ namespace UnityEngine
 					continue;
 				}
 				co.waitingOn = y;
+				co.yieldFrame = Time.frameCount;
 				if (y is WaitForSeconds) {
-					co.resumeTime = Time.time + ((WaitForSeconds)y).seconds;
+					co.resumeTime = Time.clock + ((WaitForSeconds)y).seconds;
 				}
 				return;
 			}

@@ -11,6 +11,10 @@ namespace UnityEngine
 		// set by the host: builds the named scene's root objects (called by Application.LoadLevel*)
 		public static Action<string> SceneBuilder;
 
+		// set by the host (optional): fills the placeholder prefab that Resources.Load makes for a path with no file,
+		// as the prefab file would hold it; called once per path, before the game gets the placeholder
+		public static Action<string, GameObject> PrefabBuilder;
+
 		// folder Resources.Load reads
 		public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -38,9 +42,9 @@ namespace UnityEngine
 		// frames until that much simulated time has passed
 		public static void Run(float seconds)
 		{
-			float end = Time.time + seconds - 0.0001f;
+			double end = Time.clock + seconds - 1E-06;
 			int limit = (int)(seconds * 30f * 10f) + 1;
-			for (int i = 0; i < limit && Time.time < end; i++) {
+			for (int i = 0; i < limit && Time.clock < end; i++) {
 				Step();
 			}
 		}
@@ -54,10 +58,12 @@ namespace UnityEngine
 				if (watch.Elapsed.TotalSeconds > maxRealSeconds) {
 					return false;
 				}
-				Step();
-				if (Coroutines.AnyWaitingUntil(true)) {
-					Thread.Sleep(5);
+				// up to one frame of real time for the outside work, so simulated time does not run ahead of it
+				Stopwatch frame = Stopwatch.StartNew();
+				while (Coroutines.AnyWaitingUntil(true) && frame.Elapsed.TotalSeconds < Time.FrameSeconds) {
+					Thread.Sleep(1);
 				}
+				Step();
 			}
 			return true;
 		}
@@ -77,6 +83,8 @@ namespace UnityEngine
 			Resources.Reset();
 			Application.Reset();
 			Time.Reset();
+			Screen.Reset();
+			AndroidJavaObject.calls.Clear();
 			Random.generator = new System.Random(12345);
 		}
 	}
