@@ -1,3 +1,4 @@
+using Selririx.Framework;
 using Selririx.Moefan.Controllers.Battle;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Managers.Battle;

@@ -113,8 +113,8 @@ namespace Selririx.Moefan.Services
             this.battleSession.battlePlayerTeamSession.extraStatus = this.SetBattleExtraStatusSession(playerTeamExStatus, new List<ExistentExtraStatus>());
 
             // BattlePlayerMonsterSession
-            List<Tuple<PlayerMonsterController,int>> list2 = this.playerTeamController.GetPlayerMonsterControllers().ZipWithIndex();
-            using (List<Tuple<PlayerMonsterController,int>>.Enumerator enumerator = list2.GetEnumerator()) {
+            List<UniRx.Tuple<PlayerMonsterController,int>> list2 = this.playerTeamController.GetPlayerMonsterControllers().ZipWithIndex();
+            using (List<UniRx.Tuple<PlayerMonsterController,int>>.Enumerator enumerator = list2.GetEnumerator()) {
                 while (enumerator.MoveNext()) {
                     var tuple = enumerator.Current;
                     int index = tuple.Item2;

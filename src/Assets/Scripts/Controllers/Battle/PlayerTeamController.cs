@@ -175,8 +175,8 @@ namespace Selririx.Moefan.Controllers.Battle
             this.playerTeamLifePointController.SetCurrentLifePoint(playerTeam.LifePoint);
             var teamExtraStatusSessions = battleSession.battlePlayerTeamSession.extraStatus;
             //デバフはチーム側であるためにモンスターのバフより先に挿入しないといけない.
-            List<Tuple<Models.Battle.Ability.AbilityParameter, Models.Battle.Ability.AddedExtraStatusAbiliityCommand>> buffs = new List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
-            List<Tuple<Models.Battle.Ability.AbilityParameter, Models.Battle.Ability.AddedExtraStatusAbiliityCommand>> debuffs = new List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
+            List<UniRx.Tuple<Models.Battle.Ability.AbilityParameter, Models.Battle.Ability.AddedExtraStatusAbiliityCommand>> buffs = new List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
+            List<UniRx.Tuple<Models.Battle.Ability.AbilityParameter, Models.Battle.Ability.AddedExtraStatusAbiliityCommand>> debuffs = new List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
             teamExtraStatusSessions.ForEach(l =>
             {
                 var abilityParameter = new Models.Battle.Ability.AbilityParameter();
@@ -190,7 +190,7 @@ namespace Selririx.Moefan.Controllers.Battle
                 abilityParameter.Target = Models.Entities.SkillParameter.GetTarget(l.target);
                 abilityParameter.TargetObject = GetPlayerTeam();
                 var command = new AddedExtraStatusAbiliityCommand(abilityParameter.Ability);
-                var tuple = new Tuple<Models.Battle.Ability.AbilityParameter, Models.Battle.Ability.AddedExtraStatusAbiliityCommand>(abilityParameter, command);
+                var tuple = new UniRx.Tuple<Models.Battle.Ability.AbilityParameter, Models.Battle.Ability.AddedExtraStatusAbiliityCommand>(abilityParameter, command);
                 if (command.GetAbilityType() == AbilityType.Buff)
                 {
                     buffs.Add(tuple);

@@ -513,7 +513,7 @@ namespace Selririx.Moefan.Controllers.Gacha
 
             if (0 < others.Count)
             {
-                talkBalloonNextArrow.Play(null);
+                talkBalloonNextArrow.Play();
             }
         }
 

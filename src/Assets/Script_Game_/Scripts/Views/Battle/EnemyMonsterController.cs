@@ -148,8 +148,8 @@ namespace Selririx.Moefan.Controllers.Battle
 
             List<BattleExtraStatusSession> extraStatus = battleEnemyMonsterSession.extraStatus;
 
-            List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>> buffs = new List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
-            List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>> debuffs = new List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
+            List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>> buffs = new List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
+            List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>> debuffs = new List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
             extraStatus.ForEach(l =>
             {
                 AbilityParameter param = new AbilityParameter();
@@ -166,7 +166,7 @@ namespace Selririx.Moefan.Controllers.Battle
                 AddedExtraStatusAbiliityCommand abilityCommand = new AddedExtraStatusAbiliityCommand(param.Ability);
                 abilityCommand.SetOverrideDuration(l.effectCount);
 
-                Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand> tuple = new Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>(param, abilityCommand);
+                UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand> tuple = new UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>(param, abilityCommand);
                 if (abilityCommand.GetAbilityType() == AbilityType.Buff)
                 {
                     buffs.Add(tuple);

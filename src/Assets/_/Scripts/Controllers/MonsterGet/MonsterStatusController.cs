@@ -14,7 +14,6 @@ using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Views.UI.PopupWindow;
-using MonsterView = Selririx.Moefan.Views.Monster.MonsterView;
 
 namespace Selririx.Moefan.Controllers.Common.MonsterGet
 {

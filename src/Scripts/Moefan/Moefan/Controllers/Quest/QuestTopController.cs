@@ -241,7 +241,7 @@ namespace Selririx.Moefan.Controllers.Quest
             if (!questService.IsUpdated())
             {
                 Action onSuccess = () => { Initialize(); };
-                questService.UpdateData(onSuccess: onSuccess, onFaled: null, displayCheckDeleted: true);
+                questService.UpdateData(onSuccess: onSuccess, onFailure: null, needIndicator: true);
             }
             else
             {

@@ -93,7 +93,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.Battle
 			while (nowPlaying) {
 				yield return null;
 				if (enemyOverlay == null) {
-					enemyOverlay = OverlayObject(target);
+					enemyOverlay = OverlayObject(target, ignoreRaycast: true);
 				}
 			}
 			step = next;

@@ -207,7 +207,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.Battle
             SceneManager.Instance.Load(SceneNames.GameStart);
         }
 
-        protected LimitedTapOverlayController OverlayObject(GameObject obj, bool showBlackBoard = true)
+        protected LimitedTapOverlayController OverlayObject(GameObject obj, bool showBlackBoard = true, bool ignoreRaycast = false)
         {
             var limitedTapOverlayObj = Instantiate(limitedTapOverlayPrefab) as GameObject;
             var limitedTapOverlayController = limitedTapOverlayObj.GetComponent<LimitedTapOverlayController>();

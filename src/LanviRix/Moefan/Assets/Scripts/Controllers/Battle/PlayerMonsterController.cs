@@ -119,8 +119,8 @@ namespace Selririx.Moefan.Controllers.Battle
 			});
 
 			var extraStatus = battlePlayerMonsterSession.extraStatus;
-			var buffs = new List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
-			var debuffs = new List<Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
+			var buffs = new List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
+			var debuffs = new List<UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>>();
 			extraStatus.ForEach(l =>
 			{
 				var abii = new AbilityParameter();
@@ -137,7 +137,7 @@ namespace Selririx.Moefan.Controllers.Battle
 				var command = new AddedExtraStatusAbiliityCommand(abii.Ability);
 				command.SetOverrideDuration(l.effectCount);
 
-				var pair = new Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>(
+				var pair = new UniRx.Tuple<AbilityParameter, AddedExtraStatusAbiliityCommand>(
 					abii,
 					command
 				);

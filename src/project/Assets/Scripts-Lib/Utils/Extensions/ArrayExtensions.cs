@@ -1,0 +1,15 @@
+namespace Selririx.Moefan.Utils.Extensions
+{
+    using System;
+
+    public static class ArrayExtensions
+    {
+        public static void ForEach<T>(this T[] array, Action<T> action)
+        {
+            foreach (T e in array)
+            {
+                action(e);
+            }
+        }
+    }
+}
