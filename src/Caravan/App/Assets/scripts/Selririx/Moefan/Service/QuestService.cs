@@ -83,12 +83,12 @@ namespace Selririx.Moefan.Services
 				}
 				userUnlockAreaDao.Save(userAreas);
 
-				var playedQuests = new List<Tuple<long, long>>();
+				var playedQuests = new List<UniRx.Tuple<long, long>>();
 				result.entry.quests.ForEach(l => {
 					var exists = result.entry.clearedQuests.Exists(ll => l.id == ll.id);
 					if (exists)
 					{
-						playedQuests.Add(new Tuple<long, long>(l.areaId, l.id));
+						playedQuests.Add(new UniRx.Tuple<long, long>(l.areaId, l.id));
 					}
 				});
 
