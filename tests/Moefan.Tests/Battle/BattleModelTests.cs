@@ -9,6 +9,7 @@ using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Models.Battle.Ability;
 using Selririx.Moefan.Models.Battle.Status;
 using Selririx.Moefan.Models.Entities;
+using Selririx.Moefan.Services;
 using Selririx.Moefan.Utils;
 using UnityEngine;
 using Xunit;
@@ -16,7 +17,7 @@ using Xunit;
 namespace Moefan.Tests
 {
     // The battle model as the battle screen drives it: teams built from user and quest monsters, each action
-    // run by BattleMonsterActionExecutor with both teams set, then the action's after-handlers.
+    // run through BattleService (BattleMonsterActionExecutor with both teams set, then the action's after-handlers).
     public class BattleModelTests
     {
         static UserMonster NewUserMonster(long id, string element, long life, long attack, long cure, long defense, Skill skill1, long speed = 100)
@@ -100,12 +101,15 @@ namespace Moefan.Tests
             return new EnemyMonsterTeam(new List<EnemyBattleMonster>(enemies), wave);
         }
 
-        static ActionResult Run(BattleMonsterAction action, BattleObject selfTeam, BattleObject otherTeam)
+        // BattleController gives each action to BattleService.ReserveAction and steps the battle with Progress
+        static ActionResult Run(BattleService battle, BattleMonsterAction action)
         {
-            action.SetSelfTeam(selfTeam);
-            action.SetOtherTeam(otherTeam);
-            var result = new BattleMonsterActionExecutor().Execute(action);
-            action.OnActionAfter(result);
+            ActionResult result = null;
+            Action<ActionResult> keep = r => result = r;
+            battle.onActionAfter += keep;
+            battle.ReserveAction(action);
+            battle.Progress();
+            battle.onActionAfter -= keep;
             return result;
         }
 
@@ -137,11 +141,12 @@ namespace Moefan.Tests
             var water = Enemy(12, "Water", 1000, 10, 2);
             var air = Enemy(13, "Air", 1000, 10, 2);
             var enemyTeam = EnemyTeam(earth, water, air);
+            var battle = new BattleService(playerTeam, enemyTeam);
 
             foreach (var enemy in new[] { earth, water, air })
             {
                 enemyTeam.SetNormalTarget(enemy);
-                var detail = Damage(Run(fire.Action(), playerTeam, enemyTeam));
+                var detail = Damage(Run(battle, fire.Action()));
                 Assert.Same(enemy, detail.Target);
                 Assert.Equal(enemy == earth, detail.IsEnhanceElement);
                 Assert.Equal(enemy == water, detail.IsWeakElement);
@@ -162,7 +167,7 @@ namespace Moefan.Tests
             new AddedExtraStatusAbiliityCommand(SkillParameter.Ability.ResistUp).Execute(null, resist);
             var before = air.CurrentLifePoint;
             enemyTeam.SetNormalTarget(air);
-            var resisted = Damage(Run(fire.Action(), playerTeam, enemyTeam));
+            var resisted = Damage(Run(battle, fire.Action()));
             Assert.Equal(Expected(resisted, 15, 2, new Rate(-5000)), resisted.FinalDamage);
             Assert.True(resisted.FinalDamage < Expected(resisted, 15, 2, new Rate()));
             Assert.Equal(before - resisted.FinalDamage, air.CurrentLifePoint);
@@ -175,21 +180,22 @@ namespace Moefan.Tests
             var player = Player("Fire", 1000, 100, 0, NewSkill("AttackUp", "Self", 5000, 2));
             var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { player });
             var enemyTeam = EnemyTeam(Enemy(11, "Air", 100000, 10, 0));
+            var battle = new BattleService(playerTeam, enemyTeam);
             var skill = player.Skills[0];
 
-            var applied = Run(player.SkillAttack(skill), playerTeam, enemyTeam).ActionDetails[0].StatusChangeResult;
+            var applied = Run(battle, player.SkillAttack(skill)).ActionDetails[0].StatusChangeResult;
             Assert.Equal(new List<ExtraStatusAcceptable> { player }, applied.Targets);
             Assert.IsType<AttackUpStatus>(Assert.Single(player.GetEnableExtraStatus()).ExtraStatus);
             Assert.Equal(5000, player.ApplyExtraStatus().attackPower.Value);
 
-            var again = Run(player.SkillAttack(skill), playerTeam, enemyTeam).ActionDetails[0].StatusChangeResult;
+            var again = Run(battle, player.SkillAttack(skill)).ActionDetails[0].StatusChangeResult;
             Assert.Empty(again.Targets);
             Assert.Single(player.GetEnableExtraStatus());
 
             // each normal attack counts one turn down
-            Run(player.Action(), playerTeam, enemyTeam);
+            Run(battle, player.Action());
             Assert.Equal(1, Assert.Single(player.GetEnableExtraStatus()).EffectCount);
-            Run(player.Action(), playerTeam, enemyTeam);
+            Run(battle, player.Action());
             Assert.Empty(player.GetEnableExtraStatus());
             Assert.Equal(0, player.ApplyExtraStatus().attackPower.Value);
         }
@@ -203,29 +209,31 @@ namespace Moefan.Tests
             var first = Enemy(11, "Air", 50, 15, 0);
             var second = Enemy(12, "Air", 50, 15, 0);
             var enemyTeam = EnemyTeam(first, second);
+            var battle = new BattleService(playerTeam, enemyTeam);
             var died = new List<ActionObject>();
             first.AddOnDiedListener(died.Add);
 
-            Run(first.Action(), enemyTeam, playerTeam);
+            Run(battle, first.Action());
             Assert.Equal(1000 - 15, playerTeam.LifePoint);
-            var heal = Run(healer.SkillAttack(healer.Skills[0]), playerTeam, enemyTeam).ActionDetails[0].RecoverResult;
+            var heal = Run(battle, healer.SkillAttack(healer.Skills[0])).ActionDetails[0].RecoverResult;
             Assert.True(heal.Recover > 15);
             Assert.Equal(1000, playerTeam.LifePoint);
 
-            var hit = Damage(Run(healer.Action(), playerTeam, enemyTeam));
+            var hit = Damage(Run(battle, healer.Action()));
             Assert.Same(first, hit.Target);
             Assert.True(hit.FinalDamage > 50);
             Assert.Equal(0, first.CurrentLifePoint);
             Assert.False(first.IsAlive());
             Assert.Equal(new List<ActionObject> { first }, died);
             Assert.Same(second, enemyTeam.GetCurrentNormalTarget());
-            Run(healer.Action(), playerTeam, enemyTeam);
-            Assert.False(enemyTeam.IsAlive());
+            Run(battle, healer.Action());
+            Assert.Equal(BattleStatus.Win, battle.GetBattleStatus());
 
             var strong = Enemy(13, "Air", 1000, 5000, 0);
-            Run(strong.Action(), EnemyTeam(strong), playerTeam);
+            battle.NextWave(EnemyTeam(strong));
+            Run(battle, strong.Action());
             Assert.Equal(0, playerTeam.LifePoint);
-            Assert.False(playerTeam.IsAlive());
+            Assert.Equal(BattleStatus.Lose, battle.GetBattleStatus());
         }
 
         [Fact]
@@ -237,6 +245,7 @@ namespace Moefan.Tests
             var slow = Enemy(11, "Air", 100, 15, 0, 100);
             var fast = Enemy(12, "Air", 100, 15, 0, 600);
             var enemyTeam = EnemyTeam(slow, fast);
+            var battle = new BattleService(playerTeam, enemyTeam);
             var manager = new GameObject("actions").AddComponent<MonsterActionManager>();
             manager.Initialize();
             manager.AddActionObjects(new List<EnemyBattleMonster> { slow, fast });
@@ -248,11 +257,11 @@ namespace Moefan.Tests
                 foreach (var action in manager.Progress())
                 {
                     acted.Add(action.Client);
-                    Run(action, enemyTeam, playerTeam);
+                    Run(battle, action);
                     if (action.Client == fast)
                     {
                         enemyTeam.SetNormalTarget(fast);
-                        Run(player.Action(), playerTeam, enemyTeam);
+                        Run(battle, player.Action());
                     }
                 }
             }
@@ -273,16 +282,17 @@ namespace Moefan.Tests
             questMonster.strategies = new List<QuestMonsterStrategy> { Strategy(100, "Attack", 0), Strategy(50, "Skill", 1) };
             var enemy = new EnemyBattleMonster(questMonster, OneLevel());
             var enemyTeam = EnemyTeam(enemy);
+            var battle = new BattleService(playerTeam, enemyTeam);
 
-            Run(enemy.Action(), enemyTeam, playerTeam);
+            Run(battle, enemy.Action());
             Assert.Equal(1000 - 15, playerTeam.LifePoint);
-            Run(player.Action(), playerTeam, enemyTeam);
+            Run(battle, player.Action());
             Assert.True(enemy.CurrentLifePoint <= 50 && enemy.IsAlive());
             // the tactics for the next action were chosen before the hit: one more attack, then the skill
-            Run(enemy.Action(), enemyTeam, playerTeam);
+            Run(battle, enemy.Action());
             Assert.Equal(1000 - 30, playerTeam.LifePoint);
             Assert.Equal(QuestMonsterStrategy.ActionKind.Skill, enemy.GetNextTactics().actionKind);
-            var skill = Run(enemy.Action(), enemyTeam, playerTeam);
+            var skill = Run(battle, enemy.Action());
             Assert.Same(enemy.Skills[0].Skill, skill.Skill);
             Assert.Equal(1000 - 30 - 77, playerTeam.LifePoint);
         }
@@ -295,13 +305,14 @@ namespace Moefan.Tests
             var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { player });
             var enemy = Enemy(11, "Air", 1000, 15, 0);
             var enemyTeam = EnemyTeam(enemy);
+            var battle = new BattleService(playerTeam, enemyTeam);
 
-            Run(player.SkillAttack(player.Skills[0]), playerTeam, enemyTeam);
+            Run(battle, player.SkillAttack(player.Skills[0]));
             Assert.True(enemy.IsStun());
-            Assert.Empty(Run(enemy.Action(), enemyTeam, playerTeam).ActionDetails);
+            Assert.Empty(Run(battle, enemy.Action()).ActionDetails);
             Assert.Equal(1000, playerTeam.LifePoint);
             // the skipped turn wore the stun off
-            Run(enemy.Action(), enemyTeam, playerTeam);
+            Run(battle, enemy.Action());
             Assert.Equal(1000 - 15, playerTeam.LifePoint);
 
             var barrier = new AbilityParameter();
@@ -311,13 +322,13 @@ namespace Moefan.Tests
             barrier.TargetObject = enemy;
             barrier.Bonus = new Rate();
             new AddedExtraStatusAbiliityCommand(SkillParameter.Ability.Barrier).Execute(null, barrier);
-            var absorbed = Damage(Run(player.Action(), playerTeam, enemyTeam));
+            var absorbed = Damage(Run(battle, player.Action()));
             Assert.Equal(0, absorbed.LifeDamage);
             Assert.Equal(1000, enemy.CurrentLifePoint);
             Assert.Equal(20 - absorbed.FinalDamage, enemy.GetBarrierStatus().Get().EffectCount);
-            Run(player.Action(), playerTeam, enemyTeam);
+            Run(battle, player.Action());
             Assert.False(enemy.UseBarrier());
-            var hit = Damage(Run(player.Action(), playerTeam, enemyTeam));
+            var hit = Damage(Run(battle, player.Action()));
             Assert.Equal(1000 - hit.FinalDamage, enemy.CurrentLifePoint);
         }
     }
