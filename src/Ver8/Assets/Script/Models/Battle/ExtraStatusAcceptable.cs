@@ -2,6 +2,6 @@ namespace Selririx.Moefan.Models.Battle {
     /// <summary>
     /// 状態異常・強化を受け付けるもの
     /// </summary>
-    public interface ExtraStatusAcceptable {
+    public abstract class ExtraStatusAcceptable {
     }
 }
