@@ -136,7 +136,6 @@ namespace Selririx.Moefan.Services
                 {
                     onNextTask(plan, plan.tasks[0]);
                 }
-                yield return null;
             }
 
             onSuccess();
