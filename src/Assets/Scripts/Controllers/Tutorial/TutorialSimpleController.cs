@@ -4,7 +4,7 @@ using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.Common.Story;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
-using Selririx.Moefan.Models.Entities.User;
+using static Selririx.Moefan.Models.Entities.User;
 using UnityEngine;
 using UnityEngine.UI;
 using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
@@ -76,7 +76,7 @@ namespace Selririx.Moefan.Controllers.Tutorial
                 }
                 else
                 {
-                    storyPlayerController.SetDisplay(false);
+                    storyPlayerController.SetDisplay(false, false);
                     storyPlayerController.FadeOutUI(() =>
                     {
                         storyPlayerController.SetUIActive(false);
