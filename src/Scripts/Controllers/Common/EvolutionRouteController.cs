@@ -10,10 +10,8 @@ using Selririx.Moefan.Services;
 using Selririx.Moefan.Views.Swipe;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Utils;
-using Selririx.Moefan.Models.ValueObjects;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using Selririx.Moefan.Utils.Extensions;
-using Selririx.Moefan.Controllers.Album.AlbumMonsterInformation;
 using Selririx.Moefan.Controllers.MonsterList;
 
 namespace Selririx.Moefan.Controllers.Common

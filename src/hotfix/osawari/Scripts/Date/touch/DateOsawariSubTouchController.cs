@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using UnityEngine.EventSystems;
 using Selririx.Framework;
-using Selririx.Moefan.Services.DateTransactionService.OsawariJson;
+using static Selririx.Moefan.Services.DateTransactionService.OsawariJson;
 
 namespace Selririx.Moefan.Controllers.Date
 {

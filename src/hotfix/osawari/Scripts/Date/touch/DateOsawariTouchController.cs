@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Selririx.Framework;
-using Selririx.Moefan.Services.DateTransactionService.OsawariJson;
+using static Selririx.Moefan.Services.DateTransactionService.OsawariJson;
 using Selririx.Moefan.Utils;
 
 namespace Selririx.Moefan.Controllers.Date
