@@ -72,8 +72,7 @@ namespace UnityEngine
 	{
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
+		float pixelsPerUnit;
 
 		public Bounds bounds
 		{
@@ -85,7 +84,6 @@ namespace UnityEngine
 			Sprite s = new Sprite();
 			s.texture = texture;
 			s.rect = rect;
-			s.pivot = pivot;
 			s.pixelsPerUnit = pixelsPerUnit;
 			s.name = texture.name;
 			return s;
@@ -103,7 +101,12 @@ namespace UnityEngine
 
 		public string text
 		{
-			get { return new System.Text.UTF8Encoding(false).GetString(data); }
+			get
+			{
+				// a byte order mark is not part of the text
+				bool bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF;
+				return System.Text.Encoding.UTF8.GetString(data, bom ? 3 : 0, bom ? data.Length - 3 : data.Length);
+			}
 		}
 
 		public byte[] bytes
@@ -143,17 +146,14 @@ namespace UnityEngine
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
-		public Shader shader;
 		public Texture mainTexture;
 
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
 		public Material(Material source)
 		{
-			shader = source.shader;
 			mainTexture = source.mainTexture;
 			name = source.name;
 			colors = new Dictionary<string, Color>(source.colors);
