@@ -57,7 +57,7 @@ namespace Selririx.Moefan.Controllers.Common
 
 				if (monsterId == findMonsterId)
 				{
-					targetMarkPlayers [i].Play (null);
+					targetMarkPlayers [i].Play ();
 				}
 
 			}
