@@ -2,6 +2,10 @@ using UnityEngine;
 using System;
 using UnityEngine.EventSystems;
 using Selririx.Framework;
+<<<<<<< HEAD
+=======
+using static Selririx.Moefan.Services.DateTransactionService.OsawariJson;
+>>>>>>> screens
 
 namespace Selririx.Moefan.Controllers.Date
 {
