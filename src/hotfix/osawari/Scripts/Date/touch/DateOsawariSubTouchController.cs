@@ -2,10 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.EventSystems;
 using Selririx.Framework;
-<<<<<<< HEAD
-=======
-using static Selririx.Moefan.Services.DateTransactionService.OsawariJson;
->>>>>>> screens
 
 namespace Selririx.Moefan.Controllers.Date
 {
