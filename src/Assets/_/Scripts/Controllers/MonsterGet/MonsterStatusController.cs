@@ -6,7 +6,6 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
-using Selririx.Moefan.Controllers.Scene;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Models.Entities;
@@ -15,7 +14,6 @@ using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Views.UI.PopupWindow;
-using MonsterView = Selririx.Moefan.Views.Monster.MonsterView;
 
 namespace Selririx.Moefan.Controllers.Common.MonsterGet
 {
@@ -90,7 +88,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
 			}
 			levelValue.text = levelText;
 
-			if (userMonster.UserMonster.monster.GetCategory() == MonsterCategory.Normal) {
+			if (userMonster.UserMonster.monster.GetCategory() == Monster.Category.Normal) {
 				loveLevelValue.text = GetLoveLevelText(userMonster.UserMonster.currentLoveLevel.level);
 				loveExpValue.text = userMonster.GetCurrentRemainExpToNextLoveLevel().ToString();
 
