@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine.EventSystems;
 using Selririx.Framework;
-using static Selririx.Moefan.Services.DateTransactionService.OsawariJson;
 
 namespace Selririx.Moefan.Controllers.Date
 {
