@@ -263,7 +263,7 @@ namespace Selririx.Moefan.Controllers.Quest
                     GlobalMenuManager.Instance.OpenAlertPopupWindow(
                         title: message,
                         message: message,
-                        callback: () =>
+                        okAction: () =>
                         {
                             SceneManager.Instance.Load(SceneNames.Title);
                         }
@@ -736,7 +736,7 @@ namespace Selririx.Moefan.Controllers.Quest
                         before: beforeUser.questPoint,
                         after: afterUser.questPoint,
                         add: afterUser.questPoint - beforeUser.questPoint,
-                        callback: () =>
+                        okAction: () =>
                         {
                             onSuccess();
                         });
