@@ -165,10 +165,10 @@ namespace Selririx.Moefan.Utils
             TutorialFinishApiRequest request = new TutorialFinishApiRequest();
 
             request.ApiRequestHandler = new ApiRequestHandlerWithLoadingIndicator<ApiDataSimple<Models.Entities.User>>(
-                success: (ApiRequest<ApiDataSimple<Models.Entities.User>> r) => {
+                onSuccess: (ApiRequest<ApiDataSimple<Models.Entities.User>> r) => {
                 UserDataManager.Instance.Renew(r.GetApiResponse().Data.entry);
             }, 
-            checker: (ApiRequest<ApiDataSimple<Models.Entities.User>> a) => { return true; }
+            onBadReuqest: (ApiRequest<ApiDataSimple<Models.Entities.User>> a) => { return true; }
             );
             request.Send();
         }

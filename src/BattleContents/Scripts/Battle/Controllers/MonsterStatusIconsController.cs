@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Selririx.Framework;
 using Selririx.Moefan.Utils.Repositories;
+using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Battle;
 using JsonFx.Json;
 using Selririx.Moefan.Utils.Extensions;

@@ -255,7 +255,7 @@ namespace Selririx.Moefan.Controllers.Home
             long count = 0;
             long amount = 0;
             foreach (LoginBonusReceiveResult.Donation donation in result.donations) {
-                if (donation.GetKind() == Item.Kind.QuestPoint) {
+                if (donation.GetKind() == LoginBonusReceiveResult.Donation.Kind.GachaPoint) {
                     count++;
                     amount += donation.amount;
                 }

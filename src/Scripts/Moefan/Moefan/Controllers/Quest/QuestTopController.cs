@@ -263,7 +263,7 @@ namespace Selririx.Moefan.Controllers.Quest
                     GlobalMenuManager.Instance.OpenAlertPopupWindow(
                         title: message,
                         message: message,
-                        callback: () =>
+                        okAction: () =>
                         {
                             SceneManager.Instance.Load(SceneNames.Title);
                         }
