@@ -9,7 +9,6 @@ namespace Selririx.Moefan.Controllers.MonsterTest
 	using UnityEngine.UI;
 	using UnityEngine;
 	using Models.Entities;
-	using Repositories;
 	using Selririx.Moefan.Utils;
 	using Data.Dao;
 	using Common.Story;
