@@ -222,11 +222,10 @@ namespace UnityEngine
 						}
 						continue;
 					}
-					if (!Fillable(element)) {
-						continue;
-					}
-					IList items = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, 3) : (IList)Activator.CreateInstance(f.FieldType);
-					for (int i = 0; i < 3; i++) {
+					// a saved array or list is never null: empty unless it holds assets or parts
+					int count = Fillable(element) ? 3 : 0;
+					IList items = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(f.FieldType);
+					for (int i = 0; i < count; i++) {
 						object item = Make(element, f.Name + i, c, false);
 						if (f.FieldType.IsArray) {
 							items[i] = item;
@@ -270,10 +269,14 @@ namespace UnityEngine
 			if (typeof(Object).IsAssignableFrom(type)) {
 				return Blank(type, name);
 			}
+			// a saved [Serializable] class is never null: a new one with its initial values
+			if (type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) {
+				return Activator.CreateInstance(type, true);
+			}
 			return null;
 		}
 
-		static GameObject Child(string name, Component owner)
+		internal static GameObject Child(string name, Component owner)
 		{
 			GameObject go = NewObject(name, owner.gameObject.isAsset);
 			go.transform.parentTransform = owner.transform;

@@ -184,6 +184,9 @@ namespace UnityEngine
 						break;
 					}
 				}
+				if ((object)next == null && t.gameObject.isPlaceholder) {
+					next = Placeholders.Child(part, t).transform;
+				}
 				if ((object)next == null) {
 					return null;
 				}

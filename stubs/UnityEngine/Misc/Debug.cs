@@ -31,7 +31,10 @@ namespace UnityEngine
 
 		public static void LogException(Exception exception)
 		{
-			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+			// the line names where it was thrown
+			string stackTrace = exception.StackTrace ?? "";
+			string where = stackTrace.Split('\n')[0].Trim();
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + (where.Length > 0 ? " (" + where + ")" : ""), stackTrace);
 		}
 
 		public static void LogException(Exception exception, Object context)
