@@ -7,6 +7,26 @@ namespace UniLinq
 {
 	public static class Enumerable
 	{
+
+		public static IEnumerable<TSource> Where<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate)
+		{
+			return System.Linq.Enumerable.Where(source, predicate);
+		}
+
+		public static IEnumerable<TSource> Take<TSource>(this IEnumerable<TSource> source, int count)
+		{
+			return System.Linq.Enumerable.Take(source, count);
+		}
+
+		public static IEnumerable<TSource> Distinct<TSource>(this IEnumerable<TSource> source)
+		{
+			return System.Linq.Enumerable.Distinct(source);
+		}
+
+		public static IOrderedEnumerable<TSource> ThenByDescending<TSource, TKey>(this IOrderedEnumerable<TSource> source, Func<TSource, TKey> keySelector)
+		{
+			return System.Linq.Enumerable.ThenByDescending(source, keySelector);
+		}
 		public static IEnumerable<TResult> Select<TSource, TResult>(this IEnumerable<TSource> source, Func<TSource, TResult> selector)
 		{
 			return System.Linq.Enumerable.Select(source, selector);
