@@ -8,11 +8,11 @@ using Xunit;
 namespace Moefan.Tests
 {
 	/// <summary>The start as a person plays it: the Player's scenes, frames and typed commands.</summary>
-	public class StartTests : IDisposable
+	public class ScreensTests : IDisposable
 	{
 		static readonly string AccountFile = Path.Combine(TestEnvironment.DataPath, "DAT", "Db", "Account.dat");
 
-		public StartTests()
+		public ScreensTests()
 		{
 			// a device with nothing saved yet
 			EngineHost.Reset();
@@ -99,9 +99,13 @@ namespace Moefan.Tests
 		{
 			OpenSignUp();
 			Run("type nickname Rin", "press agreementToggle", "press OK", "wait 30");
-			Run("call SceneManager.LoadWithProgress Home", "wait 0.1");
+			Run("call SceneManager.LoadWithProgress Home", "wait 1");
 			Assert.Equal("Load", Application.loadedLevelName);
-			Assert.NotEmpty(Run("texts").Split('\n').Where(l => l.Contains("tipsTitleText: ") && l.Trim().Length > "tipsTitleText: ".Length + 10));
+			// a monster tip card, and the progress slider on its way
+			Assert.Matches(@"Load/tipsTitleText: \S", Run("texts"));
+			Assert.Matches(@"Load/monsterNameText: \S", Run("texts"));
+			var slider = UnityEngine.Object.FindObjectsOfType<Selririx.Moefan.Controllers.Load.LoadStageController>().Single().slider;
+			Assert.InRange(slider.value, 0.1f, 0.9f);
 			Run("wait 5");
 			Assert.Equal("Home", Application.loadedLevelName);
 		}
