@@ -304,12 +304,6 @@ namespace Moefan.Player
 				}
 			}
 			Start(data);
-			// where an exception came from, under its log line
-			Application.logMessageReceived += (condition, stackTrace, type) => {
-				if (type == LogType.Exception) {
-					Console.WriteLine("    " + stackTrace.Trim().Replace("\n", "\n    "));
-				}
-			};
 			Application.LoadLevel("Boot");
 			foreach (var command in commands) {
 				if (!Execute(command, Console.Out)) {
