@@ -1,12 +1,11 @@
 namespace Selririx.Moefan.Utils.Extensions
 {
-    public static class ObjectExtensions
+    public static class OptionExtensions
     {
         /// <summary>
-        /// null なら None、そうでなければ Some にする
+        /// null なら None、それ以外は Some
         /// </summary>
         public static Option<T> ToOption<T>(this T value)
-            where T : class
         {
             if (value == null)
             {
