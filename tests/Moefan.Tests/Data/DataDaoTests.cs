@@ -10,8 +10,16 @@ using Xunit;
 
 namespace Moefan.Tests
 {
-    public class DataDaoTests
+    public class DataDaoTests : IDisposable
     {
+        public void Dispose()
+        {
+            // leave no areas behind for the other tests
+            EngineHost.Reset();
+            new AreaDao().Delete();
+            EngineHost.Reset();
+        }
+
         private static Area NewArea(long id, string category, DateTime close, string daysOfWeek)
         {
             var area = new Area();
