@@ -736,7 +736,7 @@ namespace Selririx.Moefan.Controllers.Quest
                         before: beforeUser.questPoint,
                         after: afterUser.questPoint,
                         add: afterUser.questPoint - beforeUser.questPoint,
-                        okAction: () =>
+                        callback: () =>
                         {
                             onSuccess();
                         });
