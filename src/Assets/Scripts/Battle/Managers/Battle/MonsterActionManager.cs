@@ -8,7 +8,6 @@ using Selririx.Moefan.Services.EventHandler;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
-using Time = Selririx.Moefan.Managers.TimeManager;
 
 namespace Selririx.Moefan.Managers.Battle
 {

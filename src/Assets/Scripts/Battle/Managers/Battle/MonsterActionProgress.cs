@@ -7,7 +7,6 @@ using Selririx.Moefan.Utils;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils.Extensions;
 using UnityEngine;
-using DebugLogger = Selririx.Moefan.Utils.Logs.DebugLogger;
 
 namespace Selririx.Moefan.Managers.Battle
 {

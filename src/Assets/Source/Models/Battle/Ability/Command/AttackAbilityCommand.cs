@@ -3,7 +3,6 @@ using UnityEngine;
 using Selririx.Moefan.Models.Battle;
 using Selririx.Moefan.Utils.Extensions;
 
-using BeforeStatus = Selririx.Moefan.Utils.Integer;
 
 namespace Selririx.Moefan.Models.Battle.Ability
 {

@@ -1,12 +1,10 @@
 using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Models.Battle.Ability;
-using Selririx.Moefan.Models.Battle.Accessory;
 using Selririx.Moefan.Models.Battle.Status;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using JsonFx.Json;
-using Logger = Selririx.Moefan.Models.Exceptions.Logger;
 using System.Collections.Generic;
 
 namespace Selririx.Moefan.Models.Battle

@@ -1,6 +1,5 @@
 using Selririx.Moefan.Data;
 using JsonFx.Json;
-using Logger = Selririx.Moefan.Models.Exceptions.Logger;
 using System.Collections.Generic;
 
 namespace Selririx.Moefan.Models.Battle

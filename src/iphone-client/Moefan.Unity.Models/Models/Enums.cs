@@ -1,4 +1,4 @@
-// 列挙型の名前空間（バトルのファイルが読み込む）
+// バトルと画面のスクリプトが読み込む列挙型の名前空間
 namespace Selririx.Moefan.Models.Enums
 {
 }
