@@ -305,15 +305,15 @@ namespace Moefan.Player
 			}
 			Start(data);
 			Application.LoadLevel("Boot");
-			foreach (var command in commands) {
-				if (!Execute(command, Console.Out)) {
-					return;
-				}
-			}
 			string line;
-			while ((line = Console.ReadLine()) != null) {
-				if (!Execute(line, Console.Out)) {
-					return;
+			for (int i = 0; (line = i < commands.Count ? commands[i] : Console.ReadLine()) != null; i++) {
+				try {
+					if (!Execute(line, Console.Out)) {
+						return;
+					}
+				} catch (Exception e) {
+					// a mistyped command
+					Console.WriteLine(e.Message);
 				}
 			}
 		}
