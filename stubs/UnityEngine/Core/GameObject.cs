@@ -18,6 +18,13 @@ namespace UnityEngine
 		[NonSerialized]
 		internal bool isAsset;
 
+		// a placeholder made for a prefab (loaded, cloned, or a part of one), and how deep under the object it fills
+		[NonSerialized]
+		internal bool inPrefab;
+
+		[NonSerialized]
+		internal int placeholderDepth;
+
 		[NonSerialized]
 		internal bool keptOnLoad;
 

@@ -146,6 +146,8 @@ namespace UnityEngine
 			copy.tag = source.tag;
 			copy.layer = source.layer;
 			copy.isPlaceholder = source.isPlaceholder;
+			copy.inPrefab = source.inPrefab;
+			copy.placeholderDepth = source.placeholderDepth;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			foreach (Component c in source.components) {
@@ -167,14 +169,14 @@ namespace UnityEngine
 
 	static class Placeholders
 	{
-		const int MaxDepth = 3;
-
-		static int depth;
+		// placeholder children made to fill fields are one level deeper than their parent; the deepest are left unfilled
+		const int MaxDepth = 4;
 
 		internal static GameObject NewObject(string name, bool asset)
 		{
 			GameObject go = new GameObject(name, asset, true);
 			go.isPlaceholder = true;
+			go.inPrefab = asset;
 			return go;
 		}
 
@@ -202,41 +204,36 @@ namespace UnityEngine
 		// fills the serialized fields still null, as the scene or prefab file would have held them
 		internal static void Fill(Component c)
 		{
-			if (depth >= MaxDepth) {
+			if (c.gameObject.placeholderDepth >= MaxDepth) {
 				return;
 			}
-			depth++;
-			try {
-				foreach (FieldInfo f in Serialization.Fields(c.GetType())) {
-					if (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsPublic) {
-						continue;
-					}
-					if (f.GetValue(c) != null && (!(f.GetValue(c) is Object) || (Object)f.GetValue(c))) {
-						continue;
-					}
-					Type element = Serialization.ElementType(f.FieldType);
-					if (element == null) {
-						object value = Make(f.FieldType, f.Name, c, true);
-						if (value != null) {
-							f.SetValue(c, value);
-						}
-						continue;
-					}
-					// a saved array or list is never null: empty unless it holds assets or parts
-					int count = Fillable(element) ? 3 : 0;
-					IList items = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(f.FieldType);
-					for (int i = 0; i < count; i++) {
-						object item = Make(element, f.Name + i, c, false);
-						if (f.FieldType.IsArray) {
-							items[i] = item;
-						} else {
-							items.Add(item);
-						}
-					}
-					f.SetValue(c, items);
+			foreach (FieldInfo f in Serialization.Fields(c.GetType())) {
+				if (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsPublic) {
+					continue;
 				}
-			} finally {
-				depth--;
+				if (f.GetValue(c) != null && (!(f.GetValue(c) is Object) || (Object)f.GetValue(c))) {
+					continue;
+				}
+				Type element = Serialization.ElementType(f.FieldType);
+				if (element == null) {
+					object value = Make(f.FieldType, f.Name, c, true);
+					if (value != null) {
+						f.SetValue(c, value);
+					}
+					continue;
+				}
+				// a saved array or list is never null: empty unless it holds assets or parts
+				int count = Fillable(element) ? 3 : 0;
+				IList items = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(f.FieldType);
+				for (int i = 0; i < count; i++) {
+					object item = Make(element, f.Name + i, c, false);
+					if (f.FieldType.IsArray) {
+						items[i] = item;
+					} else {
+						items.Add(item);
+					}
+				}
+				f.SetValue(c, items);
 			}
 		}
 
@@ -251,13 +248,22 @@ namespace UnityEngine
 				return Child(name, owner);
 			}
 			if (typeof(Component).IsAssignableFrom(type)) {
-				// the game's own components (controllers, managers) and cameras are looked up in the scene;
-				// engine parts such as a Text or a RectTransform belong to the object that holds the field
+				// the game's own components (controllers, managers) and cameras are looked up in the scene, or, for a
+				// prefab (which cannot hold scene objects), in its own tree; engine parts such as a Text or a
+				// RectTransform belong to the object that holds the field
 				if (sceneInstance && (type.Assembly != typeof(Object).Assembly || type == typeof(Camera))) {
-					foreach (GameObject go in GameObject.SceneObjects()) {
-						Component found = go.GetComponent(type, false);
-						if ((object)found != null) {
-							return found;
+					if (owner.gameObject.inPrefab) {
+						foreach (Component found in owner.transform.root.gameObject.GetComponentsInChildren<Component>(true)) {
+							if (type.IsInstanceOfType(found)) {
+								return found;
+							}
+						}
+					} else {
+						foreach (GameObject go in GameObject.SceneObjects()) {
+							Component found = go.GetComponent(type, false);
+							if ((object)found != null) {
+								return found;
+							}
 						}
 					}
 				}
@@ -279,6 +285,8 @@ namespace UnityEngine
 		internal static GameObject Child(string name, Component owner)
 		{
 			GameObject go = NewObject(name, owner.gameObject.isAsset);
+			go.inPrefab = owner.gameObject.inPrefab;
+			go.placeholderDepth = owner.gameObject.placeholderDepth + 1;
 			go.transform.parentTransform = owner.transform;
 			owner.transform.children.Add(go.transform);
 			return go;
