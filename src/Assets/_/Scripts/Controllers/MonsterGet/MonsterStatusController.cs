@@ -6,7 +6,6 @@ using Selririx.Moefan.Managers;
 using Selririx.Moefan.Controllers.Common;
 using Selririx.Moefan.Controllers.Common.GlobalMenu;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
-using Selririx.Moefan.Controllers.Scene;
 using Selririx.Moefan.Data;
 using Selririx.Moefan.Data.Api;
 using Selririx.Moefan.Models.Entities;
@@ -15,7 +14,6 @@ using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Tween.Player.Impl;
 using Selririx.Moefan.Views.UI.PopupWindow;
-using MonsterView = Selririx.Moefan.Views.Monster.MonsterView;
 
 namespace Selririx.Moefan.Controllers.Common.MonsterGet
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Selririx.Framework;
 using Selririx.Moefan.Controllers.Common;
-using Selririx.Moefan.Controllers.ProductStore;
 using Selririx.Moefan.Controllers.Tutorial.Quest1;
 using Selririx.Moefan.Controllers.Tutorial.Quest2;
 using Selririx.Moefan.Controllers.Common.Overlay;
@@ -12,7 +11,6 @@ using Selririx.Moefan.Data.Dao;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using Selririx.Moefan.Services;
-using Selririx.Moefan.Services.Apis;
 using Selririx.Moefan.Utils;
 using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.UI.PopupWindow;
@@ -243,7 +241,7 @@ namespace Selririx.Moefan.Controllers.Quest
             if (!questService.IsUpdated())
             {
                 Action onSuccess = () => { Initialize(); };
-                questService.UpdateData(onSuccess: onSuccess, onFaled: null, displayCheckDeleted: true);
+                questService.UpdateData(onSuccess: onSuccess, onFailure: null, needIndicator: true);
             }
             else
             {
