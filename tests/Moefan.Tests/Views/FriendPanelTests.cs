@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServer;
+using Moefan.Player;
+using Selririx.Moefan.Controllers.Friend.Panels;
+using Selririx.Moefan.Data.Dao;
+using Selririx.Moefan.Services;
+using UnityEngine;
+using Xunit;
+
+namespace Moefan.Tests
+{
+	/// <summary>The Friend screen's received-petition tab: a petition shown with its sender, approved with its button.</summary>
+	public class FriendPanelTests : IDisposable
+	{
+		public FriendPanelTests()
+		{
+			EngineHost.Reset();
+			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
+				Directory.Delete(dir, true);
+			}
+			Host.Start(null);
+		}
+
+		public void Dispose()
+		{
+			EngineHost.Reset();
+		}
+
+		static string Run(params string[] commands)
+		{
+			var output = new StringWriter();
+			foreach (var command in commands) {
+				Host.Execute(command, output);
+			}
+			return output.ToString();
+		}
+
+		[Fact]
+		public void AReceivedPetitionApprovedFromItsTabMakesAFriend()
+		{
+			var state = TestServer.Host.State;
+			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 1");
+			Run("type nickname Kai", "press agreementToggle", "press OK", "wait 30");
+			var me = state.Users.Values.Single(u => u.nickname == "Kai");
+			me.tutorialStatus = "Clear";
+			var other = state.CreateUser("Nao");
+			lock (state) {
+				state.Petitions.Add(new Relation { id = state.NextId(), petitionedTime = State.Format(DateTime.Now), fromUserId = other.id, toUserId = me.id });
+			}
+			// the next start logs in and takes the received petitions
+			EngineHost.Reset();
+			Host.Start(null);
+			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 30");
+			Assert.Equal("Home", Application.loadedLevelName);
+
+			var friendDao = new UserFriendDao();
+			var received = new UserFriendReceivedPetitionDao();
+			var recommend = new UserRecommendFriendDao();
+			var sent = new UserFriendSentPetitionDao();
+			// the panel as FriendUIController drives it on its tab (InitializeComponent, then Render)
+			var panel = EngineHost.BuildSceneObject("receivedPetitionListPanel", typeof(ReceivedPetitionListPanelController)).GetComponent<ReceivedPetitionListPanelController>();
+			panel.InitializeComponent(friendDao, recommend, sent, received, new FriendService(friendDao, recommend, sent, received));
+			panel.Render();
+			Assert.Contains("nameText: Nao", Run("wait 1", "texts"));
+
+			Run("press approveButton", "wait 1", "press Yes", "wait 5");
+			Assert.Contains(state.Friends, f => f.fromUserId == other.id && f.toUserId == me.id);
+			Assert.Empty(received.SelectAll());
+			Assert.Contains("Naoさんとフレンドになりました", Run("texts"));
+		}
+	}
+}
