@@ -18,9 +18,9 @@ namespace UnityEngine
 		[NonSerialized]
 		internal bool isAsset;
 
-		// a placeholder made for a prefab (loaded, cloned, or a part of one), and how deep under the object it fills
+		// the root of the prefab (loaded or instantiated) this object is part of, and how deep under it placeholders fill
 		[NonSerialized]
-		internal bool inPrefab;
+		internal GameObject prefabRoot;
 
 		[NonSerialized]
 		internal int placeholderDepth;

@@ -120,7 +120,7 @@ namespace UnityEngine
 				return original.CopyAsset();
 			}
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			GameObject root = CopyTree(source, map);
+			GameObject root = CopyTree(source, map, null, source.placeholderDepth);
 			root.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in new List<KeyValuePair<Object, Object>>(map)) {
 				Component from = pair.Key as Component;
@@ -139,15 +139,16 @@ namespace UnityEngine
 			return map[original];
 		}
 
-		static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
+		// the copy is a prefab instance of its own: placeholders in it link within it and fill from depth 0
+		static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map, GameObject root, int rootDepth)
 		{
 			GameObject copy = new GameObject(source.name, false, source.transform is RectTransform);
+			copy.prefabRoot = (object)root == null ? copy : root;
+			copy.placeholderDepth = Math.Max(0, source.placeholderDepth - rootDepth);
 			copy.SetActiveQuietly(source.activeSelf);
 			copy.tag = source.tag;
 			copy.layer = source.layer;
 			copy.isPlaceholder = source.isPlaceholder;
-			copy.inPrefab = source.inPrefab;
-			copy.placeholderDepth = source.placeholderDepth;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			foreach (Component c in source.components) {
@@ -159,7 +160,7 @@ namespace UnityEngine
 				map[c] = cc;
 			}
 			foreach (Transform child in source.transform.children) {
-				GameObject childCopy = CopyTree(child.gameObject, map);
+				GameObject childCopy = CopyTree(child.gameObject, map, copy.prefabRoot, rootDepth);
 				childCopy.transform.parentTransform = copy.transform;
 				copy.transform.children.Add(childCopy.transform);
 			}
@@ -176,7 +177,7 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(name, asset, true);
 			go.isPlaceholder = true;
-			go.inPrefab = asset;
+			go.prefabRoot = asset ? go : null;
 			return go;
 		}
 
@@ -252,8 +253,8 @@ namespace UnityEngine
 				// prefab (which cannot hold scene objects), in its own tree; engine parts such as a Text or a
 				// RectTransform belong to the object that holds the field
 				if (sceneInstance && (type.Assembly != typeof(Object).Assembly || type == typeof(Camera))) {
-					if (owner.gameObject.inPrefab) {
-						foreach (Component found in owner.transform.root.gameObject.GetComponentsInChildren<Component>(true)) {
+					if ((object)owner.gameObject.prefabRoot != null) {
+						foreach (Component found in owner.gameObject.prefabRoot.GetComponentsInChildren<Component>(true)) {
 							if (type.IsInstanceOfType(found)) {
 								return found;
 							}
@@ -285,7 +286,7 @@ namespace UnityEngine
 		internal static GameObject Child(string name, Component owner)
 		{
 			GameObject go = NewObject(name, owner.gameObject.isAsset);
-			go.inPrefab = owner.gameObject.inPrefab;
+			go.prefabRoot = owner.gameObject.prefabRoot;
 			go.placeholderDepth = owner.gameObject.placeholderDepth + 1;
 			go.transform.parentTransform = owner.transform;
 			owner.transform.children.Add(go.transform);
