@@ -18,6 +18,13 @@ namespace UnityEngine
 		[NonSerialized]
 		internal bool isAsset;
 
+		// the root of the prefab (loaded or instantiated) this object is part of, and how deep under it placeholders fill
+		[NonSerialized]
+		internal GameObject prefabRoot;
+
+		[NonSerialized]
+		internal int placeholderDepth;
+
 		[NonSerialized]
 		internal bool keptOnLoad;
 
