@@ -3,18 +3,15 @@ using System.IO;
 using System.Linq;
 using GameServer;
 using Moefan.Player;
-using Selririx.Moefan.Controllers.Friend.Panels;
-using Selririx.Moefan.Data.Dao;
-using Selririx.Moefan.Services;
 using UnityEngine;
 using Xunit;
 
 namespace Moefan.Tests
 {
-	/// <summary>The Friend screen's received-petition tab: a petition shown with its sender, approved with its button.</summary>
-	public class FriendPanelTests : IDisposable
+	/// <summary>The Friend screen as a person plays it: a received petition approved from its tab.</summary>
+	public class FriendScreenTests : IDisposable
 	{
-		public FriendPanelTests()
+		public FriendScreenTests()
 		{
 			EngineHost.Reset();
 			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
@@ -55,19 +52,12 @@ namespace Moefan.Tests
 			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 30");
 			Assert.Equal("Home", Application.loadedLevelName);
 
-			var friendDao = new UserFriendDao();
-			var received = new UserFriendReceivedPetitionDao();
-			var recommend = new UserRecommendFriendDao();
-			var sent = new UserFriendSentPetitionDao();
-			// the panel as FriendUIController drives it on its tab (InitializeComponent, then Render)
-			var panel = EngineHost.BuildSceneObject("receivedPetitionListPanel", typeof(ReceivedPetitionListPanelController)).GetComponent<ReceivedPetitionListPanelController>();
-			panel.InitializeComponent(friendDao, recommend, sent, received, new FriendService(friendDao, recommend, sent, received));
-			panel.Render();
-			Assert.Contains("nameText: Nao", Run("wait 1", "texts"));
-
+			Run("scene Friend", "wait 5", "call FriendUIController.ChangeTab ReceivedPetitionList", "wait 1");
+			Assert.Contains("receivedPetitionListPanel/cellContent/cellPrefab(Clone)/nameText: Nao", Run("texts"));
 			Run("press approveButton", "wait 1", "press Yes", "wait 5");
+
 			Assert.Contains(state.Friends, f => f.fromUserId == other.id && f.toUserId == me.id);
-			Assert.Empty(received.SelectAll());
+			Assert.DoesNotContain(state.Petitions, p => p.toUserId == me.id);
 			Assert.Contains("Naoさんとフレンドになりました", Run("texts"));
 		}
 	}
