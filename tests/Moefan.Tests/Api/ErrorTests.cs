@@ -75,6 +75,21 @@ namespace Moefan.Tests
 		}
 
 		[Fact]
+		public void ANetworkErrorShowsTheRequestErrorText()
+		{
+			SignedIn();
+			// nothing listens on port 1: the request fails without a status code
+			var request = new WebViewApiRequest(new System.Uri("http://127.0.0.1:1/"), "get", null);
+			request.ApiRequestHandler = new ApiRequestHandlerBasic<string>(res => Assert.Fail("succeeded"));
+			request.Send();
+			AccountTests.Wait();
+
+			Assert.True(request.IsError());
+			Assert.Equal(RequestError.Error, request.GetRequestError());
+			Assert.Equal(TextManager.GetTextByRequestError(RequestError.Error), Popup("エラー").messageText.text);
+		}
+
+		[Fact]
 		public void AnUnauthorizedCallThatCannotBeRenewedShowsAnErrorAndReturnsToTitle()
 		{
 			SignedIn();
