@@ -120,7 +120,7 @@ namespace UnityEngine
 				return original.CopyAsset();
 			}
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			GameObject root = CopyTree(source, map);
+			GameObject root = CopyTree(source, map, null, source.placeholderDepth);
 			root.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in new List<KeyValuePair<Object, Object>>(map)) {
 				Component from = pair.Key as Component;
@@ -139,9 +139,12 @@ namespace UnityEngine
 			return map[original];
 		}
 
-		static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
+		// the copy is a prefab instance of its own: placeholders in it link within it and fill from depth 0
+		static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map, GameObject root, int rootDepth)
 		{
 			GameObject copy = new GameObject(source.name, false, source.transform is RectTransform);
+			copy.prefabRoot = (object)root == null ? copy : root;
+			copy.placeholderDepth = Math.Max(0, source.placeholderDepth - rootDepth);
 			copy.SetActiveQuietly(source.activeSelf);
 			copy.tag = source.tag;
 			copy.layer = source.layer;
@@ -157,7 +160,7 @@ namespace UnityEngine
 				map[c] = cc;
 			}
 			foreach (Transform child in source.transform.children) {
-				GameObject childCopy = CopyTree(child.gameObject, map);
+				GameObject childCopy = CopyTree(child.gameObject, map, copy.prefabRoot, rootDepth);
 				childCopy.transform.parentTransform = copy.transform;
 				copy.transform.children.Add(childCopy.transform);
 			}
@@ -167,14 +170,14 @@ namespace UnityEngine
 
 	static class Placeholders
 	{
-		const int MaxDepth = 3;
-
-		static int depth;
+		// placeholder children made to fill fields are one level deeper than their parent; the deepest are left unfilled
+		const int MaxDepth = 4;
 
 		internal static GameObject NewObject(string name, bool asset)
 		{
 			GameObject go = new GameObject(name, asset, true);
 			go.isPlaceholder = true;
+			go.prefabRoot = asset ? go : null;
 			return go;
 		}
 
@@ -202,41 +205,36 @@ namespace UnityEngine
 		// fills the serialized fields still null, as the scene or prefab file would have held them
 		internal static void Fill(Component c)
 		{
-			if (depth >= MaxDepth) {
+			if (c.gameObject.placeholderDepth >= MaxDepth) {
 				return;
 			}
-			depth++;
-			try {
-				foreach (FieldInfo f in Serialization.Fields(c.GetType())) {
-					if (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsPublic) {
-						continue;
-					}
-					if (f.GetValue(c) != null && (!(f.GetValue(c) is Object) || (Object)f.GetValue(c))) {
-						continue;
-					}
-					Type element = Serialization.ElementType(f.FieldType);
-					if (element == null) {
-						object value = Make(f.FieldType, f.Name, c, true);
-						if (value != null) {
-							f.SetValue(c, value);
-						}
-						continue;
-					}
-					// a saved array or list is never null: empty unless it holds assets or parts
-					int count = Fillable(element) ? 3 : 0;
-					IList items = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(f.FieldType);
-					for (int i = 0; i < count; i++) {
-						object item = Make(element, f.Name + i, c, false);
-						if (f.FieldType.IsArray) {
-							items[i] = item;
-						} else {
-							items.Add(item);
-						}
-					}
-					f.SetValue(c, items);
+			foreach (FieldInfo f in Serialization.Fields(c.GetType())) {
+				if (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsPublic) {
+					continue;
 				}
-			} finally {
-				depth--;
+				if (f.GetValue(c) != null && (!(f.GetValue(c) is Object) || (Object)f.GetValue(c))) {
+					continue;
+				}
+				Type element = Serialization.ElementType(f.FieldType);
+				if (element == null) {
+					object value = Make(f.FieldType, f.Name, c, true);
+					if (value != null) {
+						f.SetValue(c, value);
+					}
+					continue;
+				}
+				// a saved array or list is never null: empty unless it holds assets or parts
+				int count = Fillable(element) ? 3 : 0;
+				IList items = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, count) : (IList)Activator.CreateInstance(f.FieldType);
+				for (int i = 0; i < count; i++) {
+					object item = Make(element, f.Name + i, c, false);
+					if (f.FieldType.IsArray) {
+						items[i] = item;
+					} else {
+						items.Add(item);
+					}
+				}
+				f.SetValue(c, items);
 			}
 		}
 
@@ -251,13 +249,22 @@ namespace UnityEngine
 				return Child(name, owner);
 			}
 			if (typeof(Component).IsAssignableFrom(type)) {
-				// the game's own components (controllers, managers) and cameras are looked up in the scene;
-				// engine parts such as a Text or a RectTransform belong to the object that holds the field
+				// the game's own components (controllers, managers) and cameras are looked up in the scene, or, for a
+				// prefab (which cannot hold scene objects), in its own tree; engine parts such as a Text or a
+				// RectTransform belong to the object that holds the field
 				if (sceneInstance && (type.Assembly != typeof(Object).Assembly || type == typeof(Camera))) {
-					foreach (GameObject go in GameObject.SceneObjects()) {
-						Component found = go.GetComponent(type, false);
-						if ((object)found != null) {
-							return found;
+					if ((object)owner.gameObject.prefabRoot != null) {
+						foreach (Component found in owner.gameObject.prefabRoot.GetComponentsInChildren<Component>(true)) {
+							if (type.IsInstanceOfType(found)) {
+								return found;
+							}
+						}
+					} else {
+						foreach (GameObject go in GameObject.SceneObjects()) {
+							Component found = go.GetComponent(type, false);
+							if ((object)found != null) {
+								return found;
+							}
 						}
 					}
 				}
@@ -279,6 +286,8 @@ namespace UnityEngine
 		internal static GameObject Child(string name, Component owner)
 		{
 			GameObject go = NewObject(name, owner.gameObject.isAsset);
+			go.prefabRoot = owner.gameObject.prefabRoot;
+			go.placeholderDepth = owner.gameObject.placeholderDepth + 1;
 			go.transform.parentTransform = owner.transform;
 			owner.transform.children.Add(go.transform);
 			return go;
