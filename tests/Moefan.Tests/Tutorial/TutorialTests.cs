@@ -42,8 +42,8 @@ namespace Moefan.Tests
 			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 1",
 				"type nickname Sora", "press agreementToggle", "press OK", "wait 30");
 			Assert.Equal("TutorialStory1", Application.loadedLevelName);
-			// the first talk, with the user's nickname in it
-			Assert.Contains("Soraさん", Run("texts"));
+			// the first talk: its speaker on the talk window
+			Assert.Contains("talkController/tellerName: リネア", Run("texts"));
 
 			// a tap on the talk window for each line, until the story is over
 			int taps = 0;
