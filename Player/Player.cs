@@ -60,6 +60,7 @@ namespace Moefan.Player
 			}
 			EngineHost.SceneBuilder = BuildScene;
 			EngineHost.PrefabBuilder = BuildPrefab;
+			EngineHost.PlaceholderBuilder = BuildPlaceholder;
 		}
 
 		static void BuildScene(string name)
@@ -81,31 +82,54 @@ namespace Moefan.Player
 				}
 			}
 			EngineHost.BuildSceneObject(name, types.ToArray());
-			GiveTweensToPlayers();
 		}
 
 		// What the scene and prefab files hold where the game's flow rests on it (the rest stays blank placeholders):
 		// the game waits on its tween players' callbacks, which come only after the tweens they hold have played.
 
-		/// <summary>Each tween player of the scene that holds no tween gets the one its scene file gives it: a short appearance.</summary>
-		static void GiveTweensToPlayers()
+		// the groups the game's code plays on its tween players
+		static readonly string[] TweenGroups = { "FadeIn", "FadeOut", "In", "Out", "Wait", "Charge", "Flash", "OnClick",
+			"MoveUp", "MoveDown", "MoveLeft", "MoveRight", "RightOut", "ScaleDown", "MaterialIn" };
+
+		/// <summary>A mesh of a scene or prefab is a quad; a tween player of a scene or prefab that holds no tween gets, in its container, a short tween of each group its users play.</summary>
+		static void BuildPlaceholder(Component component)
 		{
-			var playerType = Game.GetType("Selririx.Moefan.Views.Tween.Player.AbstractTweenPlayer");
-			var tweenType = Game.GetType("Selririx.Moefan.Views.Tween.Animation.AbstractTween");
-			if (playerType == null || tweenType == null) {
+			if (component is MeshFilter) {
+				// the effects' monitor: a quad
+				((MeshFilter)component).mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f) };
 				return;
 			}
-			foreach (var player in Active(playerType).ToList()) {
-				var container = (GameObject)playerType.GetField("animationContainer").GetValue(player) ?? player.gameObject;
-				if (!container.GetComponents<Component>().Any(c => tweenType.IsInstanceOfType(c))) {
-					AddTween(container, "ScaleCurveTween", null, 0.5f, 0f, 1f);
-				}
+			var playerType = Game.GetType("Selririx.Moefan.Views.Tween.Player.AbstractTweenPlayer");
+			if (playerType == null || !playerType.IsInstanceOfType(component)) {
+				return;
+			}
+			var container = (GameObject)playerType.GetField("animationContainer").GetValue(component) ?? component.gameObject;
+			foreach (var group in TweenGroups) {
+				AddTween(container, "ScaleCurveTween", group, 0.2f, 1f, 1f);
 			}
 		}
 
-		/// <summary>The GlobalMenu prefab holds the fade (image, tween player, the tweens played by group) and the popup window holder.</summary>
+		/// <summary>The enemy layout and slot prefabs hold the enemy's controller and the tags the tutorial looks for;
+		/// the GlobalMenu prefab holds the fade (image, tween player, the tweens played by group) and the popup window holder.</summary>
 		static void BuildPrefab(string path, GameObject prefab)
 		{
+			if (path.StartsWith("Prefabs/Battle/Layout/layout_")) {
+				// an enemy layout: the tutorial points at it by its tag
+				prefab.tag = "EnemyMonsterLayout";
+				return;
+			}
+			if (path.StartsWith("Prefabs/Battle/Layout/Enemy/") && path.EndsWith("Enemy")) {
+				// an enemy slot: the enemy's controller, its picture and life gauge tagged for the tutorial
+				prefab.tag = "EnemyMonster";
+				var enemy = AddComponent(prefab, "Selririx.Moefan.Controllers.Battle.EnemyMonsterController");
+				if (enemy != null) {
+					((Component)enemy.GetType().GetField("enemyMonsterLifePointController").GetValue(enemy)).gameObject.tag = "EnemyMonsterLifeGauge";
+				}
+				var character = Resources.Load<GameObject>(path + "/Character");
+				character.transform.SetParent(prefab.transform, false);
+				character.tag = "EnemyMonsterCharacter";
+				return;
+			}
 			if (path != "Prefabs/UI/GlobalMenu") {
 				return;
 			}

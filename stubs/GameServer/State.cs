@@ -39,6 +39,8 @@ namespace GameServer
 		public bool PurchaseVerificationAllowed;
 		/// <summary>When set, every call whose X-App-Version header is missing or lower answers 400 unsupported_app_version.</summary>
 		public string MinAppVersion;
+		/// <summary>The tutorial step a new user starts at (a later one to check that step alone).</summary>
+		public string NewUserTutorialStatus = "Story1";
 		long nextId = 1000;
 
 		public long NextId()
@@ -85,7 +87,7 @@ namespace GameServer
 				var now = DateTime.Now;
 				var u = new User { id = NextId(), nickname = nickname, username = Hex(8), password = Hex(8),
 					exp = 0, gold = 10000, gachaPoint = 0, datePoint = DatePointMax, maxMonsterStockCount = 50,
-					wallet = new UserWallet { stone = 0, freeStone = 30 }, tutorialStatus = "Story1",
+					wallet = new UserWallet { stone = 0, freeStone = 30 }, tutorialStatus = NewUserTutorialStatus,
 					oneQuestPointRecoverySeconds = OneQuestPointSeconds, oneDatePointRecoverySeconds = OneDatePointSeconds,
 					questPointAt = now, datePointAt = now, lastAccessed = now };
 				u.aliasId = (100000000 + u.id * 7).ToString();

@@ -15,6 +15,10 @@ namespace UnityEngine
 		// as the prefab file would hold it; called once per path, before the game gets the placeholder
 		public static Action<string, GameObject> PrefabBuilder;
 
+		// set by the host (optional): called for each component added to a placeholder object (its fields filled), before
+		// its Awake, so the host can add what the prefab or scene file holds beside it
+		public static Action<Component> PlaceholderBuilder;
+
 		// folder Resources.Load reads
 		public static string ResourcesRoot = Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -26,9 +30,7 @@ namespace UnityEngine
 			foreach (Type t in components) {
 				go.AddComponent(t);
 			}
-			foreach (Component c in go.components.ToArray()) {
-				Placeholders.Fill(c);
-			}
+			Placeholders.FillAll(go.components.ToArray());
 			go.SetActive(true);
 			return go;
 		}

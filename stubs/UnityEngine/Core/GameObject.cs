@@ -135,9 +135,10 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			AttachComponent(c);
 			if (isPlaceholder) {
-				Placeholders.Fill(c);
+				Placeholders.Added(c);
+			} else {
+				PlayerLoop.Added(c);
 			}
-			PlayerLoop.Added(c);
 			return c;
 		}
 

@@ -171,7 +171,7 @@ namespace UnityEngine
 	static class Placeholders
 	{
 		// placeholder children made to fill fields are one level deeper than their parent; the deepest are left unfilled
-		const int MaxDepth = 4;
+		const int MaxDepth = 6;
 
 		internal static GameObject NewObject(string name, bool asset)
 		{
@@ -202,8 +202,51 @@ namespace UnityEngine
 			return blank;
 		}
 
+		static readonly Queue<Component> pending = new Queue<Component>();
+		static readonly List<Component> added = new List<Component>();
+		static bool filling;
+
+		// a component added to a placeholder: filled (see FillAll), then Awake and OnEnable if its object is active
+		internal static void Added(Component c)
+		{
+			added.Add(c);
+			FillAll(c);
+		}
+
+		// fills the components' fields and then those of the parts made for them, level by level (an outer object's
+		// fields are made first, so that deeper fields of the same type link to those), hands each placeholder
+		// component to the host, then wakes the added ones, the deepest first
+		internal static void FillAll(params Component[] components)
+		{
+			foreach (Component c in components) {
+				pending.Enqueue(c);
+			}
+			if (filling) {
+				return;
+			}
+			filling = true;
+			List<Component> wake;
+			try {
+				while (pending.Count > 0) {
+					Component c = pending.Dequeue();
+					Fill(c);
+					if (c.gameObject.isPlaceholder && EngineHost.PlaceholderBuilder != null) {
+						EngineHost.PlaceholderBuilder(c);
+					}
+				}
+			} finally {
+				pending.Clear();
+				wake = new List<Component>(added);
+				added.Clear();
+				filling = false;
+			}
+			for (int i = wake.Count - 1; i >= 0; i--) {
+				PlayerLoop.Added(wake[i]);
+			}
+		}
+
 		// fills the serialized fields still null, as the scene or prefab file would have held them
-		internal static void Fill(Component c)
+		static void Fill(Component c)
 		{
 			if (c.gameObject.placeholderDepth >= MaxDepth) {
 				return;
@@ -255,14 +298,14 @@ namespace UnityEngine
 				if (sceneInstance && (type.Assembly != typeof(Object).Assembly || type == typeof(Camera))) {
 					if ((object)owner.gameObject.prefabRoot != null) {
 						foreach (Component found in owner.gameObject.prefabRoot.GetComponentsInChildren<Component>(true)) {
-							if (type.IsInstanceOfType(found)) {
+							if (type.IsInstanceOfType(found) && Shared(found, owner)) {
 								return found;
 							}
 						}
 					} else {
 						foreach (GameObject go in GameObject.SceneObjects()) {
 							Component found = go.GetComponent(type, false);
-							if ((object)found != null) {
+							if ((object)found != null && Shared(found, owner)) {
 								return found;
 							}
 						}
@@ -281,6 +324,25 @@ namespace UnityEngine
 				return Activator.CreateInstance(type, true);
 			}
 			return null;
+		}
+
+		// an instance the owner may share: not one it already holds in another field (two fields are two parts), and
+		// not a part of another object like the owner (each cell, each monster's panel has its own parts)
+		static bool Shared(Component found, Component owner)
+		{
+			foreach (FieldInfo f in Serialization.Fields(owner.GetType())) {
+				object value = f.GetValue(owner);
+				if (value == (object)found || (value is IList && ((IList)value).Contains(found))) {
+					return false;
+				}
+			}
+			for (Transform t = found.transform; (object)t != null; t = t.parent) {
+				Component like = t.gameObject.GetComponent(owner.GetType(), false);
+				if ((object)like != null && like != owner) {
+					return false;
+				}
+			}
+			return true;
 		}
 
 		internal static GameObject Child(string name, Component owner)
