@@ -91,9 +91,37 @@ namespace Moefan.Player
 		static readonly string[] TweenGroups = { "FadeIn", "FadeOut", "In", "Out", "Wait", "Charge", "Flash", "OnClick",
 			"MoveUp", "MoveDown", "MoveLeft", "MoveRight", "RightOut", "ScaleDown", "MaterialIn" };
 
+		/// <summary>
+		/// Buttons whose listener the scene or prefab file wires (component type → its button field, or "" for the
+		/// button on its own object, the method the click calls, and the field holding the component of that method if
+		/// not the same): the tutorial's overlays click them.
+		/// </summary>
+		static readonly Dictionary<string, string[][]> Clicks = new Dictionary<string, string[][]> {
+			{ "Selririx.Moefan.Controllers.Common.GlobalMenu.GlobalMenuController", new[] {
+				new[] { "mainQuestButton", "OnMainQuestButtonDown" }, new[] { "gachaButton", "OnGachaButtonDown" },
+				new[] { "monstersButton", "OnMonsterButtonDown" }, new[] { "monsterListButton", "OnMonsterListButtonDown", "subCommandController" } } },
+			{ "Selririx.Moefan.Controllers.Quest.AreaCellController", new[] { new[] { "", "OnTap" } } },
+		};
+
+		static void WireClicks(Component component)
+		{
+			string[][] clicks;
+			if (!Clicks.TryGetValue(component.GetType().FullName, out clicks)) {
+				return;
+			}
+			foreach (var click in clicks) {
+				var field = click[0] == "" ? null : component.GetType().GetField(click[0]);
+				var button = field == null ? component.GetComponent<Button>() : (Button)field.GetValue(component);
+				var target = click.Length > 2 ? component.GetType().GetField(click[2]).GetValue(component) : component;
+				var method = target.GetType().GetMethod(click[1], Type.EmptyTypes);
+				button.onClick.AddListener(() => method.Invoke(target, null));
+			}
+		}
+
 		/// <summary>A mesh of a scene or prefab is a quad; a tween player of a scene or prefab that holds no tween gets, in its container, a short tween of each group its users play.</summary>
 		static void BuildPlaceholder(Component component)
 		{
+			WireClicks(component);
 			if (component is MeshFilter) {
 				// the effects' monitor: a quad
 				((MeshFilter)component).mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f) };

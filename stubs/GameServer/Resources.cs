@@ -72,6 +72,8 @@ namespace GameServer
 			// monsters and NPCs: what MonsterResourceManager reads from DirectoryPath(Monster|NPC, id) (voices are left out: callers take null)
 			var monsters = packages["Monster"] = new Dictionary<string, byte[]>();
 			foreach (var m in seed.Monsters.Values) AddCharacter(monsters, m.id, m.name, png);
+			// the tutorial's date partner (TutorialDateController), a character of the resources only
+			AddCharacter(monsters, 52, "犬耳の女の子", png);
 			var npcs = packages["NPC"] = new Dictionary<string, byte[]>();
 			foreach (var id in new long[] { 1, 2, 3 }) AddCharacter(npcs, id, "リネア", png);
 
