@@ -91,16 +91,33 @@ namespace Moefan.Player
 		static readonly string[] TweenGroups = { "FadeIn", "FadeOut", "In", "Out", "Wait", "Charge", "Flash", "OnClick",
 			"MoveUp", "MoveDown", "MoveLeft", "MoveRight", "RightOut", "ScaleDown", "MaterialIn" };
 
+		const string Sort = "Selririx.Moefan.Controllers.MonsterList.Sort.";
+		const string Preparation = "Selririx.Moefan.Controllers.QuestPreparation.";
+
+		/// <summary>A sort option of that type on a new part of the owner (as the prefab holds it).</summary>
+		static Component SortOption(Component owner, string typeName)
+		{
+			var part = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("SortOption/" + typeName));
+			part.transform.SetParent(owner.transform, false);
+			return AddComponent(part, Sort + typeName);
+		}
+
 		/// <summary>
 		/// Buttons whose listener the scene or prefab file wires (component type → its button field, or "" for the
-		/// button on its own object, the method the click calls, and the field holding the component of that method if
-		/// not the same): the tutorial's overlays click them.
+		/// button on its own object, the method the click calls, and the field holding the component of that method, or
+		/// @type for the scene's, if not the same): the tutorial's overlays click them.
 		/// </summary>
 		static readonly Dictionary<string, string[][]> Clicks = new Dictionary<string, string[][]> {
 			{ "Selririx.Moefan.Controllers.Common.GlobalMenu.GlobalMenuController", new[] {
 				new[] { "mainQuestButton", "OnMainQuestButtonDown" }, new[] { "gachaButton", "OnGachaButtonDown" },
 				new[] { "monstersButton", "OnMonsterButtonDown" }, new[] { "monsterListButton", "OnMonsterListButtonDown", "subCommandController" } } },
 			{ "Selririx.Moefan.Controllers.Quest.AreaCellController", new[] { new[] { "", "OnTap" } } },
+			{ "Selririx.Moefan.Controllers.Quest.QuestCellController", new[] { new[] { "", "OnTap" } } },
+			{ "Selririx.Moefan.Controllers.Common.MonsterCell.UserMonsterCellController", new[] { new[] { "", "OnTap" } } },
+			{ "Selririx.Moefan.Controllers.Tutorial.TeamOrganization1.TutorialTeamOrganizationController", new[] {
+				new[] { "memberSelectButton", "OnMemberSelect", "@" + Preparation + "QuestPreparationConfirmController" },
+				new[] { "memberSelectCommitButton", "OnMemberSelectCommit", "@" + Preparation + "QuestPreparationMemberSelectController" },
+				new[] { "battleStartButton", "OnBattleStart", "@" + Preparation + "QuestPreparationConfirmController" } } },
 		};
 
 		static void WireClicks(Component component)
@@ -112,9 +129,15 @@ namespace Moefan.Player
 			foreach (var click in clicks) {
 				var field = click[0] == "" ? null : component.GetType().GetField(click[0]);
 				var button = field == null ? component.GetComponent<Button>() : (Button)field.GetValue(component);
-				var target = click.Length > 2 ? component.GetType().GetField(click[2]).GetValue(component) : component;
-				var method = target.GetType().GetMethod(click[1], Type.EmptyTypes);
-				button.onClick.AddListener(() => method.Invoke(target, null));
+				var methodName = click[1];
+				var targetName = click.Length > 2 ? click[2] : null;
+				button.onClick.AddListener(() => {
+					// the component of the method: this one, one it holds, or (@type) the scene's
+					var target = targetName == null ? component
+						: targetName.StartsWith("@") ? Active(Game.GetType(targetName.Substring(1))).LastOrDefault()
+						: component.GetType().GetField(targetName).GetValue(component);
+					target.GetType().GetMethod(methodName, Type.EmptyTypes).Invoke(target, null);
+				});
 			}
 		}
 
@@ -122,6 +145,20 @@ namespace Moefan.Player
 		static void BuildPlaceholder(Component component)
 		{
 			WireClicks(component);
+			var name = component.GetType().FullName;
+			if (name == Sort + "MonsterListSortOptionGroupController") {
+				// a monster list's sort options, the first the one chosen at start
+				var options = new[] { "Level", "Rarity", "Element", "GotTime" }.Select(kind => SortOption(component, "MonsterList" + kind + "SortController")).ToArray();
+				var field = component.GetType().GetField("monsterListSortOptionControllers");
+				var array = Array.CreateInstance(field.FieldType.GetElementType(), options.Length);
+				Array.Copy(options, array, options.Length);
+				field.SetValue(component, array);
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Album.AlbumMonsterController") {
+				component.GetType().GetField("sortOptionController").SetValue(component, SortOption(component, "AlbumMonsterListRaritySortController"));
+				return;
+			}
 			if (component is MeshFilter) {
 				// the effects' monitor: a quad
 				((MeshFilter)component).mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f) };

@@ -135,7 +135,7 @@ namespace GameServer
 				{
 					var qm = new QuestMonster { priority = i + 1, monster = EnemyMonster(waves[w][i], level * 3),
 						strategies = new List<QuestMonsterStrategy> { new QuestMonsterStrategy { threshold = 100, rotationOrder = 1, weight = 100, kind = "Attack", value = 0 } } };
-					if (i == 0) qm.drop = new QuestMonsterDrop { monster = EnemyMonster(w == waves.Length - 1 ? 12 : 10, 1), isPlus = false };
+					if (i == 0) qm.drop = new QuestMonsterDrop { monster = EnemyMonster(w == waves.Length - 1 ? 4 : 10, 1), isPlus = false };
 					if (i == 0) wave.appearMonster1 = qm; else if (i == 1) wave.appearMonster2 = qm; else wave.appearMonster3 = qm;
 				}
 				q.waves.Add(wave);

@@ -43,6 +43,12 @@ namespace GameServer
 		public string NewUserTutorialStatus = "Story1";
 		long nextId = 1000;
 
+		public State()
+		{
+			// a player already there, whose leader helps new players in their quests
+			CreateUser("ミナ");
+		}
+
 		public long NextId()
 		{
 			return ++nextId;
