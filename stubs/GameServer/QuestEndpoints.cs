@@ -46,6 +46,8 @@ namespace GameServer
 				var tx = new QuestTransaction { id = s.NextId(), expiryTime = State.Format(DateTime.Now.AddDays(1)), user = u, monsters = party,
 					quest = quest, area = area, userId = u.id, helperUserId = helper != null ? helper.userId : 0 };
 				s.Transactions[tx.id] = tx;
+				// the tutorial's quests (the client renews its user from this answer): the first leads to Battle2, the next to Battle3
+				if (u.tutorialStatus != "Clear") u.tutorialStatus = Array.IndexOf(TutorialSteps, u.tutorialStatus) < Array.IndexOf(TutorialSteps, "Battle2") ? "Battle2" : "Battle3";
 				return Req.Created(tx);
 			});
 
@@ -95,6 +97,10 @@ namespace GameServer
 			var now = State.Format(DateTime.Now);
 			return r.State.Transactions.Values.FirstOrDefault(t => t.userId == r.User.id && (id == null || t.id == id.Value) && string.CompareOrdinal(t.expiryTime, now) > 0);
 		}
+
+		// the tutorial's steps in their order (User.TutorialStatus)
+		static readonly string[] TutorialSteps = { "Story1", "Battle1", "Date1", "Home1", "Quest1", "Battle2", "BattleResult1", "Quest2",
+			"TeamOrganization1", "Battle3", "Home2", "Gacha1", "Gacha1Result", "MonsterList1", "MonsterList2", "Clear" };
 
 		static IResult Finish(Req r)
 		{
@@ -152,6 +158,8 @@ namespace GameServer
 				helper = new { isFriend = isFriend, user = s.SimpleUserOf(s.Users[tx.helperUserId]) };
 			}
 			s.Transactions.Remove(tx.id);
+			if (u.tutorialStatus == "Battle2") u.tutorialStatus = "BattleResult1";
+			if (u.tutorialStatus == "Battle3") u.tutorialStatus = "Home2";
 			return Req.Created(new
 			{
 				gotUserExp = quest.userExp, gotMonsterExp = quest.monsterExp, gotGold = quest.gold, gotDatePoint = 1, gotGachaTicket = (object)null,

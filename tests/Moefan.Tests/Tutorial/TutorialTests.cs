@@ -1,9 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Moefan.Player;
+using Selririx.Moefan.Controllers.BattleResult;
+using Selririx.Moefan.Controllers.Common.Story;
+using Selririx.Moefan.Controllers.Date;
+using Selririx.Moefan.Controllers.QuestPreparation;
+using Selririx.Moefan.Controllers.Tutorial;
 using Selririx.Moefan.Managers;
 using Selririx.Moefan.Models.Entities;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Moefan.Tests
@@ -23,6 +31,7 @@ namespace Moefan.Tests
 
 		public void Dispose()
 		{
+			TestServer.Host.State.NewUserTutorialStatus = "Story1";
 			EngineHost.Reset();
 		}
 
@@ -35,12 +44,62 @@ namespace Moefan.Tests
 			return output.ToString();
 		}
 
+		/// <summary>A new user signs up at the title; the server starts the user at that step of the tutorial.</summary>
+		static void SignUp(string step)
+		{
+			TestServer.Host.State.NewUserTutorialStatus = step;
+			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 1",
+				"type nickname Sora", "press agreementToggle", "press OK", "wait 30");
+		}
+
+		static User.TutorialStatus Status()
+		{
+			return UserDataManager.Instance.CurrentUser.tutorialStatus;
+		}
+
+		static bool Shown<T>() where T : Component
+		{
+			return UnityEngine.Object.FindObjectOfType<T>() != null;
+		}
+
+		static bool Pressable(string name)
+		{
+			return UnityEngine.Object.FindObjectsOfType<Button>().Any(b => b.gameObject.name == name);
+		}
+
+		/// <summary>
+		/// The taps a person makes until the condition holds: the stroking, else the talk window and the highlighted part,
+		/// the monster-get screen, popups, the result screen; gives the scenes it stopped in (GameStart passes within a tap).
+		/// </summary>
+		static List<string> TapUntil(Func<bool> done)
+		{
+			var scenes = new List<string> { Application.loadedLevelName };
+			for (int i = 0; i < 300 && !done(); i++) {
+				if (Shown<DateOsawariController>()) {
+					Run("call DateOsawariController.CharacterClickAction Face");
+				} else {
+					Run("call StoryPlayerController.PressedNext", "wait 0.5", "call LimitedTapOverlayController.Close");
+				}
+				foreach (var name in new[] { "nextStepButtons0", "Yes", "OK" }) {
+					if (Pressable(name)) {
+						Run("press " + name);
+					}
+				}
+				if (Shown<BattleResultController>()) {
+					Run("call BattleResultController.OnTap");
+				}
+				Run("wait 0.5");
+				if (scenes.Last() != Application.loadedLevelName) {
+					scenes.Add(Application.loadedLevelName);
+				}
+			}
+			return scenes;
+		}
+
 		[Fact]
 		public void ANewUsersFirstStoryPlaysToItsEndAndTheFirstBattleFollows()
 		{
-			var server = TestServer.Host;
-			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 1",
-				"type nickname Sora", "press agreementToggle", "press OK", "wait 30");
+			SignUp("Story1");
 			Assert.Equal("TutorialStory1", Application.loadedLevelName);
 			// the first talk: its speaker on the talk window
 			Assert.Contains("talkController/tellerName: リネア", Run("texts"));
@@ -52,9 +111,51 @@ namespace Moefan.Tests
 				taps++;
 			}
 			Assert.Equal(4, taps);
-			Assert.Equal(User.TutorialStatus.Battle1, UserDataManager.Instance.CurrentUser.tutorialStatus);
+			Assert.Equal(User.TutorialStatus.Battle1, Status());
 			Run("wait 10");
 			Assert.Equal("Battle", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void TheFirstBattleIsWonThroughItsTalksAndSkillSelections()
+		{
+			SignUp("Battle1");
+			Assert.Equal("Battle", Application.loadedLevelName);
+			Assert.Contains("talk: バトルが始まりました！", Run("texts"));
+
+			// the clear: the battle's script marks the step done
+			TapUntil(() => Status() == User.TutorialStatus.Date1);
+			Assert.Equal(User.TutorialStatus.Date1, Status());
+		}
+
+		[Fact]
+		public void TheDateAndTheFirstQuestLeadThroughTheSecondBattleToTheSecondQuest()
+		{
+			SignUp("Date1");
+			Assert.Equal("TutorialDate1", Application.loadedLevelName);
+
+			// the talk, the stroking, the talks after it; Home1's talk points at the main quest button, Quest1's at the
+			// area and the quest; the second battle, its result
+			var scenes = TapUntil(() => Application.loadedLevelName == "QuestTop" && Status() == User.TutorialStatus.Quest2);
+			Assert.Equal(new[] { "TutorialDate1", "Home", "QuestTop", "Load", "Battle", "BattleResult", "QuestTop" }, scenes);
+			Assert.Equal(User.TutorialStatus.Quest2, Status());
+		}
+
+		[Fact]
+		public void TheSecondQuestsTeamIsMadeAndTheThirdBattleLeadsHomeToTheGacha()
+		{
+			SignUp("Quest2");
+			// Quest2's talk points at the first quest; the team screen's first talk, then a tap on the helper it points at
+			TapUntil(() => Application.loadedLevelName == "QuestPreparation");
+			Assert.Equal(User.TutorialStatus.TeamOrganization1, Status());
+			Run("wait 2", "call StoryPlayerController.PressedNext", "wait 2");
+			Assert.True(Shown<FriendGridController>());
+			Run("call UserMonsterCellController.OnTap", "wait 1");
+
+			// the team screen's talks and buttons, the third battle, its result, Home2's talks and the gacha button
+			var scenes = TapUntil(() => Application.loadedLevelName == "Gacha");
+			Assert.Equal(new[] { "QuestPreparation", "Load", "Battle", "BattleResult", "Home", "Gacha" }, scenes);
+			Assert.Equal(User.TutorialStatus.Gacha1, Status());
 		}
 	}
 }
