@@ -113,11 +113,15 @@ namespace Moefan.Player
 				new[] { "monstersButton", "OnMonsterButtonDown" }, new[] { "monsterListButton", "OnMonsterListButtonDown", "subCommandController" } } },
 			{ "Selririx.Moefan.Controllers.Quest.AreaCellController", new[] { new[] { "", "OnTap" } } },
 			{ "Selririx.Moefan.Controllers.Quest.QuestCellController", new[] { new[] { "", "OnTap" } } },
+			{ "Selririx.Moefan.Controllers.Gacha.GachaPanelController", new[] { new[] { "", "OnTap" } } },
 			{ "Selririx.Moefan.Controllers.Common.MonsterCell.UserMonsterCellController", new[] { new[] { "", "OnTap" } } },
 			{ "Selririx.Moefan.Controllers.Tutorial.TeamOrganization1.TutorialTeamOrganizationController", new[] {
 				new[] { "memberSelectButton", "OnMemberSelect", "@" + Preparation + "QuestPreparationConfirmController" },
 				new[] { "memberSelectCommitButton", "OnMemberSelectCommit", "@" + Preparation + "QuestPreparationMemberSelectController" },
 				new[] { "battleStartButton", "OnBattleStart", "@" + Preparation + "QuestPreparationConfirmController" } } },
+			{ "Selririx.Moefan.Controllers.Tutorial.MonsterList1.TutorialMonsterListController", new[] {
+				new[] { "oshimusuSelectButton", "OnChangeSelectLeaderMonsterMode", "@Selririx.Moefan.Controllers.MonsterList.MonsterCatalogController" },
+				new[] { "oshimusuSelectCommitButton", "OnSettingExec", "@Selririx.Moefan.Controllers.MonsterList.MonsterCatalogSelectLeaderController" } } },
 		};
 
 		static void WireClicks(Component component)
@@ -153,6 +157,15 @@ namespace Moefan.Player
 				var array = Array.CreateInstance(field.FieldType.GetElementType(), options.Length);
 				Array.Copy(options, array, options.Length);
 				field.SetValue(component, array);
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Common.MonsterCell.UserMonsterDetailWindowController") {
+				// the detail window's return button, tagged for the tutorial
+				var back = new GameObject("returnButton", typeof(RectTransform), typeof(Button));
+				back.transform.SetParent(component.transform, false);
+				back.tag = "UserMonsterDetailWindowReturnButton";
+				var close = component.GetType().GetMethod("OnCloseButton");
+				back.GetComponent<Button>().onClick.AddListener(() => close.Invoke(component, null));
 				return;
 			}
 			if (name == "Selririx.Moefan.Controllers.Album.AlbumMonsterController") {

@@ -68,8 +68,9 @@ namespace Moefan.Tests
 		}
 
 		/// <summary>
-		/// The taps a person makes until the condition holds: the stroking, else the talk window and the highlighted part,
-		/// the monster-get screen, popups, the result screen; gives the scenes it stopped in (GameStart passes within a tap).
+		/// The taps a person makes until the condition holds: the stroking, else the talk window and the part it points
+		/// at, else the next button of the screen shown, a popup's button, the result screen; gives the scenes it stopped
+		/// in (GameStart passes within a tap).
 		/// </summary>
 		static List<string> TapUntil(Func<bool> done)
 		{
@@ -77,16 +78,11 @@ namespace Moefan.Tests
 			for (int i = 0; i < 300 && !done(); i++) {
 				if (Shown<DateOsawariController>()) {
 					Run("call DateOsawariController.CharacterClickAction Face");
-				} else {
+				} else if (Shown<StoryPlayerController>() || Shown<LimitedTapOverlayController>()) {
 					Run("call StoryPlayerController.PressedNext", "wait 0.5", "call LimitedTapOverlayController.Close");
-				}
-				foreach (var name in new[] { "nextStepButtons0", "Yes", "OK" }) {
-					if (Pressable(name)) {
-						Run("press " + name);
-					}
-				}
-				if (Shown<BattleResultController>()) {
-					Run("call BattleResultController.OnTap");
+				} else {
+					var name = new[] { "nextStepButtons0", "nextButton", "Yes", "OK" }.FirstOrDefault(Pressable);
+					Run(name != null ? "press " + name : Shown<BattleResultController>() ? "call BattleResultController.OnTap" : "wait 0.5");
 				}
 				Run("wait 0.5");
 				if (scenes.Last() != Application.loadedLevelName) {
@@ -142,7 +138,7 @@ namespace Moefan.Tests
 		}
 
 		[Fact]
-		public void TheSecondQuestsTeamIsMadeAndTheThirdBattleLeadsHomeToTheGacha()
+		public void TheSecondQuestsTeamIsMadeAndTheThirdBattleLeadsHome()
 		{
 			SignUp("Quest2");
 			// Quest2's talk points at the first quest; the team screen's first talk, then a tap on the helper it points at
@@ -152,10 +148,21 @@ namespace Moefan.Tests
 			Assert.True(Shown<FriendGridController>());
 			Run("call UserMonsterCellController.OnTap", "wait 1");
 
-			// the team screen's talks and buttons, the third battle, its result, Home2's talks and the gacha button
-			var scenes = TapUntil(() => Application.loadedLevelName == "Gacha");
-			Assert.Equal(new[] { "QuestPreparation", "Load", "Battle", "BattleResult", "Home", "Gacha" }, scenes);
-			Assert.Equal(User.TutorialStatus.Gacha1, Status());
+			// the team screen's talks and buttons, the third battle, its result, Home2's talk
+			var scenes = TapUntil(() => Application.loadedLevelName == "Home" && Shown<StoryPlayerController>());
+			Assert.Equal(new[] { "QuestPreparation", "Load", "Battle", "BattleResult", "Home" }, scenes);
+			Assert.Equal(User.TutorialStatus.Home2, Status());
+		}
+
+		[Fact]
+		public void TheTutorialsGachaAndTheMonsterListEndTheTutorial()
+		{
+			SignUp("Home2");
+			// Home2's talks point at the gacha button, Gacha1's at the gacha and its popup's button; the draw, the result's
+			// talk points at the menu's monster list; the monster list's talks, the detail window, the leader's choice
+			var scenes = TapUntil(() => Status() == User.TutorialStatus.Clear && Application.loadedLevelName == "Home");
+			Assert.Equal(new[] { "Home", "Gacha", "GachaDirector", "GachaResult", "MonsterList", "Home" }, scenes);
+			Assert.Equal("Clear", TestServer.Host.State.Users.Values.Single(u => u.id == UserDataManager.Instance.CurrentUser.id).tutorialStatus);
 		}
 	}
 }

@@ -60,6 +60,7 @@ namespace Selririx.Moefan.Views.UI.PopupWindow {
 		/// </summary>
 		public void AddAction(PopupWindowAction action) {
 			var buttonObject = new GameObject (action.Type.ToString ());
+			if (this.bodyButtons.Count == 0) buttonObject.tag = "PopupWindowButton1";
 			buttonObject.transform.SetParent (this.buttonsObject.transform, false);
 			var image = buttonObject.AddComponent<Image> ();
 			image.sprite = BattleResourceManager.Instance.LoadPopupWindowActionButton (action.Type);
