@@ -145,7 +145,11 @@ namespace Moefan.Player
 			}
 		}
 
-		/// <summary>A mesh of a scene or prefab is a quad; a tween player of a scene or prefab that holds no tween gets, in its container, a short tween of each group its users play.</summary>
+		/// <summary>
+		/// What a scene's or prefab's part holds beside a component the engine makes for it: the buttons its file wires,
+		/// a monster list's sort options, the detail window's return button, the album's sort option, a quad for a mesh,
+		/// and for a tween player (which holds no tween) a short tween of each group the game plays.
+		/// </summary>
 		static void BuildPlaceholder(Component component)
 		{
 			WireClicks(component);
