@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using Moefan.Player;
+using Selririx.Moefan.Managers;
+using UnityEngine;
+using Xunit;
+
+namespace Moefan.Tests
+{
+	/// <summary>The jobs a user whose tutorial is finished does from Home, tapped through the Player.</summary>
+	public class HomeJobsTests : IDisposable
+	{
+		public HomeJobsTests()
+		{
+			// a device with nothing saved yet
+			EngineHost.Reset();
+			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
+				Directory.Delete(dir, true);
+			}
+			Host.Start(null);
+			TutorialTests.SignUp("Clear");
+		}
+
+		public void Dispose()
+		{
+			TestServer.Host.State.NewUserTutorialStatus = "Story1";
+			EngineHost.Reset();
+		}
+
+		static string Run(params string[] commands)
+		{
+			return TutorialTests.Run(commands);
+		}
+
+		static GameServer.User ServerUser()
+		{
+			return TestServer.Host.State.Users[UserDataManager.Instance.CurrentUser.id];
+		}
+
+		[Fact]
+		public void ADateSpendsADatePointAndRaisesTheMonstersLove()
+		{
+			Assert.Equal("Home", Application.loadedLevelName);
+			Run("call GlobalMenuController.OnDateButtonDown", "wait 10");
+			Assert.Contains("DateTop/datePointText: あと5回", Run("texts"));
+			var leader = TestServer.Host.State.UserMonstersOf(ServerUser()).First();
+			var love = leader.loveExp;
+
+			Run("call DateTopStageController.OnDateExec", "wait 10");
+			Assert.Equal("DateTalk", Application.loadedLevelName);
+			Assert.Equal(4, ServerUser().datePoint);
+
+			// the talks, the stroking, the talks after it
+			TutorialTests.TapUntil(() => Application.loadedLevelName == "DateResult");
+			Assert.Equal("DateResult", Application.loadedLevelName);
+			Assert.True(leader.loveExp > love);
+		}
+
+		[Fact]
+		public void AStoneGachaDrawShowsItsDirectionAndTheMonsterGot()
+		{
+			var monsters = TestServer.Host.State.UserMonstersOf(ServerUser()).Count();
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController.OnTap", "wait 1");
+			Assert.Contains("魔鉱石を使用してガチャを回しますか？", Run("texts"));
+			Run("press PremiumSummon", "wait 5");
+			Assert.Equal("GachaDirector", Application.loadedLevelName);
+			Assert.Equal(29, ServerUser().wallet.freeStone);
+
+			// the direction's taps, then the result
+			TutorialTests.TapUntil(() => Application.loadedLevelName == "GachaResult");
+			Assert.Equal("GachaResult", Application.loadedLevelName);
+			Assert.Equal(monsters + 1, TestServer.Host.State.UserMonstersOf(ServerUser()).Count());
+		}
+
+		/// <summary>The next start: the saved account logs in and the data is synced again.</summary>
+		static void Restart()
+		{
+			EngineHost.Reset();
+			Host.Start(null);
+			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 30");
+			// the day's login bonus closed: Home then fetches the present box
+			Run("call LoginBonusController.OnCloseButton", "wait 3", "press OK", "wait 3");
+		}
+
+		[Fact]
+		public void PresentsAreReceivedOneAndAllAndShownInTheHistory()
+		{
+			var user = ServerUser();
+			for (int i = 0; i < 3; i++) {
+				TestServer.Host.State.AddPresent(user.id, "Stone", 0, 10, "魔鉱石");
+			}
+			Restart();
+			Run("call GlobalMenuController.ShowPresentBox", "wait 2");
+			// the day's login bonus is there too
+			Assert.Equal(3, Run("texts").Split('\n').Count(l => l.Contains("itemName: 魔鉱石")));
+
+			// one, then all
+			Run("press receiveButton", "wait 2");
+			Assert.Equal(40, ServerUser().wallet.freeStone);
+			Assert.Equal(2, Run("texts").Split('\n').Count(l => l.Contains("itemName: 魔鉱石")));
+			Run("call PresentBoxController.AllReceive", "wait 2");
+			Assert.Contains("3件のプレゼントを受け取りました", Run("texts"));
+			Run("press OK", "wait 2");
+			Assert.Equal(60, ServerUser().wallet.freeStone);
+			Assert.DoesNotContain(TestServer.Host.State.Presents, p => p.userId == user.id);
+
+			Run("call PresentBoxController.OnHistoryButton", "wait 2");
+			var history = Run("texts");
+			Assert.Contains("labelText: 受け取り履歴", history);
+			Assert.Equal(3, history.Split('\n').Count(l => l.Contains("historyCellPrefab(Clone)/itemName: 魔鉱石")));
+		}
+	}
+}
