@@ -122,6 +122,8 @@ namespace Moefan.Player
 			{ "Selririx.Moefan.Controllers.Tutorial.MonsterList1.TutorialMonsterListController", new[] {
 				new[] { "oshimusuSelectButton", "OnChangeSelectLeaderMonsterMode", "@Selririx.Moefan.Controllers.MonsterList.MonsterCatalogController" },
 				new[] { "oshimusuSelectCommitButton", "OnSettingExec", "@Selririx.Moefan.Controllers.MonsterList.MonsterCatalogSelectLeaderController" } } },
+			{ "Selririx.Moefan.Controllers.Common.GlobalMenu.OptionController", new[] { new[] { "", "OnTap" } } },
+			{ "Selririx.Moefan.Controllers.GameConfig.HelpTextButton", new[] { new[] { "", "OnClick" } } },
 		};
 
 		static void WireClicks(Component component)
@@ -174,6 +176,11 @@ namespace Moefan.Player
 			}
 			if (name == "Selririx.Moefan.Controllers.Album.AlbumMonsterController") {
 				component.GetType().GetField("sortOptionController").SetValue(component, SortOption(component, "AlbumMonsterListRaritySortController"));
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Common.GlobalMenu.GlobalMenuController") {
+				// the menu's option button opens the options
+				AddComponent(((Button)component.GetType().GetField("optionButton").GetValue(component)).gameObject, "Selririx.Moefan.Controllers.Common.GlobalMenu.OptionController");
 				return;
 			}
 			if (component is MeshFilter) {

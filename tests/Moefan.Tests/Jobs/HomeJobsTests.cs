@@ -110,5 +110,69 @@ namespace Moefan.Tests
 			Assert.Contains("labelText: 受け取り履歴", history);
 			Assert.Equal(3, history.Split('\n').Count(l => l.Contains("historyCellPrefab(Clone)/itemName: 魔鉱石")));
 		}
+
+		[Fact]
+		public void ACampaignsSerialCodeGrantsItsPresentOnceAndIsRefusedTheSecondTime()
+		{
+			Run("press optionButton", "wait 2", "call GameConfigController.OnClickSerialCode", "wait 5");
+			Assert.Equal("SerialCode", Application.loadedLevelName);
+			var presents = TestServer.Host.State.Presents.Count(p => p.userId == ServerUser().id);
+
+			Run("type inputField MOEFAN-START", "press submitButton", "wait 2");
+			Assert.Contains("報酬をGETしました。", Run("texts"));
+			Assert.Equal(presents + 1, TestServer.Host.State.Presents.Count(p => p.userId == ServerUser().id));
+
+			// the same code again
+			Run("press OK", "wait 1", "type inputField MOEFAN-START", "press submitButton", "wait 2");
+			Assert.Contains(Selririx.Moefan.Data.Api.SerialCodeRegisterApiRequest.ErrorWordRegistered, Run("texts"));
+			Assert.Equal(presents + 1, TestServer.Host.State.Presents.Count(p => p.userId == ServerUser().id));
+		}
+
+		[Fact]
+		public void OptionsSaveTheVolumesOnTheDeviceAndChangeTheNickname()
+		{
+			Run("press optionButton", "wait 2");
+			var config = UnityEngine.Object.FindObjectOfType<Selririx.Moefan.Controllers.GameConfig.GameConfigController>();
+			// the BGM slider dragged down, the window closed
+			config.sliderBGM.value = config.sliderBGM.minValue;
+			Run("call GameConfigController.OnChangeVolumeBGM", "call GameConfigController.OnClose", "wait 2");
+			Assert.Equal(config.sliderBGM.minValue, new Selririx.Moefan.Data.Dao.GameConfigDao().Load().Get().VolumeBGM);
+
+			Run("press optionButton", "wait 2", "type nicknameField Hikari", "call GameConfigController.OnChangeNickname", "wait 2");
+			Assert.Contains("ニックネームの変更が完了しました。", Run("texts"));
+			Assert.Equal("Hikari", ServerUser().nickname);
+		}
+
+		[Fact]
+		public void HelpListsTheServersTipsAndShowsOneAndGoesBack()
+		{
+			Run("press optionButton", "wait 2", "call GameConfigController.OnOpenHelp", "wait 2");
+			var list = Run("texts");
+			Assert.Contains("categoryLabelPrefab(Clone): クエスト", list);
+			Assert.Contains("helpButtonPrefab(Clone): 魔鉱石の使い道", list);
+
+			// the last tip tapped, then back to the list
+			Run("press helpButtonPrefab(Clone)", "wait 1");
+			Assert.Contains("contentBodyText: 魔鉱石はガチャやコンティニューに使えます。", Run("texts"));
+			var help = UnityEngine.Object.FindObjectOfType<Selririx.Moefan.Controllers.GameConfig.HelpWindowController>();
+			Assert.True(help.contentViewAllObject.activeSelf);
+			Run("call HelpWindowController.OnBack", "wait 1");
+			Assert.False(help.contentViewAllObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheNoticesOpenInTheWebViewFromTheServerAndClose()
+		{
+			var shown = UnityEngine.Object.FindObjectsOfType<UniWebView>().Length;
+			Run("call GlobalMenuController.OnNoticeButtonDown", "wait 2");
+			var page = UnityEngine.Object.FindObjectsOfType<UniWebView>().Last();
+			Assert.Contains("精霊召喚開催中", page.html);
+			// the page's links go through the game
+			Assert.Contains("uniwebview://link?url=", page.html);
+
+			Run("call OverlayWebViewWindowController.OnClose", "wait 2");
+			Assert.True(page == null);
+			Assert.Equal(shown, UnityEngine.Object.FindObjectsOfType<UniWebView>().Length);
+		}
 	}
 }
