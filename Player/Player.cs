@@ -124,6 +124,7 @@ namespace Moefan.Player
 				new[] { "oshimusuSelectCommitButton", "OnSettingExec", "@Selririx.Moefan.Controllers.MonsterList.MonsterCatalogSelectLeaderController" } } },
 			{ "Selririx.Moefan.Controllers.Common.GlobalMenu.OptionController", new[] { new[] { "", "OnTap" } } },
 			{ "Selririx.Moefan.Controllers.GameConfig.HelpTextButton", new[] { new[] { "", "OnClick" } } },
+			{ "Selririx.Moefan.Controllers.Payment.PaymentItemController", new[] { new[] { "buyButton", "OnTap" } } },
 		};
 
 		static void WireClicks(Component component)

@@ -25,6 +25,8 @@ namespace Moefan.Tests
 		public void Dispose()
 		{
 			TestServer.Host.State.NewUserTutorialStatus = "Story1";
+			TestServer.Host.State.AllowPurchaseVerification(false);
+			GoogleIAB.TestReset();
 			EngineHost.Reset();
 		}
 
@@ -173,6 +175,42 @@ namespace Moefan.Tests
 			Run("call OverlayWebViewWindowController.OnClose", "wait 2");
 			Assert.True(page == null);
 			Assert.Equal(shown, UnityEngine.Object.FindObjectsOfType<UniWebView>().Length);
+		}
+
+		[Fact]
+		public void WithStonesShortTheGachaOffersPaymentWhereAnUnpaidPurchaseGrantsNothing()
+		{
+			var user = ServerUser();
+			user.wallet.freeStone = 0;
+			Restart();
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController.OnTap", "wait 1");
+			Assert.Contains("魔鉱石を購入しますか?", Run("texts"));
+
+			// the age check, then the item list
+			Run("press Yes", "wait 1");
+			Assert.Contains("あなたの年齢確認", Run("texts"));
+			Run("call PaymentAgeConfirmController.OnTap20toXX", "wait 3");
+			Assert.Contains("descriptionText: 魔鉱石10個", Run("texts"));
+
+			// the billing answers unpaid
+			Run("press buyButton", "wait 3");
+			Assert.Contains("購入に失敗しました。", Run("texts"));
+			Assert.Equal(0, ServerUser().wallet.stone + ServerUser().wallet.freeStone);
+		}
+
+		[Fact]
+		public void APaidAndVerifiedPurchaseCreditsItsStones()
+		{
+			Run("call GlobalMenuController.OnAddMagicalStoneButtonDown", "wait 1", "call PaymentAgeConfirmController.OnTap20toXX", "wait 3");
+			// the test's own allowance: the store takes the payment and the server verifies it
+			GoogleIAB.TestAllowNextPurchase();
+			TestServer.Host.State.AllowPurchaseVerification(true);
+			Run("press buyButton", "wait 3");
+			Assert.Contains("購入が完了しました。", Run("texts"));
+			// the last item of the list was bought
+			var coin = TestServer.Host.State.Seed.PaymentItems.Last().coin;
+			Assert.Equal(coin, ServerUser().wallet.stone);
+			Assert.Equal(coin, UserDataManager.Instance.CurrentUser.wallet.stone);
 		}
 	}
 }
