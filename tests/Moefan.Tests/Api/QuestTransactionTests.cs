@@ -13,7 +13,7 @@ namespace Moefan.Tests
 {
 	public class QuestTransactionTests
 	{
-		static QuestTransaction StartQuest(long questId, long userMonsterId)
+		internal static QuestTransaction StartQuest(long questId, long userMonsterId)
 		{
 			QuestTransaction transaction = null;
 			var request = new QuestTransactionStartApiRequest(questId, 0, new List<long> { userMonsterId }, new None<long>());

@@ -57,6 +57,9 @@ namespace Moefan.Tests
 			TutorialTests.TapUntil(() => Application.loadedLevelName == "DateResult");
 			Assert.Equal("DateResult", Application.loadedLevelName);
 			Assert.True(leader.loveExp > love);
+			// the result's gauges: the love level the server gave
+			Run("wait 10");
+			Assert.Contains("DateResult/loveLevelText: " + leader.currentLoveLevel.level, Run("texts"));
 		}
 
 		[Fact]
@@ -211,6 +214,27 @@ namespace Moefan.Tests
 			var coin = TestServer.Host.State.Seed.PaymentItems.Last().coin;
 			Assert.Equal(coin, ServerUser().wallet.stone);
 			Assert.Equal(coin, UserDataManager.Instance.CurrentUser.wallet.stone);
+		}
+
+		[Fact]
+		public void APurchasePaidButNotVerifiedIsRestoredWhenAQuestIsResumed()
+		{
+			// the store takes the payment, the server does not verify it yet: nothing credited, the purchase stays pending
+			Run("call GlobalMenuController.OnAddMagicalStoneButtonDown", "wait 1", "call PaymentAgeConfirmController.OnTap20toXX", "wait 3");
+			GoogleIAB.TestAllowNextPurchase();
+			Run("press buyButton", "wait 3");
+			Assert.Contains(Selririx.Moefan.Data.Api.AndroidPaymentFinishApiRequest.ErrorWordOrderVerifyFailed.Replace("\n", "\\n"), Run("texts"));
+			Assert.Equal(0, ServerUser().wallet.stone);
+
+			// the next start finds a quest to resume and restores the purchase first
+			QuestTransactionTests.StartQuest(101, TestServer.Host.State.UserMonstersOf(ServerUser()).First().id);
+			TestServer.Host.State.AllowPurchaseVerification(true);
+			EngineHost.Reset();
+			Host.Start(null);
+			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 30");
+			Assert.Contains("購入途中の情報が存在しますので、復元を開始します。", Run("texts"));
+			Run("press OK", "wait 5");
+			Assert.Equal(TestServer.Host.State.Seed.PaymentItems.Last().coin, ServerUser().wallet.stone);
 		}
 	}
 }
