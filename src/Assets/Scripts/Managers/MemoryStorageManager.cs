@@ -18,7 +18,7 @@ namespace Selririx.Moefan.Managers
 		public static class StorageKey
 		{
 			public static readonly string TitleCallVoiceId = "Title.TitleCallVoiceId";
-			public static readonly string QuestTransaction = "Battle.QuestTransaction";
+			public static readonly string QuestTransaction = "QuestTransaction";
 			public static readonly string QuestFinishResult = "BattleResult.QuestFinishResult";
 			public static readonly string SelectedArea = "QuestTop.SelectedArea";
 			public static readonly string SelectedQuest = "QuestTop.SelectedQuest";

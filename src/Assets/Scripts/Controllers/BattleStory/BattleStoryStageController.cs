@@ -25,7 +25,7 @@ namespace Selririx.Moefan.Controllers.BattleStory {
     StoryPlayerController storyPlayerController;
 
     void Start() {
-      var questTransaction = ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.Load<QuestTransaction>(MemoryStorageManager.StorageKey.QuestTransaction).GetOrException();
+      var questTransaction = ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.Load<QuestTransaction>("QuestTransaction").GetOrException();
       var planOption = ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.PopLoad<QuestResourceManager.StoryPlan>("StoryPlan");
       var plan = planOption.GetOrElse(new QuestResourceManager.StoryPlan(1, QuestResourceManager.StoryPlan.Type.QuestBegin));
       var gameObject = InstantiateAsChild(this.storyPlayerPrefab);

@@ -157,7 +157,7 @@ namespace Selririx.Moefan.Controllers.Battle {
                 transaction = result.Get();
             }
             else {
-                transaction = ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.Load<QuestTransaction>(MemoryStorageManager.StorageKey.QuestTransaction).GetOrException(null);
+                transaction = ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.Load<QuestTransaction>("QuestTransaction").GetOrException(null);
             }
         }
 
