@@ -165,7 +165,7 @@ namespace GameServer
 				gotUserExp = quest.userExp, gotMonsterExp = quest.monsterExp, gotGold = quest.gold, gotDatePoint = 1, gotGachaTicket = (object)null,
 				beforeUser = beforeUser, afterUser = u, beforeUserMonsters = beforeMonsters, afterUserMonsters = party,
 				treasureUserMonsters = treasures, helperUser = helper, openedArea = openedArea, openedQuests = opened,
-				beforeQuest = quest, afterQuest = opened.FirstOrDefault() ?? quest, missionUserMonsters = new object[0],
+				beforeQuest = quest, afterQuest = quest, missionUserMonsters = new object[0],
 				afterUserAreaKeys = s.AreaKeysOf(u)
 			});
 		}

@@ -84,6 +84,8 @@ namespace GameServer
 			Banners.Add(new Banner { id = 2, name = "お知らせ", priority = 2, category = "Home",
 				messages = "[{\"voiceId\":\"\",\"timeline\":\"\",\"body\":\"お知らせがあります\"}]", action = "WebView",
 				actionValue = "{\"name\":\"Notice\",\"id\":0,\"url\":\"webview/notice\"}", openTime = OpenTime, closeTime = CloseTime, hash = "h2" });
+			Banners.Add(new Banner { id = 3, name = "竜の洞窟", priority = 3, category = "Quest", messages = "", action = "Scene",
+				actionValue = "{\"name\":\"QuestTop\",\"id\":2,\"url\":\"\"}", openTime = OpenTime, closeTime = CloseTime, hash = "q3" });
 
 			Helps.Add(new Help { category = "クエスト", tips = new List<HelpTips> {
 				new HelpTips { title = "睦み点", body = "クエストには睦み点を使います。時間で回復します。" },

@@ -22,7 +22,7 @@ namespace Selririx.Moefan.Managers
 			public static readonly string QuestFinishResult = "BattleResult.QuestFinishResult";
 			public static readonly string SelectedArea = "QuestTop.SelectedArea";
 			public static readonly string SelectedQuest = "QuestTop.SelectedQuest";
-			public static readonly string StoryPlan = "BattleStory.StoryPlan";
+			public static readonly string StoryPlan = "StoryPlan";
 			public static readonly string StoryPlanNextScene = "BattleStory.StoryPlanNextScene";
 			public static readonly string HomeGreetingUserMonsterIdFromResult = "Home.HomeGreetingUserMonsterIdFromResult";
 			public static readonly string HelpCategory = "Help.HelpCategory";
