@@ -60,6 +60,23 @@ namespace Moefan.Tests
 			}
 		}
 
+		/// <summary>Taps on the result and the monsters got, until the helper's friend request is asked.</summary>
+		static void TapToFriendRequest()
+		{
+			for (int i = 0; i < 10 && !TutorialTests.Pressable("Yes"); i++) {
+				Run(TutorialTests.Pressable("nextStepButtons0") ? "press nextStepButtons0" : "call BattleResultController.OnTap", "wait 3");
+			}
+		}
+
+		/// <summary>The quest's end story, tapped through.</summary>
+		static void TapThroughStory()
+		{
+			for (int i = 0; i < 10 && TutorialTests.Shown<StoryPlayerController>(); i++) {
+				Run("call StoryPlayerController.PressedNext", "wait 1");
+			}
+			Run("wait 5");
+		}
+
 		[Fact]
 		public void QuestTopShowsTheAreasAndTheirQuestsAndAQuestOpensItsPreparation()
 		{
@@ -86,15 +103,19 @@ namespace Moefan.Tests
 			Assert.Equal(10100L, user.gold);
 			Assert.Equal(18, user.questPoint);
 			Assert.Contains("areaNameText: はじまりの森(ノーマル)森の入口", Run("texts"));
+
+			// one more: the same quest's preparation, after its end story
+			TapToFriendRequest();
+			Run("press No", "wait 2", "call BattleResultController.OnTap", "wait 3", "call BattleResultController.OnTouchOneMoreButton", "wait 8");
+			TapThroughStory();
+			Assert.Equal("QuestPreparation", Application.loadedLevelName);
 		}
 
 		[Fact]
 		public void TheResultSendsTheHelperAFriendRequestAndLeadsThroughTheQuestsEndStoryToQuestTop()
 		{
 			PlayToResult();
-			for (int i = 0; i < 10 && !TutorialTests.Pressable("Yes"); i++) {
-				Run(TutorialTests.Pressable("nextStepButtons0") ? "press nextStepButtons0" : "call BattleResultController.OnTap", "wait 3");
-			}
+			TapToFriendRequest();
 			Assert.Contains("ミナさんにフレンド申請しますか？", Run("texts"));
 			Run("press Yes", "wait 3");
 			var me = UserDataManager.Instance.CurrentUser.id;
@@ -102,10 +123,7 @@ namespace Moefan.Tests
 			Run("press OK", "wait 2", "call BattleResultController.OnTap", "wait 3", "call BattleResultController.OnTouchOtherQuestButton", "wait 8");
 			// the quest's end story, then the quest list with the next quest open
 			Assert.Equal("BattleStory", Application.loadedLevelName);
-			for (int i = 0; i < 10 && TutorialTests.Shown<StoryPlayerController>(); i++) {
-				Run("call StoryPlayerController.PressedNext", "wait 1");
-			}
-			Run("wait 5");
+			TapThroughStory();
 			Assert.Equal("QuestTop", Application.loadedLevelName);
 			Assert.Contains("questCellPrefab(Clone)/nameText: 森の小道", Run("texts"));
 		}
