@@ -62,7 +62,7 @@ namespace Moefan.Tests
 			return UnityEngine.Object.FindObjectOfType<T>() != null;
 		}
 
-		static bool Pressable(string name)
+		internal static bool Pressable(string name)
 		{
 			return UnityEngine.Object.FindObjectsOfType<Button>().Any(b => b.gameObject.name == name);
 		}
