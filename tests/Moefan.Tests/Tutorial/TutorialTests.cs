@@ -35,7 +35,7 @@ namespace Moefan.Tests
 			EngineHost.Reset();
 		}
 
-		static string Run(params string[] commands)
+		internal static string Run(params string[] commands)
 		{
 			var output = new StringWriter();
 			foreach (var command in commands) {
@@ -45,7 +45,7 @@ namespace Moefan.Tests
 		}
 
 		/// <summary>A new user signs up at the title; the server starts the user at that step of the tutorial.</summary>
-		static void SignUp(string step)
+		internal static void SignUp(string step)
 		{
 			TestServer.Host.State.NewUserTutorialStatus = step;
 			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 1",
@@ -57,7 +57,7 @@ namespace Moefan.Tests
 			return UserDataManager.Instance.CurrentUser.tutorialStatus;
 		}
 
-		static bool Shown<T>() where T : Component
+		internal static bool Shown<T>() where T : Component
 		{
 			return UnityEngine.Object.FindObjectOfType<T>() != null;
 		}
