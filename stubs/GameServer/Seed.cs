@@ -77,7 +77,7 @@ namespace GameServer
 
 			Gachas.Add(new Gacha { id = 1, name = "精霊召喚", description = "精霊たちを呼び出す",
 				tradePatternType = new GachaTradePatternType { method = "Stone", name = "魔鉱石", cost = 5, firstCost = 1 },
-				pool = new List<long> { 1, 2, 3, 4, 11, 12 } });
+				pool = new List<long> { 1, 2, 3, 4 } }); // elemental monsters only: the monster-get director shows no other element
 
 			Banners.Add(new Banner { id = 1, name = "精霊召喚", priority = 1, category = "Gacha", messages = "", action = "Scene",
 				actionValue = "{\"name\":\"Gacha\",\"id\":1,\"url\":\"\"}", openTime = OpenTime, closeTime = CloseTime, hash = "g1" });

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Moefan.Player;
+using Selririx.Moefan.Controllers.Album;
 using Selririx.Moefan.Controllers.Common.MonsterCell;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,9 +51,15 @@ namespace Moefan.Tests
 		/// <summary>A finished user at Home opens the monster menu and one of its screens.</summary>
 		static void OpenFromHome(string button)
 		{
-			TutorialTests.SignUp("Clear");
+			if (Application.loadedLevelName != "Home") {
+				TutorialTests.SignUp("Clear");
+			}
 			Assert.Equal("Home", Application.loadedLevelName);
 			TutorialTests.Run("call GlobalMenuController.OnMonsterButtonDown", "wait 1", "call SubCommandController." + button, "wait 8");
+			// the screen's first-time talk
+			for (int i = 0; i < 20 && TutorialTests.Shown<Selririx.Moefan.Controllers.Common.Story.StoryPlayerController>(); i++) {
+				TutorialTests.Run("call StoryPlayerController.PressedNext", "wait 1");
+			}
 		}
 
 		[Fact]
@@ -84,6 +91,94 @@ namespace Moefan.Tests
 			Assert.NotNull(Owned(2));
 			Assert.True(User().gold > 10000);
 			Assert.Equal(User().gold, Selririx.Moefan.Managers.UserDataManager.Instance.CurrentUser.gold);
+		}
+
+		/// <summary>On the enhancement screen: フレア as the base, 強化の精 as the material, then the confirmation
+		/// (before it, the server's gold set to that amount, if any).</summary>
+		static void Enhance(long? serverGold)
+		{
+			OpenFromHome("OnEnhancementButtonDown");
+			Assert.Equal("EnhancementMonster", Application.loadedLevelName);
+			TapCell(Owned(1));
+			TutorialTests.Run("call MonsterEnhancementController.OnChangeSacrifice", "wait 1");
+			TapCell(Owned(10));
+			if (serverGold.HasValue) {
+				User().gold = serverGold.Value;
+			}
+			TutorialTests.Run("call MonsterEnhancementController.OnCommitMaterial", "wait 1",
+				"call MonsterEnhancementController.OnEnhancementExec", "wait 1", "call EnhancementConfirmController.OnOk", "wait 5");
+		}
+
+		[Fact]
+		public void EnhancementFeedsAMaterialToTheBaseForGold()
+		{
+			Enhance(null);
+			var flare = Owned(1);
+			Assert.Null(Owned(10));
+			Assert.True(flare.exp > 0);
+			Assert.True(flare.level > 1);
+			Assert.True(User().gold < 10000);
+			Assert.Equal(User().gold, Selririx.Moefan.Managers.UserDataManager.Instance.CurrentUser.gold);
+		}
+
+		[Fact]
+		public void EvolutionTakesTheRecipesMaterialAndGoldAndShowsItsDirector()
+		{
+			TutorialTests.SignUp("Clear");
+			// フレア at its top level (recipe 1: フレア + 強化の精 + 1000 gold → monster 5); the next start logs in and loads the box
+			var flare = Owned(1);
+			var levels = TestServer.Host.State.Seed.ParameterOf(flare.monster).levels;
+			flare.level = levels.Last().level;
+			flare.exp = levels.Last().exp;
+			EngineHost.Reset();
+			Host.Start(null);
+			TutorialTests.Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 30");
+			OpenFromHome("OnEvolutionButtonDown");
+			Assert.Equal("EvolutionMonster", Application.loadedLevelName);
+
+			TapCell(flare);
+			TutorialTests.Run("call MonsterEvolutionConfirmController.OnEvolutionExec", "wait 1", "press Evolution", "wait 3");
+			Assert.Equal("EvolutionDirector", Application.loadedLevelName);
+			Assert.Null(Owned(1));
+			Assert.Null(Owned(10));
+			Assert.NotNull(Owned(5));
+			Assert.Equal(9000, User().gold);
+			// the director's end: a tap on the new monster's status
+			TutorialTests.Run("wait 10", "press nextStepButtons0", "wait 5");
+			Assert.Equal("EvolutionMonster", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void TheAlbumShowsTheCollectedMonstersAndTheirDetail()
+		{
+			OpenFromHome("OnAlbumButtonDown");
+			for (int i = 0; i < 20 && TutorialTests.Shown<Selririx.Moefan.Controllers.Common.Story.StoryPlayerController>(); i++) {
+				TutorialTests.Run("call StoryPlayerController.PressedNext", "wait 1");
+			}
+			var state = TestServer.Host.State;
+			var cells = UnityEngine.Object.FindObjectsOfType<AlbumMonsterCellController>();
+			Assert.Equal(state.Seed.Monsters.Values.Count(m => m.category != "Enemy"), cells.Length);
+			// the four monsters a new user owns are marked collected and counted
+			Assert.Equal(new long[] { 1, 2, 3, 10 }, cells.Where(c => c.IsOwned).Select(c => c.WrappedUserMonster.Monster.id).OrderBy(id => id));
+			Assert.Contains("gotCount: 4", TutorialTests.Run("texts"));
+
+			// a cell's detail, closed again
+			cells.First(c => c.WrappedUserMonster.Monster.id == 2).OnCellTap();
+			TutorialTests.Run("wait 1");
+			Assert.True(TutorialTests.Shown<UserMonsterDetailWindowController>());
+			TutorialTests.Run("call UserMonsterDetailWindowController.OnCloseButton", "wait 1", "call AlbumMonsterController.OnCloseButton", "wait 1");
+			Assert.False(TutorialTests.Shown<AlbumMonsterController>());
+		}
+
+		[Fact]
+		public void EnhancementWithTheGoldSpentElsewhereShowsTheShortageAndKeepsTheMonsters()
+		{
+			// the screen still shows 10,000 gold; the server has less than the cost
+			Enhance(10);
+			Assert.Contains("所持金が足りません。", TutorialTests.Run("texts"));
+			Assert.NotNull(Owned(10));
+			Assert.Equal(1, Owned(1).level);
+			Assert.Equal(10, User().gold);
 		}
 	}
 }
