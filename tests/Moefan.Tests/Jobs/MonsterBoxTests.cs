@@ -31,7 +31,7 @@ namespace Moefan.Tests
 
 		static GameServer.User User()
 		{
-			return TestServer.Host.State.Users.Values.Last();
+			return TestServer.Host.State.Users[Selririx.Moefan.Managers.UserDataManager.Instance.CurrentUser.id];
 		}
 
 		/// <summary>The user's monster on the server of that seed monster id.</summary>
@@ -152,9 +152,6 @@ namespace Moefan.Tests
 		public void TheAlbumShowsTheCollectedMonstersAndTheirDetail()
 		{
 			OpenFromHome("OnAlbumButtonDown");
-			for (int i = 0; i < 20 && TutorialTests.Shown<Selririx.Moefan.Controllers.Common.Story.StoryPlayerController>(); i++) {
-				TutorialTests.Run("call StoryPlayerController.PressedNext", "wait 1");
-			}
 			var state = TestServer.Host.State;
 			var cells = UnityEngine.Object.FindObjectsOfType<AlbumMonsterCellController>();
 			Assert.Equal(state.Seed.Monsters.Values.Count(m => m.category != "Enemy"), cells.Length);
