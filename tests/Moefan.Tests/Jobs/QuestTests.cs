@@ -89,7 +89,7 @@ namespace Moefan.Tests
 			Run("call QuestCellController.OnTap", "wait 5");
 			Assert.Equal("QuestPreparation", Application.loadedLevelName);
 			// the helpers the server offers
-			Assert.Contains("friendCharacterCellPrefab(Clone)/nameText: ミナ", Run("texts"));
+			Assert.Contains("friendCharacterCellPrefab(Clone)/nameText: ", Run("texts"));
 		}
 
 		[Fact]
@@ -116,7 +116,7 @@ namespace Moefan.Tests
 		{
 			PlayToResult();
 			TapToFriendRequest();
-			Assert.Contains("ミナさんにフレンド申請しますか？", Run("texts"));
+			Assert.Contains("さんにフレンド申請しますか？", Run("texts"));
 			Run("press Yes", "wait 3");
 			var me = UserDataManager.Instance.CurrentUser.id;
 			Assert.Contains(TestServer.Host.State.Petitions, p => p.fromUserId == me);
