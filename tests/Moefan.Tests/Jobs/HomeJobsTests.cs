@@ -9,30 +9,18 @@ using Xunit;
 namespace Moefan.Tests
 {
 	/// <summary>The jobs a user whose tutorial is finished does from Home, tapped through the Player.</summary>
-	public class HomeJobsTests : IDisposable
+	public class HomeJobsTests : PlayerTests
 	{
 		public HomeJobsTests()
 		{
-			// a device with nothing saved yet
-			EngineHost.Reset();
-			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
-				Directory.Delete(dir, true);
-			}
-			Host.Start(null);
 			TutorialTests.SignUp("Clear");
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			TestServer.Host.State.NewUserTutorialStatus = "Story1";
 			TestServer.Host.State.AllowPurchaseVerification(false);
 			GoogleIAB.TestReset();
-			EngineHost.Reset();
-		}
-
-		static string Run(params string[] commands)
-		{
-			return TutorialTests.Run(commands);
+			base.Dispose();
 		}
 
 		static GameServer.User ServerUser()

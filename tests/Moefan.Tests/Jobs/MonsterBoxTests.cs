@@ -11,24 +11,8 @@ using Xunit;
 namespace Moefan.Tests
 {
 	/// <summary>The monster box jobs from Home, as a user whose tutorial is finished plays them from the Player.</summary>
-	public class MonsterBoxTests : IDisposable
+	public class MonsterBoxTests : PlayerTests
 	{
-		public MonsterBoxTests()
-		{
-			// a device with nothing saved yet
-			EngineHost.Reset();
-			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
-				Directory.Delete(dir, true);
-			}
-			Host.Start(null);
-		}
-
-		public void Dispose()
-		{
-			TestServer.Host.State.NewUserTutorialStatus = "Story1";
-			EngineHost.Reset();
-		}
-
 		static GameServer.User User()
 		{
 			return TestServer.Host.State.Users[Selririx.Moefan.Managers.UserDataManager.Instance.CurrentUser.id];

@@ -12,27 +12,11 @@ using Xunit;
 namespace Moefan.Tests
 {
 	/// <summary>The quest loop of a user past the tutorial, played from the Player: Home, QuestTop, QuestPreparation, Battle, BattleResult.</summary>
-	public class QuestTests : IDisposable
+	public class QuestTests : PlayerTests
 	{
 		public QuestTests()
 		{
-			EngineHost.Reset();
-			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
-				Directory.Delete(dir, true);
-			}
-			Host.Start(null);
 			TutorialTests.SignUp("Clear");
-		}
-
-		public void Dispose()
-		{
-			TestServer.Host.State.NewUserTutorialStatus = "Story1";
-			EngineHost.Reset();
-		}
-
-		static string Run(params string[] commands)
-		{
-			return TutorialTests.Run(commands);
 		}
 
 		static GameServer.User ServerUser()

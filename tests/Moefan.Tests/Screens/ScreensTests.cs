@@ -8,33 +8,9 @@ using Xunit;
 namespace Moefan.Tests
 {
 	/// <summary>The start as a person plays it: the Player's scenes, frames and typed commands.</summary>
-	public class ScreensTests : IDisposable
+	public class ScreensTests : PlayerTests
 	{
 		static readonly string AccountFile = Path.Combine(TestEnvironment.DataPath, "DAT", "Db", "Account.dat");
-
-		public ScreensTests()
-		{
-			// a device with nothing saved yet
-			EngineHost.Reset();
-			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
-				Directory.Delete(dir, true);
-			}
-			Host.Start(null);
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-		}
-
-		static string Run(params string[] commands)
-		{
-			var output = new StringWriter();
-			foreach (var command in commands) {
-				Host.Execute(command, output);
-			}
-			return output.ToString();
-		}
 
 		/// <summary>Title shown and tapped: the account-create popup is open.</summary>
 		static void OpenSignUp()

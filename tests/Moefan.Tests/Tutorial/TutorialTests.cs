@@ -17,33 +17,8 @@ using Xunit;
 namespace Moefan.Tests
 {
 	/// <summary>The tutorial as a new user plays it from the Player, on the data files in src/Resources/Jsons/Tutorial.</summary>
-	public class TutorialTests : IDisposable
+	public class TutorialTests : PlayerTests
 	{
-		public TutorialTests()
-		{
-			// a device with nothing saved yet
-			EngineHost.Reset();
-			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
-				Directory.Delete(dir, true);
-			}
-			Host.Start(null);
-		}
-
-		public void Dispose()
-		{
-			TestServer.Host.State.NewUserTutorialStatus = "Story1";
-			EngineHost.Reset();
-		}
-
-		internal static string Run(params string[] commands)
-		{
-			var output = new StringWriter();
-			foreach (var command in commands) {
-				Host.Execute(command, output);
-			}
-			return output.ToString();
-		}
-
 		/// <summary>A new user signs up at the title; the server starts the user at that step of the tutorial.</summary>
 		internal static void SignUp(string step)
 		{

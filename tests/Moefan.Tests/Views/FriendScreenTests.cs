@@ -9,31 +9,8 @@ using Xunit;
 namespace Moefan.Tests
 {
 	/// <summary>The Friend screen as a person plays it: a received petition approved from its tab.</summary>
-	public class FriendScreenTests : IDisposable
+	public class FriendScreenTests : PlayerTests
 	{
-		public FriendScreenTests()
-		{
-			EngineHost.Reset();
-			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
-				Directory.Delete(dir, true);
-			}
-			Host.Start(null);
-		}
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-		}
-
-		static string Run(params string[] commands)
-		{
-			var output = new StringWriter();
-			foreach (var command in commands) {
-				Host.Execute(command, output);
-			}
-			return output.ToString();
-		}
-
 		[Fact]
 		public void AReceivedPetitionApprovedFromItsTabMakesAFriend()
 		{

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using Moefan.Player;
+using UnityEngine;
+
+namespace Moefan.Tests
+{
+	/// <summary>Tests that play the game through the Player, each on a device with nothing saved yet.</summary>
+	public abstract class PlayerTests : IDisposable
+	{
+		protected PlayerTests()
+		{
+			EngineHost.Reset();
+			foreach (var dir in Directory.GetDirectories(TestEnvironment.DataPath)) {
+				Directory.Delete(dir, true);
+			}
+			Host.Start(null);
+		}
+
+		public virtual void Dispose()
+		{
+			TestServer.Host.State.NewUserTutorialStatus = "Story1";
+			EngineHost.Reset();
+		}
+
+		/// <summary>Typed commands, as a person types them; what the Player printed.</summary>
+		internal static string Run(params string[] commands)
+		{
+			var output = new StringWriter();
+			foreach (var command in commands) {
+				Host.Execute(command, output);
+			}
+			return output.ToString();
+		}
+	}
+}
