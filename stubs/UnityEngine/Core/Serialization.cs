@@ -292,7 +292,7 @@ namespace UnityEngine
 				return Child(name, owner);
 			}
 			if (typeof(Component).IsAssignableFrom(type)) {
-				// the game's own components (controllers, managers) and cameras are looked up in the scene, or, for a
+				// the game's own components (controllers, managers) and cameras are looked up in the scene's own build, or, for a
 				// prefab (which cannot hold scene objects), in its own tree; engine parts such as a Text or a
 				// RectTransform belong to the object that holds the field
 				if (sceneInstance && (type.Assembly != typeof(Object).Assembly || type == typeof(Camera))) {
@@ -303,9 +303,10 @@ namespace UnityEngine
 							}
 						}
 					} else {
+						// a scene file links only its own objects: not those kept from an earlier scene, nor prefab copies
 						foreach (GameObject go in GameObject.SceneObjects()) {
 							Component found = go.GetComponent(type, false);
-							if ((object)found != null && Shared(found, owner)) {
+							if ((object)found != null && (object)go.prefabRoot == null && !go.transform.root.gameObject.keptOnLoad && Shared(found, owner)) {
 								return found;
 							}
 						}

@@ -12,11 +12,10 @@ namespace Moefan.Tests
 	{
 		static readonly string AccountFile = Path.Combine(TestEnvironment.DataPath, "DAT", "Db", "Account.dat");
 
-		/// <summary>Title shown and tapped: the account-create popup is open.</summary>
+		/// <summary>From the Player's start through Boot, the Title shown and tapped: the account-create popup is open.</summary>
 		static void OpenSignUp()
 		{
-			var server = TestServer.Host;
-			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 1");
+			Run("scene Boot", "wait 8", "call TitleController.OnMouseDown", "wait 1");
 			Assert.Contains("ユーザー登録", Run("texts"));
 		}
 

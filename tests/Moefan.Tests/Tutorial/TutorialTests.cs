@@ -19,11 +19,11 @@ namespace Moefan.Tests
 	/// <summary>The tutorial as a new user plays it from the Player, on the data files in src/Resources/Jsons/Tutorial.</summary>
 	public class TutorialTests : PlayerTests
 	{
-		/// <summary>A new user signs up at the title; the server starts the user at that step of the tutorial.</summary>
+		/// <summary>A new user signs up at the title, from the Player's start through Boot; the server starts the user at that step of the tutorial.</summary>
 		internal static void SignUp(string step)
 		{
 			TestServer.Host.State.NewUserTutorialStatus = step;
-			Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 1",
+			Run("scene Boot", "wait 8", "call TitleController.OnMouseDown", "wait 1",
 				"type nickname Sora", "press agreementToggle", "press OK", "wait 30");
 		}
 
