@@ -29,6 +29,16 @@ namespace Moefan.Tests
 		}
 
 		[Fact]
+		public void HomeGreetsWithTheLoginBonusLineThenTheLeadersGreeting()
+		{
+			// the notices, then the day's login bonus with its line in the talk balloon
+			Run("call OverlayWebViewWindowController.OnClose", "wait 2");
+			Assert.Contains("talkBalloonController/talk: 今日もログインありがとう！", Run("texts"));
+			Run("call LoginBonusController.OnCloseButton", "wait 2");
+			Assert.Contains("talkBalloonController/talk: おかえりなさい、", Run("texts"));
+		}
+
+		[Fact]
 		public void ADateSpendsADatePointAndRaisesTheMonstersLove()
 		{
 			Assert.Equal("Home", Application.loadedLevelName);
