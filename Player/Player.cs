@@ -342,14 +342,12 @@ namespace Moefan.Player
 				var p = parameters[i].ParameterType;
 				values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
 			}
-			try {
+			Invoke(() => {
 				var result = method.Invoke(target, values);
 				if (result is IEnumerator) {
 					((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
 				}
-			} catch (TargetInvocationException e) {
-				Debug.LogException(e.InnerException);
-			}
+			});
 		}
 
 		/// <summary>A tap on the active button (or toggle) whose object has that name.</summary>
@@ -378,13 +376,18 @@ namespace Moefan.Player
 			Invoke(() => field.text = text);
 		}
 
+		/// <summary>A typed tap: runs inside a frame, as a touch does in Unity (its end-of-frame work after it).</summary>
 		static void Invoke(Action action)
 		{
-			try {
-				action();
-			} catch (Exception e) {
-				Debug.LogException(e);
-			}
+			EngineHost.Tap(() => {
+				try {
+					action();
+				} catch (TargetInvocationException e) {
+					Debug.LogException(e.InnerException);
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
+			});
 		}
 
 		static IEnumerable<T> Active<T>() where T : Component

@@ -41,6 +41,14 @@ namespace UnityEngine
 			PlayerLoop.Frame();
 		}
 
+		// a tap (a touch on a button, a typed value): one frame in which the action runs after the Updates, as the event
+		// system's, so that the frame's coroutines and end-of-frame work follow it
+		public static void Tap(Action action)
+		{
+			PlayerLoop.tap = action;
+			Step();
+		}
+
 		// frames until that much simulated time has passed
 		public static void Run(float seconds)
 		{

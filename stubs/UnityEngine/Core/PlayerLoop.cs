@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: Awake/OnEnable on activation, Start before the first Update, Update, coroutines, Destroy at the end of the frame.
+// Stand-in for Unity's player loop: Awake/OnEnable on activation, Start before the first Update, Update, the host's tap, coroutines, Destroy at the end of the frame.
 using System;
 using System.Collections.Generic;
 
@@ -16,10 +16,14 @@ namespace UnityEngine
 
 		internal static bool inFrame;
 
+		// the host's tap for the next frame: run after the Updates, as the event system's, before the frame's coroutines
+		internal static Action tap;
+
 		internal static void Reset()
 		{
 			pendingDestroys.Clear();
 			inFrame = false;
+			tap = null;
 		}
 
 		// a component was added: Awake and OnEnable if its object is active
@@ -210,6 +214,11 @@ namespace UnityEngine
 					if (mb.started && Runs(mb)) {
 						Messages.Call(mb, "Update");
 					}
+				}
+				if (tap != null) {
+					Action action = tap;
+					tap = null;
+					action();
 				}
 				Coroutines.Resume(false);
 				Coroutines.Resume(true);
