@@ -288,6 +288,9 @@ namespace Moefan.Player
 				var nameAndText = rest.Split(new[] { ' ' }, 2);
 				TypeText(nameAndText[0], nameAndText.Length > 1 ? nameAndText[1] : "", output);
 				break;
+			case "tap":
+				EngineHost.Tap(null);
+				break;
 			case "texts":
 				foreach (var text in Active<Text>()) {
 					output.WriteLine(PathOf(text.transform) + ": " + (text.text ?? "").Replace("\n", "\\n"));
@@ -296,7 +299,7 @@ namespace Moefan.Player
 			case "quit":
 				return false;
 			default:
-				output.WriteLine("commands: scene NAME, wait SECONDS, call TYPE.METHOD [ARGS], press NAME, type NAME TEXT, texts, quit");
+				output.WriteLine("commands: scene NAME, wait SECONDS, call TYPE.METHOD [ARGS], press NAME, type NAME TEXT, tap, texts, quit");
 				break;
 			}
 			return true;

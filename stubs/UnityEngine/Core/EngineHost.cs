@@ -42,10 +42,12 @@ namespace UnityEngine
 		}
 
 		// a tap (a touch on a button, a typed value): one frame in which the action runs after the Updates, as the event
-		// system's, so that the frame's coroutines and end-of-frame work follow it
+		// system's, so that the frame's coroutines and end-of-frame work follow it; no action: a touch on the screen
+		// outside any button, a MouseDown in that frame's OnGUI pass
 		public static void Tap(Action action)
 		{
 			PlayerLoop.tap = action;
+			PlayerLoop.touch = action == null;
 			Step();
 		}
 

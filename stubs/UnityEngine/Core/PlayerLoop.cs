@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: Awake/OnEnable on activation, Start before the first Update, Update, the host's tap, coroutines, Destroy at the end of the frame.
+// Stand-in for Unity's player loop: Awake/OnEnable on activation, Start before the first Update, Update, the host's tap, coroutines, OnGUI, Destroy at the end of the frame.
 using System;
 using System.Collections.Generic;
 
@@ -16,14 +16,17 @@ namespace UnityEngine
 
 		internal static bool inFrame;
 
-		// the host's tap for the next frame: run after the Updates, as the event system's, before the frame's coroutines
+		// the host's tap for the next frame: run after the Updates, as the event system's, before the frame's coroutines;
+		// a touch on the screen outside any button is seen by the frame's OnGUI pass
 		internal static Action tap;
+		internal static bool touch;
 
 		internal static void Reset()
 		{
 			pendingDestroys.Clear();
 			inFrame = false;
 			tap = null;
+			touch = false;
 		}
 
 		// a component was added: Awake and OnEnable if its object is active
@@ -221,6 +224,16 @@ namespace UnityEngine
 					action();
 				}
 				Coroutines.Resume(false);
+				// the OnGUI pass (nothing drawn): a MouseDown for the host's touch, else a Repaint
+				Event.pass = new Event();
+				Event.pass.type = touch ? EventType.MouseDown : EventType.Repaint;
+				touch = false;
+				foreach (MonoBehaviour mb in running) {
+					if (mb.started && Runs(mb)) {
+						Messages.Call(mb, "OnGUI");
+					}
+				}
+				Event.pass = null;
 				Coroutines.Resume(true);
 				foreach (PendingDestroy p in new List<PendingDestroy>(pendingDestroys)) {
 					if (p.time <= Time.clock + 1E-06) {

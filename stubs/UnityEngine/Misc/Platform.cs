@@ -12,14 +12,16 @@ namespace UnityEngine
 		Repaint = 7
 	}
 
-	// the current GUI event; no OnGUI pass runs here, so it is a layout event
+	// the current GUI event: that of the OnGUI pass running (Repaint, or MouseDown for the host's touch), else a layout event
 	public class Event
 	{
+		internal static Event pass;
+
 		public EventType type = EventType.Layout;
 
 		public static Event current
 		{
-			get { return new Event(); }
+			get { return pass ?? new Event(); }
 		}
 	}
 

@@ -58,6 +58,10 @@ namespace Moefan.Tests
 			// the result's gauges: the love level the server gave
 			Run("wait 10");
 			Assert.Contains("DateResult/loveLevelText: " + leader.currentLoveLevel.level, Run("texts"));
+			// a tap on the screen goes back to the date's top, one date point less
+			Run("tap", "wait 5");
+			Assert.Equal("DateTop", Application.loadedLevelName);
+			Assert.Contains("DateTop/datePointText: あと4回", Run("texts"));
 		}
 
 		[Fact]
