@@ -41,13 +41,10 @@ namespace UnityEngine
 			return name + " (" + GetType().FullName + ")";
 		}
 
+		// the same object: a destroyed one equals null only through ==, so lists and dictionaries still find it
 		public override bool Equals(object other)
 		{
-			Object o = other as Object;
-			if (o == null && other != null) {
-				return false;
-			}
-			return this == o;
+			return ReferenceEquals(this, other);
 		}
 
 		public override int GetHashCode()

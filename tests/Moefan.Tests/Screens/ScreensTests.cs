@@ -15,6 +15,7 @@ namespace Moefan.Tests
 		/// <summary>From the Player's start through Boot, the Title shown and tapped: the account-create popup is open.</summary>
 		static void OpenSignUp()
 		{
+			var server = TestServer.Host;
 			Run("scene Boot", "wait 8", "call TitleController.OnMouseDown", "wait 1");
 			Assert.Contains("ユーザー登録", Run("texts"));
 		}
