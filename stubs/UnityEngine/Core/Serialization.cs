@@ -289,7 +289,8 @@ namespace UnityEngine
 		static object Make(Type type, string name, Component owner, bool sceneInstance)
 		{
 			if (type == typeof(GameObject)) {
-				return Child(name, owner);
+				// a prefab (the fields this code instantiates are named so) is an asset, never a part the owner may destroy
+				return name.EndsWith("prefab", StringComparison.OrdinalIgnoreCase) ? NewObject(name, true) : Child(name, owner);
 			}
 			if (typeof(Component).IsAssignableFrom(type)) {
 				// the game's own components (controllers, managers) and cameras are looked up in the scene's own build, or, for a

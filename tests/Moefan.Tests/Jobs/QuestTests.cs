@@ -70,6 +70,9 @@ namespace Moefan.Tests
 			Assert.Contains("areaCellPrefab(Clone)/nameText: はじまりの森", Run("texts"));
 			Run("call AreaCellController.OnTap", "wait 3");
 			Assert.Contains("questCellPrefab(Clone)/nameText: 森の入口", Run("texts"));
+			// the normal quests' button draws the list again, each quest once
+			Run("call QuestTopController.OnNormalQuestButton", "wait 3");
+			Assert.Single(Run("texts").Split('\n'), l => l.Contains("questCellPrefab(Clone)/nameText: 森の入口"));
 			Run("call QuestCellController.OnTap", "wait 5");
 			Assert.Equal("QuestPreparation", Application.loadedLevelName);
 			// the helpers the server offers
