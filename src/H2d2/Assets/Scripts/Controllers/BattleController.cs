@@ -639,7 +639,6 @@ namespace Selririx.Moefan.Controllers.Battle {
         }
 
         public IEnumerator DisappearPartsForGameClear() {
-            SceneSelririxMonoBehaviour<BattleEffectManager>.Instance.DestoryEffect();
             battleWaveController.SetWaveDisplayFlagActive(false, Color.white);
             battleSystemController.Disappear();
             battleWaveController.GetBossLifeGauge().FadeOut();
