@@ -174,6 +174,26 @@ namespace Moefan.Tests
         }
 
         [Fact]
+        public void AChainedAttackAndHealGetTheChainBonus()
+        {
+            EngineHost.Reset();
+            // attack 15: the attack's random spread (attack/16) is 0
+            var attacker = Player("Fire", 1000, 15, 0, NewSkill("Attack", "Other", 0, 0));
+            var healer = new PlayerBattleMonster(new WrappedUserMonster(NewUserMonster(2, "Water", 1000, 15, 15, 0, NewSkill("Heal", "Self", 0, 0)), OneLevel()));
+            var playerTeam = new PlayerMonsterTeam(new List<PlayerBattleMonster> { attacker, healer });
+            var battle = new BattleService(playerTeam, EnemyTeam(Enemy(11, "Fire", 100000, 1000, 0)));
+            var chain = new ChainSkill(new Rate());
+            chain.SetChain(3);
+
+            // the third skill of a chain: +20%
+            var attack = Run(battle, attacker.SkillAttack(attacker.Skills[0], null, chain)).ActionDetails[0];
+            Assert.Equal(Rate.toRate(20).Value, attack.AbilityParameter.Bonus.Value);
+            Assert.Equal(Expected(attack.AttackResult.DamageDetails[0], 18, 0, new Rate()), attack.AttackResult.DamageDetails[0].FinalDamage);
+            var heal = Run(battle, healer.SkillAttack(healer.Skills[0], null, chain)).ActionDetails[0];
+            Assert.Equal(Rate.toRate(20).Value, heal.AbilityParameter.Bonus.Value);
+        }
+
+        [Fact]
         public void ExtraStatusIsAppliedRefusedWhenDuplicateAndWearsOff()
         {
             EngineHost.Reset();

@@ -77,6 +77,23 @@ namespace Moefan.Tests
 			Assert.Equal(User().gold, Selririx.Moefan.Managers.UserDataManager.Instance.CurrentUser.gold);
 		}
 
+		[Fact]
+		public void ASortOfTheBoxKeepsEveryCellInTheNewOrder()
+		{
+			OpenFromHome("OnMonsterListButtonDown");
+			var list = UnityEngine.Object.FindObjectsOfType<Selririx.Moefan.Controllers.Common.UserMonsterListController>().Single();
+			var count = TestServer.Host.State.UserMonstersOf(User()).Count();
+			foreach (var kind in new[] { "Rarity", "Level" }) {
+				TutorialTests.Run("call MonsterList" + kind + "SortController.OnTap", "wait 3");
+				// the sorted monsters' cells, each once, in the grid in that order
+				Assert.Equal(list.UserMonsters.Select(m => m.UserMonster.id), list.Cells.Select(c => c.WrappedUserMonster.UserMonster.id));
+				Assert.Equal(count, list.Cells.Count);
+				var places = list.Cells.Select(c => c.transform.GetSiblingIndex()).ToList();
+				Assert.Equal(places.OrderBy(i => i), places);
+				Assert.All(list.Cells, c => Assert.Same(list.monsterCellGridObject.transform, c.transform.parent));
+			}
+		}
+
 		/// <summary>On the enhancement screen: フレア as the base, 強化の精 as the material, then the confirmation
 		/// (before it, the server's gold set to that amount, if any).</summary>
 		static void Enhance(long? serverGold)

@@ -38,6 +38,9 @@ namespace Moefan.Tests
 			Run("call UserMonsterCellController.OnTap", "wait 3", "call QuestPreparationConfirmController.OnMemberSelect", "wait 3",
 				"call UserMonsterCellController.OnTap", "wait 1", "call QuestPreparationMemberSelectController.OnMemberSelectCommit", "wait 2",
 				"call QuestPreparationConfirmController.OnBattleStart", "wait 10");
+			// the quest's begin story, not read yet, before its battle
+			Assert.Contains("森の入口へ向かいましょう。", Run("texts"));
+			TapThroughStory();
 			Assert.Equal("Battle", Application.loadedLevelName);
 			for (int i = 0; i < 60 && Application.loadedLevelName != "BattleResult"; i++) {
 				Run("wait 5");
@@ -87,6 +90,8 @@ namespace Moefan.Tests
 			Assert.Equal(10100L, user.gold);
 			Assert.Equal(18, user.questPoint);
 			Assert.Contains("areaNameText: はじまりの森(ノーマル)森の入口", Run("texts"));
+			// the leader's exp gauge runs up to the level the server gave it
+			Assert.Contains("characterLabelPrefab(Clone)/levelText: 2", Run("wait 10", "texts"));
 
 			// one more: the same quest's preparation, after its end story
 			TapToFriendRequest();

@@ -123,9 +123,9 @@ namespace Moefan.Tests
 			Assert.True(Shown<FriendGridController>());
 			Run("call UserMonsterCellController.OnTap", "wait 1");
 
-			// the team screen's talks and buttons, the third battle, its result, Home2's talk
+			// the team screen's talks and buttons, the quest's begin story, the third battle, its result, Home2's talk
 			var scenes = TapUntil(() => Application.loadedLevelName == "Home" && Shown<StoryPlayerController>());
-			Assert.Equal(new[] { "QuestPreparation", "Load", "Battle", "BattleResult", "Home" }, scenes);
+			Assert.Equal(new[] { "QuestPreparation", "Load", "BattleStory", "Battle", "BattleResult", "Home" }, scenes);
 			Assert.Equal(User.TutorialStatus.Home2, Status());
 		}
 

@@ -95,8 +95,8 @@ namespace Selririx.Moefan.Controllers.Common
 				totalAddedRateFloat += addRateFloat;
 				long previousTotalAddedRateLong = totalAddedRateLong;
 				
-				long addRateLong = (long) addRateFloat;
 				totalAddedRateLong = (long) totalAddedRateFloat;
+				long addRateLong = totalAddedRateLong - previousTotalAddedRateLong;
 				if (totalAddedRateLong > totalRateLong)
 				{
 					addRateLong = totalRateLong - previousTotalAddedRateLong;

@@ -248,13 +248,14 @@ namespace Selririx.Moefan.Controllers.Common
             }
 
             foreach (Transform t in monsterCellGridObject.transform) {
-                Destroy (t.gameObject);
+                if (!sortedCells.Exists (c => c.transform == t))
+                    Destroy (t.gameObject);
             }
 
             int count = 0;
+            Cells.Clear ();
             foreach (var c in sortedCells) {
-                GameObject cell = Instantiate(gridCellPrefab) as GameObject;
-                cell.transform.SetParent (monsterCellGridObject.transform, false);
+                c.transform.SetAsLastSibling ();
                 ApplyCurrentInfoType (c);
                 lock (lockObject) {
                     Cells.Add (c);

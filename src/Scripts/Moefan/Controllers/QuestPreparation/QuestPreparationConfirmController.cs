@@ -144,7 +144,16 @@ namespace Selririx.Moefan.Controllers.QuestPreparation
 					ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.Renew (questTransaction.user);
 
 					new TeamOrgnaizationDao ().Save (area.id, quest.level, details);
-					ApplicationSelririxMonoBehaviour<SceneManager>.Instance.LoadWithProgress (SceneNames.Battle);
+					var storyPlan = new QuestResourceManager.StoryPlan (quest.id, QuestResourceManager.StoryPlan.Type.QuestBegin);
+					var storyReadDao = new StoryReadDao ();
+					var nextScene = SceneNames.Battle;
+					if (ApplicationSelririxMonoBehaviour<QuestResourceManager>.Instance.IsScenarioExist (storyPlan) &&
+						!storyReadDao.IsReadByIdAndType (storyPlan.questId, storyPlan.type.ToString ())) {
+						ApplicationSelririxMonoBehaviour<MemoryStorageManager>.Instance.Save (MemoryStorageManager.StorageKey.StoryPlan, storyPlan);
+						storyReadDao.Save (storyPlan.questId, storyPlan.type.ToString ());
+						nextScene = SceneNames.BattleStory;
+					}
+					ApplicationSelririxMonoBehaviour<SceneManager>.Instance.LoadWithProgress (nextScene);
 				}, null, null);
 			apiRequest.Send ();
 		}

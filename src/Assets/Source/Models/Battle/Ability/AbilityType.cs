@@ -11,11 +11,11 @@ namespace Selririx.Moefan.Models.Battle.Ability
 		Heal,
 		DispelBuff,
 		DispelDebuff,
-		ATK,
 		ATK_MAGIC,
 		DEF,
 		DEF_MAGIC,
-		HP,
 		MP,
+		ATK = Attack,
+		HP = Heal,
 	}
 }

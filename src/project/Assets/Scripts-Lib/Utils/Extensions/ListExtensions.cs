@@ -48,11 +48,6 @@ namespace Selririx.Moefan.Utils.Extensions
             return list.Map<T, float>(value => mapper(value).Value);
         }
 
-        public static List<bool> Map<T>(this List<T> list, Func<T, WrappedBool> mapper)
-        {
-            return list.Map<T, bool>(value => mapper(value).Value);
-        }
-
         public static Option<T> FindOption<T>(this List<T> list, Func<T, bool> filter)
         {
             foreach (T value in list)

@@ -14,11 +14,6 @@ namespace Selririx.Moefan.Utils.Extensions
             return child;
         }
 
-        public static void AppendChild(this Transform parent, GameObject child, bool worldPositionStays = false)
-        {
-            child.transform.SetParent(parent, worldPositionStays);
-        }
-
         public static void AppendChild(this Transform parent, Transform child, bool worldPositionStays = false)
         {
             child.SetParent(parent, worldPositionStays);

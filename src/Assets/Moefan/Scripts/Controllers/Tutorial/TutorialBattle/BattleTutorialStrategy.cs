@@ -11,6 +11,7 @@ using Selririx.Moefan.Utils.Extensions;
 using Selririx.Moefan.Views.Battle;
 using JsonFx.Json;
 using UnityEngine;
+using UnityEngine.UI;
 using TutorialStatus = Selririx.Moefan.Models.Entities.User.TutorialStatus;
 
 namespace Selririx.Moefan.Controllers.Tutorial.Battle
@@ -216,6 +217,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.Battle
             limitedTapOverlayController.ShowArrowPosition = ArrowPosition.None;
             limitedTapOverlayController.ShowBlackBoard = showBlackBoard;
             limitedTapOverlayController.Show(obj);
+            limitedTapOverlayObj.GetComponentInChildren<GraphicRaycaster>().enabled = !ignoreRaycast;
             return limitedTapOverlayController;
         }
 
