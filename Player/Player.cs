@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Moefan.Player
@@ -47,6 +48,8 @@ namespace Moefan.Player
 			{ "SerialCode", new[] { "Selririx.Moefan.Controllers.SerialCode.SerialCodeStageController" } },
 			{ "MonsterTest", new[] { "Selririx.Moefan.Controllers.MonsterTest.MonsterTestController" } },
 			{ "MonsterPositionCheck", new[] { "Selririx.Moefan.Controllers.MonsterTest.MonsterPositionCheckController" } },
+			{ "BackgroundCheck", new[] { "Selririx.Moefan.Controllers.Background.BackgroundCheckController" } },
+			{ "EffectTester", new[] { "Selririx.Moefan.EffectTester" } },
 		};
 
 		static readonly Assembly Game = typeof(Selririx.Moefan.SceneNames).Assembly;
@@ -89,7 +92,7 @@ namespace Moefan.Player
 
 		// the groups the game's code plays on its tween players
 		static readonly string[] TweenGroups = { "FadeIn", "FadeOut", "In", "Out", "Wait", "Charge", "Flash", "OnClick",
-			"MoveUp", "MoveDown", "MoveLeft", "MoveRight", "RightOut", "ScaleDown", "MaterialIn" };
+			"MoveUp", "MoveDown", "MoveLeft", "MoveRight", "RightOut", "ScaleDown", "MaterialIn", "BlurA", "FrameIn" };
 
 		const string Sort = "Selririx.Moefan.Controllers.MonsterList.Sort.";
 		const string Preparation = "Selririx.Moefan.Controllers.QuestPreparation.";
@@ -97,14 +100,32 @@ namespace Moefan.Player
 		/// <summary>A sort option of that type on a new part of the owner (as the prefab holds it).</summary>
 		static Component SortOption(Component owner, string typeName)
 		{
-			var part = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("SortOption/" + typeName));
+			return AddComponent(Part(owner, "SortOption/" + typeName), Sort + typeName);
+		}
+
+		/// <summary>A new blank part of the owner, named after the path's end.</summary>
+		static GameObject Part(Component owner, string path)
+		{
+			var part = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(path));
+			part.name = Path.GetFileName(path);
 			part.transform.SetParent(owner.transform, false);
-			return AddComponent(part, Sort + typeName);
+			return part;
+		}
+
+		/// <summary>The table (a TableBase) in that field of the owner filled with a pair for each value of its key enum.</summary>
+		static void FillTable(Component owner, string field, Func<object, GameObject> value)
+		{
+			var table = owner.GetType().GetField(field).GetValue(owner);
+			var list = (IList)table.GetType().GetMethod("GetList").Invoke(table, null);
+			var pair = list.GetType().GetGenericArguments()[0];
+			foreach (var key in Enum.GetValues(pair.BaseType.GetGenericArguments()[0])) {
+				list.Add(Activator.CreateInstance(pair, key, value(key)));
+			}
 		}
 
 		/// <summary>
-		/// Buttons whose listener the scene or prefab file wires (component type → its button field, or "" for the
-		/// button on its own object, the method the click calls, and the field holding the component of that method, or
+		/// Buttons and sliders whose listener the scene or prefab file wires (component type → its button or slider field, or
+		/// "" for the button on its own object, the method the click or drag calls, and the field holding the component of that method, or
 		/// @type for the scene's, if not the same): the tutorial's overlays click them.
 		/// </summary>
 		static readonly Dictionary<string, string[][]> Clicks = new Dictionary<string, string[][]> {
@@ -125,6 +146,9 @@ namespace Moefan.Player
 			{ "Selririx.Moefan.Controllers.Common.GlobalMenu.OptionController", new[] { new[] { "", "OnTap" } } },
 			{ "Selririx.Moefan.Controllers.GameConfig.HelpTextButton", new[] { new[] { "", "OnClick" } } },
 			{ "Selririx.Moefan.Controllers.Payment.PaymentItemController", new[] { new[] { "buyButton", "OnTap" } } },
+			{ "Selririx.Moefan.Controllers.PresentBox.PresentBoxController", new[] { new[] { "allReceiveButton", "AllReceive" }, new[] { "historyButton", "OnHistoryButton" } } },
+			{ "Selririx.Moefan.Controllers.GameConfig.GameConfigController", new[] { new[] { "sliderBGM", "OnChangeVolumeBGM" },
+				new[] { "sliderSE", "OnChangeVolumeSE" }, new[] { "sliderVoice", "OnChangeVolumeVoice" } } },
 		};
 
 		static void WireClicks(Component component)
@@ -135,23 +159,29 @@ namespace Moefan.Player
 			}
 			foreach (var click in clicks) {
 				var field = click[0] == "" ? null : component.GetType().GetField(click[0]);
-				var button = field == null ? component.GetComponent<Button>() : (Button)field.GetValue(component);
+				var control = field == null ? component.GetComponent<Button>() : field.GetValue(component);
 				var methodName = click[1];
 				var targetName = click.Length > 2 ? click[2] : null;
-				button.onClick.AddListener(() => {
+				Action onClick = () => {
 					// the component of the method: this one, one it holds, or (@type) the scene's
 					var target = targetName == null ? component
 						: targetName.StartsWith("@") ? Active(Game.GetType(targetName.Substring(1))).LastOrDefault()
 						: component.GetType().GetField(targetName).GetValue(component);
 					target.GetType().GetMethod(methodName, Type.EmptyTypes).Invoke(target, null);
-				});
+				};
+				// a slider's listener is called as it is dragged
+				if (control is Slider) {
+					((Slider)control).onValueChanged.AddListener(v => onClick());
+				} else {
+					((Button)control).onClick.AddListener(() => onClick());
+				}
 			}
 		}
 
 		/// <summary>
 		/// What a scene's or prefab's part holds beside a component the engine makes for it: the buttons its file wires,
 		/// a monster list's sort options, the detail window's return button, the album's sort option, a quad for a mesh,
-		/// and for a tween player (which holds no tween) a short tween of each group the game plays.
+		/// the tables, arrays and parts listed below, and for a tween player (which holds no tween) a short tween of each group the game plays.
 		/// </summary>
 		static void BuildPlaceholder(Component component)
 		{
@@ -184,6 +214,56 @@ namespace Moefan.Player
 				AddComponent(((Button)component.GetType().GetField("optionButton").GetValue(component)).gameObject, "Selririx.Moefan.Controllers.Common.GlobalMenu.OptionController");
 				return;
 			}
+			if (name == "Selririx.Moefan.Controllers.Battle.MonsterSkillEffectController") {
+				// a cut-in prefab for each element
+				FillTable(component, "cutinPrefabTable", element => Resources.Load<GameObject>("Prefabs/Battle/CutIn/" + element));
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Battle.PlayerTeamController") {
+				// the team's monster slots are its children, which its skill selection brings forward; its other parts are their siblings
+				foreach (var part in component.transform.Cast<Transform>().ToList()) {
+					part.SetParent(component.transform.parent, false);
+				}
+				var allSkill = component.GetType().GetField("playerAllSkillController").GetValue(component);
+				var field = allSkill.GetType().GetField("playerMonsterControllers");
+				var slots = (IList)Activator.CreateInstance(field.FieldType);
+				for (int i = 0; i < 5; i++) {
+					slots.Add(AddComponent(Part(component, "Prefabs/Battle/PlayerMonster" + i), "Selririx.Moefan.Controllers.Battle.PlayerMonsterController"));
+				}
+				field.SetValue(allSkill, slots);
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Common.GlobalMenu.SubCommandController") {
+				// the panel of each sub-menu
+				FillTable(component, "subCommandTable", command => Part(component, "Prefabs/UI/SubCommand/" + command));
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Common.MonsterGet.StartsController") {
+				// a star for each rarity up to the highest (5)
+				var stars = (Image[])component.GetType().GetField("starImages").GetValue(component);
+				var more = Enumerable.Range(stars.Length, Math.Max(0, 5 - stars.Length)).Select(i => Part(component, "Prefabs/UI/Star/starImages" + i).AddComponent<Image>());
+				component.GetType().GetField("starImages").SetValue(component, stars.Concat(more).ToArray());
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Date.DateOsawariController") {
+				// the sound of each of the three stage ups
+				component.GetType().GetField("osawariStageUp").SetValue(component, new Selririx.Moefan.Managers.SEKey[3]);
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.Date.DateOsawariTouchController") {
+				// the touch panels, tagged for the position check
+				foreach (var panel in new[] { "All", "Face", "Bust" }) {
+					var touch = (Component)component.GetType().GetField(panel.ToLower() + "SubTouchController").GetValue(component);
+					touch.gameObject.name = panel;
+					touch.gameObject.tag = "CollisionPanel";
+				}
+				return;
+			}
+			if (name == "Selririx.Moefan.Controllers.GameConfig.GameConfigController") {
+				// the take-over id and password
+				AddComponent(Part(component, "Prefabs/UI/GameConfig/TakeOver"), "Selririx.Moefan.Controllers.GameConfig.TakeOverController");
+				return;
+			}
 			if (component is MeshFilter) {
 				// the effects' monitor: a quad
 				((MeshFilter)component).mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f) };
@@ -200,7 +280,8 @@ namespace Moefan.Player
 		}
 
 		/// <summary>The enemy layout and slot prefabs hold the enemy's controller and the tags the tutorial looks for;
-		/// the GlobalMenu prefab holds the fade (image, tween player, the tweens played by group) and the popup window holder.</summary>
+		/// the GlobalMenu prefab holds the fade (image, tween player, the tweens played by group) and the popup window holder;
+		/// the DebugWindow prefab holds the debug tools.</summary>
 		static void BuildPrefab(string path, GameObject prefab)
 		{
 			if (path.StartsWith("Prefabs/Battle/Layout/layout_")) {
@@ -218,6 +299,10 @@ namespace Moefan.Player
 				var character = Resources.Load<GameObject>(path + "/Character");
 				character.transform.SetParent(prefab.transform, false);
 				character.tag = "EnemyMonsterCharacter";
+				return;
+			}
+			if (path == "Prefabs/UI/DebugWindow") {
+				AddComponent(prefab, "Selririx.Moefan.Utils.SelririxDebug");
 				return;
 			}
 			if (path != "Prefabs/UI/GlobalMenu") {
@@ -292,11 +377,14 @@ namespace Moefan.Player
 				foreach (var text in Active<Text>()) {
 					output.WriteLine(PathOf(text.transform) + ": " + (text.text ?? "").Replace("\n", "\\n"));
 				}
+				foreach (var field in Active<InputField>()) {
+					output.WriteLine(PathOf(field.transform) + " [input]: " + (field.text ?? "").Replace("\n", "\\n"));
+				}
 				break;
 			case "quit":
 				return false;
 			default:
-				output.WriteLine("commands: scene NAME, wait SECONDS, call TYPE.METHOD [ARGS], press NAME, type NAME TEXT, texts, quit");
+				output.WriteLine("commands: scene NAME, wait SECONDS, call TYPE[#K].METHOD [ARGS], press NAME[#K], type NAME[#K] TEXT|VALUE, texts, quit");
 				break;
 			}
 			return true;
@@ -316,32 +404,38 @@ namespace Moefan.Player
 		static void Call(string[] words, TextWriter output)
 		{
 			var dot = words[0].LastIndexOf('.');
-			var typeName = words[0].Substring(0, dot);
+			int index;
+			var typeName = Numbered(words[0].Substring(0, dot), out index);
 			var methodName = words[0].Substring(dot + 1);
 			var args = words.Skip(1).ToArray();
 			var type = Game.GetTypes().FirstOrDefault(t => t.FullName == typeName || t.Name == typeName);
-			var target = type == null ? null : Active(type).LastOrDefault();
-			if (target == null && type != null) {
-				// an application-wide manager that nothing has made yet: made on first use, as the game does
+			var target = type == null ? null : Pick(Active(type), index);
+			if (target == null && type != null && index < 0) {
+				// an application-wide manager that nothing has made yet: made on first use, as the game does (its Start
+				// then runs on its first frame)
 				var instance = type.GetProperty("Instance", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
 				target = instance == null ? null : (Component)instance.GetValue(null);
+				if (target != null && methodName == "Start") {
+					return;
+				}
 			}
 			if (target == null) {
-				output.WriteLine("no " + typeName + " in the scene");
+				output.WriteLine("no " + words[0].Substring(0, dot) + " in the scene");
 				return;
 			}
+			// a pointer event's data is a blank one, as a touch at no particular place
 			var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
+				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => p.ParameterType != typeof(PointerEventData)) == args.Length);
 			if (method == null) {
 				output.WriteLine("no " + typeName + "." + methodName + " with " + args.Length + " arguments");
 				return;
 			}
-			var parameters = method.GetParameters();
-			var values = new object[args.Length];
-			for (int i = 0; i < args.Length; i++) {
-				var p = parameters[i].ParameterType;
-				values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
-			}
+			var arg = 0;
+			var values = method.GetParameters().Select(parameter => {
+				var p = parameter.ParameterType;
+				return p == typeof(PointerEventData) ? new PointerEventData()
+					: p.IsEnum ? Enum.Parse(p, args[arg++]) : Convert.ChangeType(args[arg++], p, CultureInfo.InvariantCulture);
+			}).ToArray();
 			try {
 				var result = method.Invoke(target, values);
 				if (result is IEnumerator) {
@@ -353,29 +447,62 @@ namespace Moefan.Player
 		}
 
 		/// <summary>A tap on the active button (or toggle) whose object has that name.</summary>
-		static void Press(string name, TextWriter output)
+		static void Press(string numberedName, TextWriter output)
 		{
-			var button = Active<Button>().LastOrDefault(b => b.gameObject.name == name && b.interactable);
-			if (button != null) {
+			int index;
+			var name = Numbered(numberedName, out index);
+			// the K-th of the buttons so named, else the last that can be tapped
+			var button = Pick(Active<Button>().Where(b => b.gameObject.name == name && (b.interactable || index >= 0)), index);
+			if (button != null && button.interactable) {
 				Invoke(() => button.onClick.Invoke());
 				return;
 			}
-			var toggle = Active<Toggle>().LastOrDefault(b => b.gameObject.name == name);
+			var toggle = Pick(Active<Toggle>().Where(b => b.gameObject.name == name), index);
 			if (toggle != null) {
 				Invoke(() => toggle.isOn = !toggle.isOn);
 				return;
 			}
-			output.WriteLine("no active button " + name);
+			output.WriteLine((button != null ? "not interactable: " : "no active button ") + numberedName);
 		}
 
-		static void TypeText(string name, string text, TextWriter output)
+		/// <summary>The text of the active input field of that name, or the value of that slider, as a drag sets it.</summary>
+		static void TypeText(string numberedName, string text, TextWriter output)
 		{
-			var field = Active<InputField>().LastOrDefault(f => f.gameObject.name == name);
-			if (field == null) {
-				output.WriteLine("no active input field " + name);
-				return;
+			int index;
+			var name = Numbered(numberedName, out index);
+			var field = Pick(Active<InputField>().Where(f => f.gameObject.name == name), index);
+			var slider = Pick(Active<Slider>().Where(f => f.gameObject.name == name), index);
+			if (field != null) {
+				Invoke(() => field.text = text);
+			} else if (slider != null) {
+				Invoke(() => slider.value = float.Parse(text, CultureInfo.InvariantCulture));
+			} else {
+				output.WriteLine("no active input field or slider " + name);
 			}
-			Invoke(() => field.text = text);
+		}
+
+		/// <summary>NAME#K: NAME, and K (-1 if none).</summary>
+		static string Numbered(string name, out int index)
+		{
+			var hash = name.LastIndexOf('#');
+			index = hash < 0 ? -1 : int.Parse(name.Substring(hash + 1));
+			return hash < 0 ? name : name.Substring(0, hash);
+		}
+
+		/// <summary>The K-th match in hierarchy order (from 0), or without K the last.</summary>
+		static T Pick<T>(IEnumerable<T> matches, int index) where T : Component
+		{
+			if (index < 0) {
+				return matches.LastOrDefault();
+			}
+			var roots = Active<Transform>().Where(t => t.parent == null).ToList();
+			return matches.OrderBy(c => {
+				var path = new List<string>();
+				for (var t = c.transform; t != null; t = t.parent) {
+					path.Insert(0, (t.parent == null ? roots.IndexOf(t) : t.GetSiblingIndex()).ToString("D6"));
+				}
+				return string.Join("/", path);
+			}, StringComparer.Ordinal).ElementAtOrDefault(index);
 		}
 
 		static void Invoke(Action action)

@@ -92,13 +92,13 @@ namespace Moefan.Tests
 			Run("press receiveButton", "wait 2");
 			Assert.Equal(40, ServerUser().wallet.freeStone);
 			Assert.Equal(2, Run("texts").Split('\n').Count(l => l.Contains("itemName: 魔鉱石")));
-			Run("call PresentBoxController.AllReceive", "wait 2");
+			Run("press allReceiveButton", "wait 2");
 			Assert.Contains("3件のプレゼントを受け取りました", Run("texts"));
 			Run("press OK", "wait 2");
 			Assert.Equal(60, ServerUser().wallet.freeStone);
 			Assert.DoesNotContain(TestServer.Host.State.Presents, p => p.userId == user.id);
 
-			Run("call PresentBoxController.OnHistoryButton", "wait 2");
+			Run("press historyButton", "wait 2");
 			var history = Run("texts");
 			Assert.Contains("labelText: 受け取り履歴", history);
 			Assert.Equal(3, history.Split('\n').Count(l => l.Contains("historyCellPrefab(Clone)/itemName: 魔鉱石")));
@@ -125,11 +125,9 @@ namespace Moefan.Tests
 		public void OptionsSaveTheVolumesOnTheDeviceAndChangeTheNickname()
 		{
 			Run("press optionButton", "wait 2");
-			var config = UnityEngine.Object.FindObjectOfType<Selririx.Moefan.Controllers.GameConfig.GameConfigController>();
 			// the BGM slider dragged down, the window closed
-			config.sliderBGM.value = config.sliderBGM.minValue;
-			Run("call GameConfigController.OnChangeVolumeBGM", "call GameConfigController.OnClose", "wait 2");
-			Assert.Equal(config.sliderBGM.minValue, new Selririx.Moefan.Data.Dao.GameConfigDao().Load().Get().VolumeBGM);
+			Run("type sliderBGM 0.25", "call GameConfigController.OnClose", "wait 2");
+			Assert.Equal(0.25f, new Selririx.Moefan.Data.Dao.GameConfigDao().Load().Get().VolumeBGM);
 
 			Run("press optionButton", "wait 2", "type nicknameField Hikari", "call GameConfigController.OnChangeNickname", "wait 2");
 			Assert.Contains("ニックネームの変更が完了しました。", Run("texts"));

@@ -24,12 +24,11 @@ namespace Moefan.Tests
 			return TestServer.Host.State.UserMonstersOf(User()).FirstOrDefault(m => m.monster.id == monsterId);
 		}
 
-		/// <summary>A tap on the shown cell of that user monster.</summary>
+		/// <summary>A tap on the list's cell that shows that user monster: the K-th cell.</summary>
 		static void TapCell(GameServer.UserMonster monster)
 		{
-			var cell = UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().Last(c => c.WrappedUserMonster != null && c.WrappedUserMonster.UserMonster.id == monster.id);
-			cell.GetComponent<Button>().onClick.Invoke();
-			TutorialTests.Run("wait 1");
+			var cells = UnityEngine.Object.FindObjectsOfType<UserMonsterCellController>().Where(c => c.name == "gridCellPrefab(Clone)").OrderBy(c => c.transform.GetSiblingIndex()).ToList();
+			TutorialTests.Run("press gridCellPrefab(Clone)#" + cells.FindIndex(c => c.WrappedUserMonster.UserMonster.id == monster.id), "wait 1");
 		}
 
 		/// <summary>A finished user at Home opens the monster menu and one of its screens.</summary>
@@ -115,7 +114,7 @@ namespace Moefan.Tests
 			flare.level = levels.Last().level;
 			flare.exp = levels.Last().exp;
 			EngineHost.Reset();
-			Host.Start(null);
+			Start();
 			TutorialTests.Run("scene Title", "wait 4", "call TitleController.OnMouseDown", "wait 30");
 			OpenFromHome("OnEvolutionButtonDown");
 			Assert.Equal("EvolutionMonster", Application.loadedLevelName);
@@ -130,6 +129,7 @@ namespace Moefan.Tests
 			// the director's end: a tap on the new monster's status
 			TutorialTests.Run("wait 10", "press nextStepButtons0", "wait 5");
 			Assert.Equal("EvolutionMonster", Application.loadedLevelName);
+			Assert.Empty(Exceptions);
 		}
 
 		[Fact]

@@ -31,14 +31,16 @@ namespace Moefan.Tests
 				"call QuestCellController.OnTap", "wait 5");
 		}
 
-		/// <summary>The helper, a member for the leader's place, the start; the battle runs to its result.</summary>
-		static void PlayToResult()
+		/// <summary>The helper, a member for the leader's place, the start; the battle runs to its result (the taps
+		/// given made first).</summary>
+		static void PlayToResult(params string[] taps)
 		{
 			ToQuest();
 			Run("call UserMonsterCellController.OnTap", "wait 3", "call QuestPreparationConfirmController.OnMemberSelect", "wait 3",
 				"call UserMonsterCellController.OnTap", "wait 1", "call QuestPreparationMemberSelectController.OnMemberSelectCommit", "wait 2",
 				"call QuestPreparationConfirmController.OnBattleStart", "wait 10");
 			Assert.Equal("Battle", Application.loadedLevelName);
+			Run(taps);
 			for (int i = 0; i < 60 && Application.loadedLevelName != "BattleResult"; i++) {
 				Run("wait 5");
 			}
@@ -93,6 +95,16 @@ namespace Moefan.Tests
 			Run("press No", "wait 2", "call BattleResultController.OnTap", "wait 3", "call BattleResultController.OnTouchOneMoreButton", "wait 8");
 			TapThroughStory();
 			Assert.Equal("QuestPreparation", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void ABattleIsWonWithASkillChosenByHand()
+		{
+			// the first monster's first skill (the team's speed) chosen, its cut-in played
+			PlayToResult("call PlayerMonsterController#0.OnTap", "wait 0.5", "call PlayerSkillController#0.OnMouseDown", "wait 5");
+			Assert.Equal("BattleResult", Application.loadedLevelName);
+			Assert.Contains(101L, ServerUser().clearedQuestIds);
+			Assert.Empty(Exceptions);
 		}
 
 		[Fact]
