@@ -84,7 +84,7 @@ namespace Moefan.Tests
 			var talks = new StringWriter();
 			var scenes = TapUntil(() => Status() == User.TutorialStatus.Clear && Application.loadedLevelName == "Home", talks);
 			Assert.Equal(new[] { "TutorialStory1", "Load", "Battle", "TutorialDate1", "Home", "QuestTop", "Load", "Battle", "BattleResult", "QuestTop",
-				"QuestPreparation", "Load", "Battle", "BattleResult", "Home", "Gacha", "GachaDirector", "GachaResult", "MonsterList", "Home" }, scenes);
+				"QuestPreparation", "Load", "BattleStory", "Battle", "BattleResult", "Home", "Gacha", "GachaDirector", "GachaResult", "MonsterList", "Home" }, scenes);
 			// the first battle's two skill talks, then the second battle's closing talk
 			var order = new[] { "次はスキルを使ってみましょう。", "その調子です！", "あとは自由に戦ってみてください！" }.Select(t => talks.ToString().IndexOf("talk: " + t)).ToArray();
 			Assert.DoesNotContain(-1, order);
