@@ -373,6 +373,9 @@ namespace Moefan.Player
 				var nameAndText = rest.Split(new[] { ' ' }, 2);
 				TypeText(nameAndText[0], nameAndText.Length > 1 ? nameAndText[1] : "", output);
 				break;
+			case "tap":
+				EngineHost.Tap(null);
+				break;
 			case "texts":
 				foreach (var text in Active<Text>()) {
 					output.WriteLine(PathOf(text.transform) + ": " + (text.text ?? "").Replace("\n", "\\n"));
@@ -380,11 +383,14 @@ namespace Moefan.Player
 				foreach (var field in Active<InputField>()) {
 					output.WriteLine(PathOf(field.transform) + " [input]: " + (field.text ?? "").Replace("\n", "\\n"));
 				}
+				foreach (var slider in Active<Slider>()) {
+					output.WriteLine(PathOf(slider.transform) + " [slider]: " + slider.value.ToString(CultureInfo.InvariantCulture));
+				}
 				break;
 			case "quit":
 				return false;
 			default:
-				output.WriteLine("commands: scene NAME, wait SECONDS, call TYPE[#K].METHOD [ARGS], press NAME[#K], type NAME[#K] TEXT|VALUE, texts, quit");
+				output.WriteLine("commands: scene NAME, wait SECONDS, call TYPE[#K].METHOD [ARGS], press NAME[#K], type NAME[#K] TEXT|VALUE, tap, texts, quit");
 				break;
 			}
 			return true;
@@ -436,14 +442,12 @@ namespace Moefan.Player
 				return p == typeof(PointerEventData) ? new PointerEventData()
 					: p.IsEnum ? Enum.Parse(p, args[arg++]) : Convert.ChangeType(args[arg++], p, CultureInfo.InvariantCulture);
 			}).ToArray();
-			try {
+			Invoke(() => {
 				var result = method.Invoke(target, values);
 				if (result is IEnumerator) {
 					((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
 				}
-			} catch (TargetInvocationException e) {
-				Debug.LogException(e.InnerException);
-			}
+			});
 		}
 
 		/// <summary>A tap on the active button (or toggle) whose object has that name.</summary>
@@ -505,13 +509,18 @@ namespace Moefan.Player
 			}, StringComparer.Ordinal).ElementAtOrDefault(index);
 		}
 
+		/// <summary>A typed tap: runs inside a frame, as a touch does in Unity (its end-of-frame work after it).</summary>
 		static void Invoke(Action action)
 		{
-			try {
-				action();
-			} catch (Exception e) {
-				Debug.LogException(e);
-			}
+			EngineHost.Tap(() => {
+				try {
+					action();
+				} catch (TargetInvocationException e) {
+					Debug.LogException(e.InnerException);
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
+			});
 		}
 
 		static IEnumerable<T> Active<T>() where T : Component

@@ -29,6 +29,16 @@ namespace Moefan.Tests
 		}
 
 		[Fact]
+		public void HomeGreetsWithTheLoginBonusLineThenTheLeadersGreeting()
+		{
+			// the notices, then the day's login bonus with its line in the talk balloon
+			Run("call OverlayWebViewWindowController.OnClose", "wait 2");
+			Assert.Contains("talkBalloonController/talk: 今日もログインありがとう！", Run("texts"));
+			Run("call LoginBonusController.OnCloseButton", "wait 2");
+			Assert.Contains("talkBalloonController/talk: おかえりなさい、", Run("texts"));
+		}
+
+		[Fact]
 		public void ADateSpendsADatePointAndRaisesTheMonstersLove()
 		{
 			Assert.Equal("Home", Application.loadedLevelName);
@@ -48,6 +58,10 @@ namespace Moefan.Tests
 			// the result's gauges: the love level the server gave
 			Run("wait 10");
 			Assert.Contains("DateResult/loveLevelText: " + leader.currentLoveLevel.level, Run("texts"));
+			// a tap on the screen goes back to the date's top, one date point less
+			Run("tap", "wait 5");
+			Assert.Equal("DateTop", Application.loadedLevelName);
+			Assert.Contains("DateTop/datePointText: あと4回", Run("texts"));
 		}
 
 		[Fact]
