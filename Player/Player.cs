@@ -302,7 +302,11 @@ namespace Moefan.Player
 				return;
 			}
 			if (path == "Prefabs/UI/DebugWindow") {
-				AddComponent(prefab, "Selririx.Moefan.Utils.SelririxDebug");
+				// the debug tools and their battle speed popup
+				var debug = AddComponent(prefab, "Selririx.Moefan.Utils.SelririxDebug");
+				var speed = Resources.Load<GameObject>("Prefabs/UI/PopupWindow/ChangeBattleSpeed");
+				AddComponent(speed, "Selririx.Moefan.Views.UI.PopupWindow.PopupWindowChangeBattleSpeed");
+				debug.GetType().GetField("changeBattleSpeedPrefab").SetValue(debug, speed);
 				return;
 			}
 			if (path != "Prefabs/UI/GlobalMenu") {
