@@ -1,5 +1,6 @@
 // Part of the stand-in for the game's server: the JSON shapes the client's entities read (field names as the client names them).
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Serialization;
 
 namespace GameServer
@@ -43,6 +44,7 @@ namespace GameServer
 		[JsonIgnore] public Dictionary<long, System.DateTime> unlockedAreas = new Dictionary<long, System.DateTime>();
 		[JsonIgnore] public HashSet<long> registeredCampaigns = new HashSet<long>();
 		[JsonIgnore] public HashSet<long> drawnGachas = new HashSet<long>();
+		[JsonIgnore] public HashSet<long> completedMissionIds = new HashSet<long>();
 	}
 
 	public class MonsterLevel { public int level; public long exp; }
@@ -118,6 +120,14 @@ namespace GameServer
 		public long id; public long areaId; public int level; public int priority; public string name; public int questPoint;
 		public List<QuestWave> waves; public List<QuestMission> missions;
 		[JsonIgnore] public int userExp; [JsonIgnore] public int monsterExp; [JsonIgnore] public int gold; [JsonIgnore] public long keyAreaId;
+
+		/// <summary>The quest as that user sees it: its missions completed as the user completed them.</summary>
+		public Quest For(User u)
+		{
+			var q = (Quest)MemberwiseClone();
+			q.missions = missions.Select(m => new QuestMission { id = m.id, name = m.name, reward = m.reward, isCompleted = u.completedMissionIds.Contains(m.id) }).ToList();
+			return q;
+		}
 	}
 	public class QuestTransaction
 	{

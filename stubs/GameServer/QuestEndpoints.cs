@@ -141,6 +141,14 @@ namespace GameServer
 			foreach (var wave in quest.waves)
 				if (wave.appearMonster1 != null && wave.appearMonster1.drop != null)
 					treasures.Add(s.GiveMonster(u, wave.appearMonster1.drop.monster.monster.id, wave.appearMonster1.drop.monster.level));
+			// every mission is completed by a win
+			var missionMonsters = new List<object>();
+			foreach (var mission in quest.missions.Where(m => !m.isCompleted))
+			{
+				u.completedMissionIds.Add(mission.id);
+				if (mission.reward.itemKind == "Monster") missionMonsters.Add(s.GiveMonster(u, mission.reward.itemId, 1));
+				else s.GrantItem(u, mission.reward.itemKind, mission.reward.itemId, mission.reward.itemCount, 0);
+			}
 			Area openedArea = null;
 			if (quest.keyAreaId != 0 && !u.clearedQuestIds.Contains(quest.id))
 			{
@@ -165,7 +173,7 @@ namespace GameServer
 				gotUserExp = quest.userExp, gotMonsterExp = quest.monsterExp, gotGold = quest.gold, gotDatePoint = 1, gotGachaTicket = (object)null,
 				beforeUser = beforeUser, afterUser = u, beforeUserMonsters = beforeMonsters, afterUserMonsters = party,
 				treasureUserMonsters = treasures, helperUser = helper, openedArea = openedArea, openedQuests = opened,
-				beforeQuest = quest, afterQuest = quest, missionUserMonsters = new object[0],
+				beforeQuest = quest, afterQuest = quest.For(u), missionUserMonsters = missionMonsters,
 				afterUserAreaKeys = s.AreaKeysOf(u)
 			});
 		}

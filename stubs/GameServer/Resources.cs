@@ -94,8 +94,6 @@ namespace GameServer
 			Func<string, string> action = talk => "{\"timeLine\":\"talk\",\"talk\":\"" + talk + "\",\"voice\":\"001\"}";
 			var rect = "{\"x\":0,\"y\":0,\"width\":200,\"height\":300}";
 			var position = Encoding.UTF8.GetBytes("{\"w\":200,\"h\":300,\"x\":0,\"y\":0}");
-			var stage = "{\"first\":[" + action("えへへ") + "],\"second\":[" + action("もう…") + "],\"third\":[" + action("きゃっ") + "]}";
-			var operation = "{\"touch\":" + stage + ",\"swipe\":" + stage + "}";
 			foreach (var image in new[] { "battle", "icon", "battle_icon", "battle_attack_icon", "stand" }) add(image, ".png", png);
 			add("emote", ".psb", Encoding.UTF8.GetBytes("E-mote placeholder " + id));
 			add("home", ".json", Encoding.UTF8.GetBytes("{\"touchRect\":{\"all\":" + rect + ",\"bust\":" + rect + "},\"reactions\":{\"all\":["
@@ -110,10 +108,10 @@ namespace GameServer
 					add("date_osawari_" + part + "_" + level, ".json", Encoding.UTF8.GetBytes("{\"setting\":{\"backgroundId\":1,\"characters\":[{\"id\":" + id
 						+ ",\"name\":\"" + name + "\",\"type\":\"Monster\",\"position\":\"Center\"}]},\"scenario\":{\"commands\":[{\"type\":\"Talk\",\"no\":1,\"value\":\""
 						+ (part == "before" ? "今日はどこに行く？" : "また一緒に来ようね。") + "\",\"tag\":\"" + name + "\"}]}}"));
+				// the touch play as the tutorial's (Tutorial/Date1/Monster1_NadeNade.json): two stages, the second's talk ends it
 				add("date_osawari_" + level, ".json", Encoding.UTF8.GetBytes("{\"kind\":\"Nadenade\",\"character\":{\"position\":{\"zoomInMoveY\":0,\"zoomUpMoveY\":0},"
 					+ "\"touchRect\":{\"all\":" + rect + ",\"face\":" + rect + ",\"bust\":" + rect + "}},\"word\":{\"entry\":{\"first\":" + action("なでなでして？")
-					+ ",\"second\":" + action("もっと") + ",\"third\":" + action("うれしい") + ",\"fourth\":" + action("ありがとう")
-					+ "},\"reaction\":{\"all\":" + operation + ",\"face\":" + operation + ",\"bust\":" + operation + "}}}"));
+					+ ",\"second\":" + action("うれしい") + "}}}"));
 			}
 			foreach (var setting in new[] { "cutin_short", "cutin_large", "battle_result", "battle_pose" }) add(setting, ".json", position);
 		}

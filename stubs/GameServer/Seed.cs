@@ -43,8 +43,8 @@ namespace GameServer
 			AddMonster(4, "ノーム", "Normal", "Earth", 2, "妖精", heal, null, null, null, 1500, 200, 120, 60);
 			AddMonster(5, "フレアリア", "Normal", "Fire", 4, "精霊", fire, wind, null, leader, 1800, 420, 140, 100);
 			AddMonster(10, "強化の精", "Enhancement", "Fire", 1, "精", null, null, null, null, 100, 10, 10, 10);
-			AddMonster(11, "生命の実", "HpPlus", "All", 1, "実", null, null, null, null, 100, 10, 10, 10);
-			AddMonster(12, "スキルハート", "SkillHeart", "All", 1, "心", null, null, null, null, 100, 10, 10, 10);
+			AddMonster(11, "生命の実", "HpPlus", "Earth", 1, "実", null, null, null, null, 100, 10, 10, 10);
+			AddMonster(12, "スキルハート", "SkillHeart", "Water", 1, "心", null, null, null, null, 100, 10, 10, 10);
 			AddMonster(20, "スライム", "Enemy", "Water", 1, "魔物", null, null, null, null, 400, 80, 0, 40);
 			AddMonster(21, "ゴブリン", "Enemy", "Earth", 2, "魔物", null, null, null, null, 700, 120, 0, 60);
 			AddMonster(22, "ドラゴン", "Enemy", "Fire", 4, "竜", fire, null, null, null, 3000, 260, 0, 70);
@@ -70,6 +70,8 @@ namespace GameServer
 				areaKey = new AreaKey { id = 1, name = "竜の鍵", description = "竜の洞窟を開く鍵" }, unlockSeconds = 3600 });
 
 			AddQuest(101, 1, 1, 1, "森の入口", 2, new[] { new long[] { 20 }, new long[] { 20, 20 } }, 30, 50, 100, 0);
+			// a mission that a win completes; its reward, a monster, comes as the result's missionUserMonsters
+			Quests[0].missions.Add(new QuestMission { id = 1, name = "森の入口をクリアする", reward = new QuestMissionReward { itemKind = "Monster", itemId = 11, itemCount = 1 } });
 			AddQuest(102, 1, 1, 2, "森の小道", 3, new[] { new long[] { 20, 21 }, new long[] { 21, 21 } }, 40, 60, 150, 0);
 			AddQuest(103, 1, 2, 1, "森の奥", 5, new[] { new long[] { 21, 21 }, new long[] { 20, 21, 20 }, new long[] { 22 } }, 60, 80, 300, 2);
 			AddQuest(201, 2, 1, 1, "洞窟の入口", 5, new[] { new long[] { 21, 21, 21 }, new long[] { 22 } }, 80, 100, 400, 0);
@@ -87,6 +89,9 @@ namespace GameServer
 			Banners.Add(new Banner { id = 3, name = "竜の洞窟", priority = 3, category = "Quest", messages = "", action = "Scene",
 				actionValue = "{\"name\":\"QuestTop\",\"id\":2,\"url\":\"\"}", openTime = OpenTime, closeTime = CloseTime, hash = "q3" });
 
+			// the sign-up's agreement window opens the tip titled "利用規約"
+			Helps.Add(new Help { category = "利用規約", tips = new List<HelpTips> {
+				new HelpTips { title = "利用規約", body = "本サービスを利用するには、この規約に同意してください。" } } });
 			Helps.Add(new Help { category = "クエスト", tips = new List<HelpTips> {
 				new HelpTips { title = "睦み点", body = "クエストには睦み点を使います。時間で回復します。" },
 				new HelpTips { title = "エリアの鍵", body = "特別なエリアは鍵で開きます。" } } });

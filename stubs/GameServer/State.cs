@@ -267,7 +267,7 @@ namespace GameServer
 				for (int i = 0; i < quests.Count; i++)
 				{
 					if (area.category == "Normal" && i > 0 && !u.clearedQuestIds.Contains(quests[i - 1].id)) break;
-					list.Add(quests[i]);
+					list.Add(quests[i].For(u));
 				}
 			}
 			return list;

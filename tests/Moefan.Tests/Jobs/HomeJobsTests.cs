@@ -34,7 +34,9 @@ namespace Moefan.Tests
 			Assert.Equal("Home", Application.loadedLevelName);
 			Run("call GlobalMenuController.OnDateButtonDown", "wait 10");
 			Assert.Contains("DateTop/datePointText: あと5回", Run("texts"));
+			// the leader's love just short of its next level: the date raises it, and the touch play comes between the talks
 			var leader = TestServer.Host.State.UserMonstersOf(ServerUser()).First();
+			leader.loveExp = leader.nextLoveLevel.exp - 1;
 			var love = leader.loveExp;
 
 			Run("call DateTopStageController.OnDateExec", "wait 10");
@@ -45,9 +47,11 @@ namespace Moefan.Tests
 			TutorialTests.TapUntil(() => Application.loadedLevelName == "DateResult");
 			Assert.Equal("DateResult", Application.loadedLevelName);
 			Assert.True(leader.loveExp > love);
-			// the result's gauges: the love level the server gave
+			// the result's gauges: the love level the server gave, no error on the way
 			Run("wait 10");
-			Assert.Contains("DateResult/loveLevelText: " + leader.currentLoveLevel.level, Run("texts"));
+			var texts = Run("texts");
+			Assert.Contains("DateResult/loveLevelText: 2", texts);
+			Assert.DoesNotContain("予期せぬエラー", texts);
 		}
 
 		[Fact]

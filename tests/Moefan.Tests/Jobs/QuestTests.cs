@@ -44,11 +44,11 @@ namespace Moefan.Tests
 			}
 		}
 
-		/// <summary>Taps on the result and the monsters got, until the helper's friend request is asked.</summary>
-		static void TapToFriendRequest()
+		/// <summary>Taps on the result, the monsters got and the mission's popup, until that button shows (the mission's OK, the helper's friend request's Yes).</summary>
+		static void TapToPopup(string button)
 		{
-			for (int i = 0; i < 10 && !TutorialTests.Pressable("Yes"); i++) {
-				Run(TutorialTests.Pressable("nextStepButtons0") ? "press nextStepButtons0" : "call BattleResultController.OnTap", "wait 3");
+			for (int i = 0; i < 10 && !TutorialTests.Pressable(button); i++) {
+				Run(TutorialTests.Pressable("nextStepButtons0") ? "press nextStepButtons0" : TutorialTests.Pressable("OK") ? "press OK" : "call BattleResultController.OnTap", "wait 3");
 			}
 		}
 
@@ -88,8 +88,16 @@ namespace Moefan.Tests
 			Assert.Equal(18, user.questPoint);
 			Assert.Contains("areaNameText: はじまりの森(ノーマル)森の入口", Run("texts"));
 
+			// the quest's mission, completed by the win, and its reward monster
+			TapToPopup("OK");
+			var popup = Run("texts");
+			Assert.Contains("titleText: ミッション達成", popup);
+			Assert.Contains("missionResultPopupWindowPrefab(Clone)/nameText: 森の入口をクリアする", popup);
+			Assert.Contains(1L, user.completedMissionIds);
+			Assert.Contains(11L, user.ownedMonsterIds);
+
 			// one more: the same quest's preparation, after its end story
-			TapToFriendRequest();
+			TapToPopup("Yes");
 			Run("press No", "wait 2", "call BattleResultController.OnTap", "wait 3", "call BattleResultController.OnTouchOneMoreButton", "wait 8");
 			TapThroughStory();
 			Assert.Equal("QuestPreparation", Application.loadedLevelName);
@@ -99,7 +107,7 @@ namespace Moefan.Tests
 		public void TheResultSendsTheHelperAFriendRequestAndLeadsThroughTheQuestsEndStoryToQuestTop()
 		{
 			PlayToResult();
-			TapToFriendRequest();
+			TapToPopup("Yes");
 			Assert.Contains("さんにフレンド申請しますか？", Run("texts"));
 			Run("press Yes", "wait 3");
 			var me = UserDataManager.Instance.CurrentUser.id;

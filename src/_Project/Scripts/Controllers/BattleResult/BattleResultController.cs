@@ -187,7 +187,7 @@ namespace Selririx.Moefan.Controllers.BattleResult {
     }
 
     IEnumerator RenderMissionResultCoroutine() {
-      var beforeMissions = selectedQuest.missions;
+      var beforeMissions = questFinishResult.beforeQuest.missions;
       var afterMissions = questFinishResult.afterQuest.missions;
       var notCompletedMissions = beforeMissions.FindAll(m => !m.isCompleted);
       var clearedMissions = notCompletedMissions.ConvertAll(m => {
