@@ -62,6 +62,13 @@ namespace Moefan.Tests
 			var texts = Run("texts");
 			Assert.Contains("DateResult/loveLevelText: 2", texts);
 			Assert.DoesNotContain("予期せぬエラー", texts);
+			// the love level's bonus popups, then a tap on the screen goes back to the date's top, one date point less
+			for (int i = 0; i < 5 && TutorialTests.Pressable("OK"); i++) {
+				Run("press OK", "wait 2");
+			}
+			Run("tap", "wait 5");
+			Assert.Equal("DateTop", Application.loadedLevelName);
+			Assert.Contains("DateTop/datePointText: あと4回", Run("texts"));
 		}
 
 		[Fact]

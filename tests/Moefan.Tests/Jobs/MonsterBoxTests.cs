@@ -161,5 +161,25 @@ namespace Moefan.Tests
 			Assert.Equal(1, Owned(1).level);
 			Assert.Equal(10, User().gold);
 		}
+
+		[Fact]
+		public void ABoxHoldingEverySeededMonsterListsThemAndSortsThemByElement()
+		{
+			// a new user starting with every monster a user can hold
+			var seed = TestServer.Host.State.Seed;
+			var starters = seed.StarterMonsterIds;
+			seed.StarterMonsterIds = seed.Monsters.Values.Where(m => m.category != "Enemy").Select(m => m.id).ToList();
+			try {
+				OpenFromHome("OnMonsterListButtonDown");
+			} finally {
+				seed.StarterMonsterIds = starters;
+			}
+			TutorialTests.Run("call MonsterListElementSortController.OnTap", "wait 3");
+			var list = UnityEngine.Object.FindObjectsOfType<Selririx.Moefan.Controllers.Common.UserMonsterListController>().Single();
+			// every one shown, fire, water, air and earth in that order
+			Assert.Equal(seed.Monsters.Values.Count(m => m.category != "Enemy"), list.Cells.Select(c => c.WrappedUserMonster.UserMonster.id).Distinct().Count());
+			var elements = list.UserMonsters.Select(m => Array.IndexOf(new[] { "Fire", "Water", "Air", "Earth" }, m.UserMonster.monster.element)).ToList();
+			Assert.Equal(elements.OrderBy(e => e), elements);
+		}
 	}
 }
