@@ -80,6 +80,10 @@ namespace GameServer
 			Gachas.Add(new Gacha { id = 1, name = "精霊召喚", description = "精霊たちを呼び出す",
 				tradePatternType = new GachaTradePatternType { method = "Stone", name = "魔鉱石", cost = 5, firstCost = 1 },
 				pool = new List<long> { 1, 2, 3, 4 } }); // elemental monsters only: the monster-get director shows no other element
+			// drawn with the friend points a quest's helper brings (5 a quest)
+			Gachas.Add(new Gacha { id = 2, name = "フレンド召喚", description = "フレンドポイントで精霊を呼び出す",
+				tradePatternType = new GachaTradePatternType { method = "GachaPoint", name = "フレンドポイント", cost = 5, firstCost = 5 },
+				pool = new List<long> { 1, 2, 3, 4 } });
 
 			Banners.Add(new Banner { id = 1, name = "精霊召喚", priority = 1, category = "Gacha", messages = "", action = "Scene",
 				actionValue = "{\"name\":\"Gacha\",\"id\":1,\"url\":\"\"}", openTime = OpenTime, closeTime = CloseTime, hash = "g1" });

@@ -75,7 +75,7 @@ namespace Moefan.Tests
 		public void AStoneGachaDrawShowsItsDirectionAndTheMonsterGot()
 		{
 			var monsters = TestServer.Host.State.UserMonstersOf(ServerUser()).Count();
-			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController.OnTap", "wait 1");
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#0.OnTap", "wait 1");
 			Assert.Contains("魔鉱石を使用してガチャを回しますか？", Run("texts"));
 			Run("press PremiumSummon", "wait 5");
 			Assert.Equal("GachaDirector", Application.loadedLevelName);
@@ -84,6 +84,24 @@ namespace Moefan.Tests
 			// the direction's taps, then the result
 			TutorialTests.TapUntil(() => Application.loadedLevelName == "GachaResult");
 			Assert.Equal("GachaResult", Application.loadedLevelName);
+			Assert.Equal(monsters + 1, TestServer.Host.State.UserMonstersOf(ServerUser()).Count());
+		}
+
+		[Fact]
+		public void TheFriendPointGachaRefusesWhenPointsAreShortAndDrawsWithThem()
+		{
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#1.OnTap", "wait 1");
+			Assert.Contains("所持フレンドポイントが不足しているためガチャを回せません。", Run("texts"));
+			Run("press OK", "wait 1");
+
+			// the points a quest's helper brings; the gacha list read again
+			ServerUser().gachaPoint = 5;
+			var monsters = TestServer.Host.State.UserMonstersOf(ServerUser()).Count();
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#1.OnTap", "wait 1");
+			Assert.Contains("フレンドポイントを使用してガチャを回しますか？", Run("texts"));
+			Run("press Summon", "wait 5");
+			Assert.Equal("GachaDirector", Application.loadedLevelName);
+			Assert.Equal(0, ServerUser().gachaPoint);
 			Assert.Equal(monsters + 1, TestServer.Host.State.UserMonstersOf(ServerUser()).Count());
 		}
 
@@ -113,13 +131,13 @@ namespace Moefan.Tests
 			Run("press receiveButton", "wait 2");
 			Assert.Equal(40, ServerUser().wallet.freeStone);
 			Assert.Equal(2, Run("texts").Split('\n').Count(l => l.Contains("itemName: 魔鉱石")));
-			Run("call PresentBoxController.AllReceive", "wait 2");
+			Run("press allReceiveButton", "wait 2");
 			Assert.Contains("3件のプレゼントを受け取りました", Run("texts"));
 			Run("press OK", "wait 2");
 			Assert.Equal(60, ServerUser().wallet.freeStone);
 			Assert.DoesNotContain(TestServer.Host.State.Presents, p => p.userId == user.id);
 
-			Run("call PresentBoxController.OnHistoryButton", "wait 2");
+			Run("press historyButton", "wait 2");
 			var history = Run("texts");
 			Assert.Contains("labelText: 受け取り履歴", history);
 			Assert.Equal(3, history.Split('\n').Count(l => l.Contains("historyCellPrefab(Clone)/itemName: 魔鉱石")));
@@ -146,11 +164,9 @@ namespace Moefan.Tests
 		public void OptionsSaveTheVolumesOnTheDeviceAndChangeTheNickname()
 		{
 			Run("press optionButton", "wait 2");
-			var config = UnityEngine.Object.FindObjectOfType<Selririx.Moefan.Controllers.GameConfig.GameConfigController>();
 			// the BGM slider dragged down, the window closed
-			config.sliderBGM.value = config.sliderBGM.minValue;
-			Run("call GameConfigController.OnChangeVolumeBGM", "call GameConfigController.OnClose", "wait 2");
-			Assert.Equal(config.sliderBGM.minValue, new Selririx.Moefan.Data.Dao.GameConfigDao().Load().Get().VolumeBGM);
+			Run("type sliderBGM 0.25", "call GameConfigController.OnClose", "wait 2");
+			Assert.Equal(0.25f, new Selririx.Moefan.Data.Dao.GameConfigDao().Load().Get().VolumeBGM);
 
 			Run("press optionButton", "wait 2", "type nicknameField Hikari", "call GameConfigController.OnChangeNickname", "wait 2");
 			Assert.Contains("ニックネームの変更が完了しました。", Run("texts"));
@@ -195,7 +211,7 @@ namespace Moefan.Tests
 			var user = ServerUser();
 			user.wallet.freeStone = 0;
 			Restart();
-			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController.OnTap", "wait 1");
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#0.OnTap", "wait 1");
 			Assert.Contains("魔鉱石を購入しますか?", Run("texts"));
 
 			// the age check, then the item list
