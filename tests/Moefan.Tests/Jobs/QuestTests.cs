@@ -39,6 +39,9 @@ namespace Moefan.Tests
 			Run("call UserMonsterCellController.OnTap", "wait 3", "call QuestPreparationConfirmController.OnMemberSelect", "wait 3",
 				"call UserMonsterCellController.OnTap", "wait 1", "call QuestPreparationMemberSelectController.OnMemberSelectCommit", "wait 2",
 				"call QuestPreparationConfirmController.OnBattleStart", "wait 10");
+			// the quest's begin story, not read yet, before its battle
+			Assert.Contains("森の入口へ向かいましょう。", Run("texts"));
+			TapThroughStory();
 			Assert.Equal("Battle", Application.loadedLevelName);
 			Run(taps);
 			for (int i = 0; i < 60 && Application.loadedLevelName != "BattleResult"; i++) {
@@ -89,6 +92,8 @@ namespace Moefan.Tests
 			Assert.Equal(10100L, user.gold);
 			Assert.Equal(18, user.questPoint);
 			Assert.Contains("areaNameText: はじまりの森(ノーマル)森の入口", Run("texts"));
+			// the leader's exp gauge runs up to the level the server gave it
+			Assert.Contains("characterLabelPrefab(Clone)/levelText: 2", Run("wait 10", "texts"));
 
 			// the quest's mission, completed by the win, and its reward monster
 			TapToPopup("OK");
