@@ -44,7 +44,9 @@ namespace Moefan.Tests
 			Assert.Equal("Home", Application.loadedLevelName);
 			Run("call GlobalMenuController.OnDateButtonDown", "wait 10");
 			Assert.Contains("DateTop/datePointText: あと5回", Run("texts"));
+			// the leader's love just short of its next level: the date raises it, and the touch play comes between the talks
 			var leader = TestServer.Host.State.UserMonstersOf(ServerUser()).First();
+			leader.loveExp = leader.nextLoveLevel.exp - 1;
 			var love = leader.loveExp;
 
 			Run("call DateTopStageController.OnDateExec", "wait 10");
@@ -55,10 +57,15 @@ namespace Moefan.Tests
 			TutorialTests.TapUntil(() => Application.loadedLevelName == "DateResult");
 			Assert.Equal("DateResult", Application.loadedLevelName);
 			Assert.True(leader.loveExp > love);
-			// the result's gauges: the love level the server gave
+			// the result's gauges: the love level the server gave, no error on the way
 			Run("wait 10");
-			Assert.Contains("DateResult/loveLevelText: " + leader.currentLoveLevel.level, Run("texts"));
-			// a tap on the screen goes back to the date's top, one date point less
+			var texts = Run("texts");
+			Assert.Contains("DateResult/loveLevelText: 2", texts);
+			Assert.DoesNotContain("予期せぬエラー", texts);
+			// the love level's bonus popups, then a tap on the screen goes back to the date's top, one date point less
+			for (int i = 0; i < 5 && TutorialTests.Pressable("OK"); i++) {
+				Run("press OK", "wait 2");
+			}
 			Run("tap", "wait 5");
 			Assert.Equal("DateTop", Application.loadedLevelName);
 			Assert.Contains("DateTop/datePointText: あと4回", Run("texts"));
@@ -68,7 +75,7 @@ namespace Moefan.Tests
 		public void AStoneGachaDrawShowsItsDirectionAndTheMonsterGot()
 		{
 			var monsters = TestServer.Host.State.UserMonstersOf(ServerUser()).Count();
-			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController.OnTap", "wait 1");
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#0.OnTap", "wait 1");
 			Assert.Contains("魔鉱石を使用してガチャを回しますか？", Run("texts"));
 			Run("press PremiumSummon", "wait 5");
 			Assert.Equal("GachaDirector", Application.loadedLevelName);
@@ -77,6 +84,24 @@ namespace Moefan.Tests
 			// the direction's taps, then the result
 			TutorialTests.TapUntil(() => Application.loadedLevelName == "GachaResult");
 			Assert.Equal("GachaResult", Application.loadedLevelName);
+			Assert.Equal(monsters + 1, TestServer.Host.State.UserMonstersOf(ServerUser()).Count());
+		}
+
+		[Fact]
+		public void TheFriendPointGachaRefusesWhenPointsAreShortAndDrawsWithThem()
+		{
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#1.OnTap", "wait 1");
+			Assert.Contains("所持フレンドポイントが不足しているためガチャを回せません。", Run("texts"));
+			Run("press OK", "wait 1");
+
+			// the points a quest's helper brings; the gacha list read again
+			ServerUser().gachaPoint = 5;
+			var monsters = TestServer.Host.State.UserMonstersOf(ServerUser()).Count();
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#1.OnTap", "wait 1");
+			Assert.Contains("フレンドポイントを使用してガチャを回しますか？", Run("texts"));
+			Run("press Summon", "wait 5");
+			Assert.Equal("GachaDirector", Application.loadedLevelName);
+			Assert.Equal(0, ServerUser().gachaPoint);
 			Assert.Equal(monsters + 1, TestServer.Host.State.UserMonstersOf(ServerUser()).Count());
 		}
 
@@ -186,7 +211,7 @@ namespace Moefan.Tests
 			var user = ServerUser();
 			user.wallet.freeStone = 0;
 			Restart();
-			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController.OnTap", "wait 1");
+			Run("call GlobalMenuController.OnGachaButtonDown", "wait 10", "call GachaPanelController#0.OnTap", "wait 1");
 			Assert.Contains("魔鉱石を購入しますか?", Run("texts"));
 
 			// the age check, then the item list
