@@ -203,6 +203,8 @@ namespace Moefan.Player
 				back.tag = "UserMonsterDetailWindowReturnButton";
 				var close = component.GetType().GetMethod("OnCloseButton");
 				back.GetComponent<Button>().onClick.AddListener(() => close.Invoke(component, null));
+				// a background for each of the four elements
+				component.GetType().GetField("backgroundSprites").SetValue(component, Enumerable.Range(0, 4).Select(i => Resources.Load<Sprite>("Textures/UI/DetailBackground" + i)).ToArray());
 				return;
 			}
 			if (name == "Selririx.Moefan.Controllers.Album.AlbumMonsterController") {

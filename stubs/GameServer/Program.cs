@@ -20,15 +20,18 @@ namespace GameServer
 			string url = "http://127.0.0.1:5080";
 			string maintenance = null;
 			string tutorial = null;
+			string starterLevel = null;
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--urls") url = args[i + 1];
 				if (args[i] == "--maintenance") maintenance = args[i + 1];
 				if (args[i] == "--tutorial") tutorial = args[i + 1];
+				if (args[i] == "--starter-level") starterLevel = args[i + 1];
 			}
 			using (var host = ServerHost.Start(url, maintenance))
 			{
 				if (tutorial != null) host.State.NewUserTutorialStatus = tutorial;
+				if (starterLevel != null) host.State.NewUserMonsterLevel = int.Parse(starterLevel);
 				Console.WriteLine("Game server stand-in listening on " + host.Url + (maintenance != null ? " (maintenance)" : ""));
 				host.App.WaitForShutdown();
 			}

@@ -41,6 +41,9 @@ namespace GameServer
 		public string MinAppVersion;
 		/// <summary>The tutorial step a new user starts at (a later one to check that step alone).</summary>
 		public string NewUserTutorialStatus = "Story1";
+
+		/// <summary>The level a new user's first monsters start at (capped at their top level, where evolution opens).</summary>
+		public int NewUserMonsterLevel = 1;
 		long nextId = 1000;
 
 		public State()
@@ -100,7 +103,7 @@ namespace GameServer
 				u.currentLevel = Seed.LevelOf(0);
 				u.questPoint = u.currentLevel.maxQuestPoint;
 				Users[u.id] = u;
-				foreach (var monsterId in Seed.StarterMonsterIds) AddUserMonster(u, monsterId, 1);
+				foreach (var monsterId in Seed.StarterMonsterIds) AddUserMonster(u, monsterId, NewUserMonsterLevel);
 				u.leaderUserMonsterId = UserMonstersOf(u).First().id;
 				Tick(u);
 				return u;
