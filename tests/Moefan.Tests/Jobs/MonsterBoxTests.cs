@@ -77,12 +77,21 @@ namespace Moefan.Tests
 		}
 
 		[Fact]
-		public void ASortOfTheBoxKeepsEveryCellInTheNewOrder()
+		public void ASortOfABoxHoldingEverySeededMonsterKeepsEveryCellInTheNewOrder()
 		{
-			OpenFromHome("OnMonsterListButtonDown");
+			// a new user starting with every monster a user can hold
+			var seed = TestServer.Host.State.Seed;
+			var starters = seed.StarterMonsterIds;
+			seed.StarterMonsterIds = seed.Monsters.Values.Where(m => m.category != "Enemy").Select(m => m.id).ToList();
+			try {
+				OpenFromHome("OnMonsterListButtonDown");
+			} finally {
+				seed.StarterMonsterIds = starters;
+			}
 			var list = UnityEngine.Object.FindObjectsOfType<Selririx.Moefan.Controllers.Common.UserMonsterListController>().Single();
 			var count = TestServer.Host.State.UserMonstersOf(User()).Count();
-			foreach (var kind in new[] { "Rarity", "Level" }) {
+			Assert.Equal(seed.Monsters.Values.Count(m => m.category != "Enemy"), count);
+			foreach (var kind in new[] { "Rarity", "Level", "Element" }) {
 				TutorialTests.Run("call MonsterList" + kind + "SortController.OnTap", "wait 3");
 				// the sorted monsters' cells, each once, in the grid in that order
 				Assert.Equal(list.UserMonsters.Select(m => m.UserMonster.id), list.Cells.Select(c => c.WrappedUserMonster.UserMonster.id));
@@ -91,6 +100,9 @@ namespace Moefan.Tests
 				Assert.Equal(places.OrderBy(i => i), places);
 				Assert.All(list.Cells, c => Assert.Same(list.monsterCellGridObject.transform, c.transform.parent));
 			}
+			// by element: fire, water, air and earth in that order
+			var elements = list.UserMonsters.Select(m => Array.IndexOf(new[] { "Fire", "Water", "Air", "Earth" }, m.UserMonster.monster.element)).ToList();
+			Assert.Equal(elements.OrderBy(e => e), elements);
 		}
 
 		/// <summary>On the enhancement screen: フレア as the base, 強化の精 as the material, then the confirmation
@@ -177,26 +189,6 @@ namespace Moefan.Tests
 			Assert.NotNull(Owned(10));
 			Assert.Equal(1, Owned(1).level);
 			Assert.Equal(10, User().gold);
-		}
-
-		[Fact]
-		public void ABoxHoldingEverySeededMonsterListsThemAndSortsThemByElement()
-		{
-			// a new user starting with every monster a user can hold
-			var seed = TestServer.Host.State.Seed;
-			var starters = seed.StarterMonsterIds;
-			seed.StarterMonsterIds = seed.Monsters.Values.Where(m => m.category != "Enemy").Select(m => m.id).ToList();
-			try {
-				OpenFromHome("OnMonsterListButtonDown");
-			} finally {
-				seed.StarterMonsterIds = starters;
-			}
-			TutorialTests.Run("call MonsterListElementSortController.OnTap", "wait 3");
-			var list = UnityEngine.Object.FindObjectsOfType<Selririx.Moefan.Controllers.Common.UserMonsterListController>().Single();
-			// every one shown, fire, water, air and earth in that order
-			Assert.Equal(seed.Monsters.Values.Count(m => m.category != "Enemy"), list.Cells.Select(c => c.WrappedUserMonster.UserMonster.id).Distinct().Count());
-			var elements = list.UserMonsters.Select(m => Array.IndexOf(new[] { "Fire", "Water", "Air", "Earth" }, m.UserMonster.monster.element)).ToList();
-			Assert.Equal(elements.OrderBy(e => e), elements);
 		}
 	}
 }
