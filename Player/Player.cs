@@ -84,7 +84,9 @@ namespace Moefan.Player
 					types.Add(type);
 				}
 			}
-			EngineHost.BuildSceneObject(name, types.ToArray());
+			foreach (var root in EngineHost.BuildSceneObject(name, types.ToArray()).GetComponents<Component>()) {
+				FillList(root);
+			}
 		}
 
 		// What the scene and prefab files hold where the game's flow rests on it (the rest stays blank placeholders):
@@ -179,13 +181,46 @@ namespace Moefan.Player
 		}
 
 		/// <summary>
+		/// Lists that hold as many items as the game's rules reach (component type → its field, the count): a star or rarity
+		/// mark for each rarity up to the highest (5), a number mark and a material slot for each of the enhancement's ten materials.
+		/// </summary>
+		static readonly Dictionary<string, Tuple<string, int>> Lists = new Dictionary<string, Tuple<string, int>> {
+			{ "Selririx.Moefan.Controllers.Common.MonsterGet.StartsController", Tuple.Create("starImages", 5) },
+			{ "Selririx.Moefan.Controllers.MonsterList.RarityMarkController", Tuple.Create("rarityImages", 5) },
+			{ "Selririx.Moefan.Controllers.Load.LoadStageController", Tuple.Create("rarityStars", 5) },
+			{ "Selririx.Moefan.Controllers.ResourceDownload.ResourceDownloadStageController", Tuple.Create("rarityStars", 5) },
+			{ "Selririx.Moefan.Controllers.Common.MonsterCell.CheckMarkInfoController", Tuple.Create("numberCheckSprites", 10) },
+			{ "Selririx.Moefan.Controllers.MonsterList.MonsterEnhancementController", Tuple.Create("sacrificeList", 10) },
+		};
+
+		/// <summary>The component's list, if the table names it, lengthened to its count: blank sprites, or new parts holding the item's component.</summary>
+		static void FillList(Component component)
+		{
+			Tuple<string, int> list;
+			if (!Lists.TryGetValue(component.GetType().FullName, out list)) {
+				return;
+			}
+			var field = component.GetType().GetField(list.Item1);
+			var items = (IList)field.GetValue(component);
+			var element = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0];
+			var path = "Prefabs/UI/" + component.GetType().Name + "/" + field.Name;
+			var full = Array.CreateInstance(element, Math.Max(items.Count, list.Item2));
+			items.CopyTo(full, 0);
+			for (int i = items.Count; i < full.Length; i++) {
+				full.SetValue(element == typeof(Sprite) ? (object)Resources.Load<Sprite>(path + i) : Part(component, path + i).AddComponent(element), i);
+			}
+			field.SetValue(component, field.FieldType.IsArray ? full : Activator.CreateInstance(field.FieldType, full));
+		}
+
+		/// <summary>
 		/// What a scene's or prefab's part holds beside a component the engine makes for it: the buttons its file wires,
 		/// a monster list's sort options, the detail window's return button, the album's sort option, a quad for a mesh,
-		/// the tables, arrays and parts listed below, and for a tween player (which holds no tween) a short tween of each group the game plays.
+		/// the lists above, the tables, arrays and parts listed below, and for a tween player (which holds no tween) a short tween of each group the game plays.
 		/// </summary>
 		static void BuildPlaceholder(Component component)
 		{
 			WireClicks(component);
+			FillList(component);
 			var name = component.GetType().FullName;
 			if (name == Sort + "MonsterListSortOptionGroupController") {
 				// a monster list's sort options, the first the one chosen at start
@@ -238,13 +273,6 @@ namespace Moefan.Player
 			if (name == "Selririx.Moefan.Controllers.Common.GlobalMenu.SubCommandController") {
 				// the panel of each sub-menu
 				FillTable(component, "subCommandTable", command => Part(component, "Prefabs/UI/SubCommand/" + command));
-				return;
-			}
-			if (name == "Selririx.Moefan.Controllers.Common.MonsterGet.StartsController") {
-				// a star for each rarity up to the highest (5)
-				var stars = (Image[])component.GetType().GetField("starImages").GetValue(component);
-				var more = Enumerable.Range(stars.Length, Math.Max(0, 5 - stars.Length)).Select(i => Part(component, "Prefabs/UI/Star/starImages" + i).AddComponent<Image>());
-				component.GetType().GetField("starImages").SetValue(component, stars.Concat(more).ToArray());
 				return;
 			}
 			if (name == "Selririx.Moefan.Controllers.Date.DateOsawariController") {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Moefan.Player;
@@ -103,34 +105,53 @@ namespace Moefan.Tests
 			// by element: fire, water, air and earth in that order
 			var elements = list.UserMonsters.Select(m => Array.IndexOf(new[] { "Fire", "Water", "Air", "Earth" }, m.UserMonster.monster.element)).ToList();
 			Assert.Equal(elements.OrderBy(e => e), elements);
+
+			// the detail of フレアリア, a rarity-4 monster: a rarity mark for each
+			TapCell(Owned(5));
+			Assert.Contains("monsterStatusSetController/characterName: フレアリア", TutorialTests.Run("texts"));
+			Assert.Empty(Exceptions);
 		}
 
-		/// <summary>On the enhancement screen: フレア as the base, 強化の精 as the material, then the confirmation
-		/// (before it, the server's gold set to that amount, if any).</summary>
-		static void Enhance(long? serverGold)
+		/// <summary>On the enhancement screen: フレア as the base, every other monster as a material, then the confirmation
+		/// (before it, the server's gold set to that amount, if any); the gold the confirmation asks.</summary>
+		static long Enhance(long? serverGold)
 		{
 			OpenFromHome("OnEnhancementButtonDown");
 			Assert.Equal("EnhancementMonster", Application.loadedLevelName);
-			TapCell(Owned(1));
+			var flare = Owned(1);
+			TapCell(flare);
 			TutorialTests.Run("call MonsterEnhancementController.OnChangeSacrifice", "wait 1");
-			TapCell(Owned(10));
+			foreach (var material in TestServer.Host.State.UserMonstersOf(User()).Where(m => m.id != flare.id).ToList()) {
+				TapCell(material);
+			}
 			if (serverGold.HasValue) {
 				User().gold = serverGold.Value;
 			}
-			TutorialTests.Run("call MonsterEnhancementController.OnCommitMaterial", "wait 1",
-				"call MonsterEnhancementController.OnEnhancementExec", "wait 1", "call EnhancementConfirmController.OnOk", "wait 5");
+			var confirm = TutorialTests.Run("call MonsterEnhancementController.OnCommitMaterial", "wait 1", "call MonsterEnhancementController.OnEnhancementExec", "wait 1", "texts");
+			TutorialTests.Run("call EnhancementConfirmController.OnOk", "wait 5");
+			return long.Parse(confirm.Split('\n').Single(l => l.Contains("confirmWindowPrefab(Clone)/needGoldText")).Split(' ').Last(), NumberStyles.AllowThousands);
 		}
 
 		[Fact]
-		public void EnhancementFeedsAMaterialToTheBaseForGold()
+		public void EnhancementFeedsTenMaterialsToTheBaseForGoldAndASkillLevel()
 		{
-			Enhance(null);
+			// a new user holding フレア and ten materials, スキルハート among them
+			var seed = TestServer.Host.State.Seed;
+			var starters = seed.StarterMonsterIds;
+			seed.StarterMonsterIds = new List<long> { 1, 2, 3, 4, 5, 10, 10, 10, 10, 11, 12 };
+			long gold;
+			try {
+				gold = Enhance(null);
+			} finally {
+				seed.StarterMonsterIds = starters;
+			}
 			var flare = Owned(1);
-			Assert.Null(Owned(10));
-			Assert.True(flare.exp > 0);
+			Assert.Equal(new[] { flare }, TestServer.Host.State.UserMonstersOf(User()));
 			Assert.True(flare.level > 1);
-			Assert.True(User().gold < 10000);
+			Assert.Equal(2, flare.skill1Level);
+			Assert.Equal(10000 - gold, User().gold);
 			Assert.Equal(User().gold, Selririx.Moefan.Managers.UserDataManager.Instance.CurrentUser.gold);
+			Assert.Empty(Exceptions);
 		}
 
 		[Fact]
