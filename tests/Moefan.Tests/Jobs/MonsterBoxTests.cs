@@ -109,6 +109,7 @@ namespace Moefan.Tests
 			// the detail of フレアリア, a rarity-4 monster: a rarity mark for each
 			TapCell(Owned(5));
 			Assert.Contains("monsterStatusSetController/characterName: フレアリア", TutorialTests.Run("texts"));
+			TutorialTests.Run("call UserMonsterDetailWindowController.OnCloseButton", "wait 2");
 			Assert.Empty(Exceptions);
 		}
 
