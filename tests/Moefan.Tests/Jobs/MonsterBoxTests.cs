@@ -33,11 +33,18 @@ namespace Moefan.Tests
 			TutorialTests.Run("press gridCellPrefab(Clone)#" + cells.FindIndex(c => c.WrappedUserMonster.UserMonster.id == monster.id), "wait 1");
 		}
 
-		/// <summary>A finished user at Home opens the monster menu and one of its screens.</summary>
-		static void OpenFromHome(string button)
+		/// <summary>A finished user at Home (a new one starting with those monsters, if given) opens the monster menu and one of its screens.</summary>
+		static void OpenFromHome(string button, List<long> starters = null)
 		{
 			if (Application.loadedLevelName != "Home") {
-				TutorialTests.SignUp("Clear");
+				var seed = TestServer.Host.State.Seed;
+				var usual = seed.StarterMonsterIds;
+				seed.StarterMonsterIds = starters ?? usual;
+				try {
+					TutorialTests.SignUp("Clear");
+				} finally {
+					seed.StarterMonsterIds = usual;
+				}
 			}
 			Assert.Equal("Home", Application.loadedLevelName);
 			TutorialTests.Run("call GlobalMenuController.OnMonsterButtonDown", "wait 1", "call SubCommandController." + button, "wait 8");
@@ -83,13 +90,7 @@ namespace Moefan.Tests
 		{
 			// a new user starting with every monster a user can hold
 			var seed = TestServer.Host.State.Seed;
-			var starters = seed.StarterMonsterIds;
-			seed.StarterMonsterIds = seed.Monsters.Values.Where(m => m.category != "Enemy").Select(m => m.id).ToList();
-			try {
-				OpenFromHome("OnMonsterListButtonDown");
-			} finally {
-				seed.StarterMonsterIds = starters;
-			}
+			OpenFromHome("OnMonsterListButtonDown", seed.Monsters.Values.Where(m => m.category != "Enemy").Select(m => m.id).ToList());
 			var list = UnityEngine.Object.FindObjectsOfType<Selririx.Moefan.Controllers.Common.UserMonsterListController>().Single();
 			var count = TestServer.Host.State.UserMonstersOf(User()).Count();
 			Assert.Equal(seed.Monsters.Values.Count(m => m.category != "Enemy"), count);
@@ -115,9 +116,9 @@ namespace Moefan.Tests
 
 		/// <summary>On the enhancement screen: フレア as the base, every other monster as a material, then the confirmation
 		/// (before it, the server's gold set to that amount, if any); the gold the confirmation asks.</summary>
-		static long Enhance(long? serverGold)
+		static long Enhance(long? serverGold, List<long> starters = null)
 		{
-			OpenFromHome("OnEnhancementButtonDown");
+			OpenFromHome("OnEnhancementButtonDown", starters);
 			Assert.Equal("EnhancementMonster", Application.loadedLevelName);
 			var flare = Owned(1);
 			TapCell(flare);
@@ -137,15 +138,7 @@ namespace Moefan.Tests
 		public void EnhancementFeedsTenMaterialsToTheBaseForGoldAndASkillLevel()
 		{
 			// a new user holding フレア and ten materials, スキルハート among them
-			var seed = TestServer.Host.State.Seed;
-			var starters = seed.StarterMonsterIds;
-			seed.StarterMonsterIds = new List<long> { 1, 2, 3, 4, 5, 10, 10, 10, 10, 11, 12 };
-			long gold;
-			try {
-				gold = Enhance(null);
-			} finally {
-				seed.StarterMonsterIds = starters;
-			}
+			var gold = Enhance(null, new List<long> { 1, 2, 3, 4, 5, 10, 10, 10, 10, 11, 12 });
 			var flare = Owned(1);
 			Assert.Equal(new[] { flare }, TestServer.Host.State.UserMonstersOf(User()));
 			Assert.True(flare.level > 1);
