@@ -132,6 +132,7 @@ namespace Selririx.Moefan.Controllers.Battle
 
 			// アニメーションを切っていたら初めの見た目と違うので、初期化しておく。
 			inner.transform.localScale = Vector3.one;
+			inner.color = new Color(inner.color.r, inner.color.g, inner.color.b, 1f);
 			iTween.ScaleFrom(inner.gameObject, iTween.Hash("scale", innerScaledSize,
 				"time", innerScaledTime,
 				"easetype", iTween.EaseType.easeOutCubic,
