@@ -381,10 +381,10 @@ namespace Selririx.Moefan.Controllers.MonsterTest
 
 		private void SetTouchPositionRect(RectTransform rect, InputField xx, InputField ww, InputField yy, InputField hh)
 		{
-			var x = int.Parse(xx.text);
-			var w = int.Parse(ww.text);
-			var y = int.Parse(yy.text);
-			var h = int.Parse(hh.text);
+			float x, w, y, h;
+			if (!float.TryParse(xx.text, out x) || !float.TryParse(ww.text, out w) || !float.TryParse(yy.text, out y) || !float.TryParse(hh.text, out h)) {
+				return;
+			}
 			rect.anchoredPosition = new Vector2(x, y);
 			rect.sizeDelta = new Vector2(w, h);
 		}
