@@ -145,6 +145,7 @@ namespace Selririx.Moefan.Controllers.Battle {
 		/// 閉じるが押された際の実行処理
 		/// </summary>
 		private void DoOnClose() {
+			ClearBackKeyAction();
 			onCloseListener();
 			Close();
 		}
@@ -171,10 +172,12 @@ namespace Selririx.Moefan.Controllers.Battle {
 			abandonCommitCancelButtonObject.SetActive(!defaultMode);
 			if (defaultMode) {
 				AddBackKeyAction(() => {
+					backKeyActionCounter--;
 					DoOnClose();
 				});
 			} else {
 				AddBackKeyAction(() => {
+					backKeyActionCounter--;
 					DoOnCommitCancal();
 				});
 			}
@@ -203,6 +206,7 @@ namespace Selririx.Moefan.Controllers.Battle {
 			while (--backKeyActionCounter >= 0) {
 				ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.DeleteFirstBackKeyAction();
 			}
+			backKeyActionCounter = 0;
 		}
 		#endregion
 	}
