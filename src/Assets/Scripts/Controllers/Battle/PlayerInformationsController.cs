@@ -20,7 +20,7 @@ namespace Selririx.Moefan.Controllers.Battle
 		/// <returns>The out downward.</returns>
 		public IEnumerator MoveOutDownward()
 		{
-			var cameraHalfHeight = Camera.current.orthographicSize;
+			var cameraHalfHeight = Camera.main.orthographicSize;
 			var myDoubleHeight = rectTransform.sizeDelta.y * 2f * transform.lossyScale.y;
 			iTween.MoveTo(
 				gameObject,
