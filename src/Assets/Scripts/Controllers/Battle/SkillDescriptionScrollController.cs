@@ -53,7 +53,7 @@ namespace Selririx.Moefan.Controllers.Battle
                 var finalpos = new Vector3(cpos.x - move, cpos.y, cpos.z);
                 scrollRect.content.transform.localPosition = finalpos;
 
-                if (cpos.x < rectTransform.position.x - ctext.preferredWidth)
+                if (cpos.x < defaultPosition.x - ctext.preferredWidth)
                 {
                     scrollRect.content.transform.localPosition = new Vector3(defaultPosition.x + rectTransform.rect.width, defaultPosition.y, defaultPosition.z);
                 }
