@@ -84,8 +84,8 @@ namespace Selririx.Moefan.Controllers.Common {
 
     IEnumerator DoAddTextNum(long startNum, long deltaNum, float time) {
       var nps = deltaNum / time;
-      float start = startNum;
-      float end = LimitNumAsMax(startNum + deltaNum);
+      double start = startNum;
+      double end = LimitNumAsMax(startNum + deltaNum);
       System.Func<bool> checker = null;
       if (start < end) {
         checker = () => { return start < end; };
