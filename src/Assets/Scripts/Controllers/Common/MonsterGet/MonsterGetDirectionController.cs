@@ -184,6 +184,9 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
 					string jsonString = ApplicationSelririxMonoBehaviour<MonsterResourceManager>.Instance.ReadFirstGetScenario(userMonster.UserMonster.monster.GetImageId());
 					FirstGetScenario scenario = JsonReader.Deserialize<FirstGetScenario>(jsonString);
 
+					if (scenario == null) {
+						StartCoroutine(RenderStatus());
+					} else
 					talkBalloonController.DisplayOn (userMonster.UserMonster.monster.name, scenario.talk, () => {
 						talkBalloonController.DisplayOff (()=> {
 							AudioManager.StopVoice();
