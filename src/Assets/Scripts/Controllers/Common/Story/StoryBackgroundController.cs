@@ -119,6 +119,7 @@ namespace Selririx.Moefan.Controllers.Common.Story
         public void Impact(Action callback)
         {
             StopAllShake();
+            impactCallback = callback;
             float x = 1;
             float y = 1;
 
@@ -139,6 +140,11 @@ namespace Selririx.Moefan.Controllers.Common.Story
         private void StopImpactShake(Action callback = null)
         {
             iTween.StopByName(ImpactShakeAnimationName);
+            if (callback == null)
+            {
+                callback = impactCallback;
+            }
+            impactCallback = null;
             if (callback != null)
             {
                 callback();
