@@ -116,6 +116,11 @@ namespace Selririx.Moefan.Controllers.Common.Story
 
         public bool ActorEquals(Character[] characters)
         {
+            if (actorMap.Count != characters.Length)
+            {
+                return false;
+            }
+
             for (int i = 0; i < characters.Length; i++)
             {
                 Character character = characters[i];
