@@ -95,6 +95,9 @@ namespace Selririx.Moefan.Controllers.Common{
          * Finish read.
          */
         private void ReadFinish(){
+            if(!reading){
+                return;
+            }
             reading = false;
             if(callback != null){
                 callback ();
