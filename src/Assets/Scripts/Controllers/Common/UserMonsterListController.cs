@@ -116,6 +116,8 @@ namespace Selririx.Moefan.Controllers.Common
 
         private void InitializeSort()
         {
+            monsterListSortOptionGroupController.onSortOptionChange -= OnSortChange;
+            monsterListSortOptionGroupController.onSortOptionChange -= SetMonsterListSortOptionGroupControllersCurrentIndex;
             monsterListSortOptionGroupController.onSortOptionChange += OnSortChange;
             monsterListSortOptionGroupController.onSortOptionChange += SetMonsterListSortOptionGroupControllersCurrentIndex;
             var current = monsterListSortOptionGroupController.GetCurrent();
