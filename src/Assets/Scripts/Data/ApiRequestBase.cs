@@ -129,11 +129,11 @@ namespace Selririx.Moefan.Data
                 }
             }
 
-            if (task.IsFaulted)
+            if (task.IsFaulted || task.IsCanceled)
             {
                 isError = true;
-                requestError = task.Exception.InnerException is TaskCanceledException ? RequestError.TimedOut : RequestError.Error;
-                Debug.Log("Request Error. " + uri + " " + task.Exception.InnerException.Message);
+                requestError = task.IsCanceled || task.Exception.InnerException is TaskCanceledException ? RequestError.TimedOut : RequestError.Error;
+                Debug.Log("Request Error. " + uri + " " + (task.IsCanceled ? "Canceled" : task.Exception.InnerException.Message));
                 yield break;
             }
 
