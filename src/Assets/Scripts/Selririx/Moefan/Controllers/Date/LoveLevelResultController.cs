@@ -111,6 +111,11 @@ namespace Selririx.Moefan.Controllers.Date
 			yield return new WaitForSeconds(1.5f);
 
 			SkillIconCellController cellController = null;
+			if (this.skillBonus == null) {
+				RenderSkillName();
+				callback();
+				yield break;
+			}
 			switch (this.skillBonus.GetKind()) {
 				case GotBonus.Kind.Skill2Open:
 					cellController = this.skillIconCellControllers[1];
