@@ -43,6 +43,7 @@ namespace Selririx.Moefan.Controllers.Common.MonsterCell
                 if (Visibility)
                 {
                     UpdateView();
+                    Show();
                 }
             }
         }
