@@ -25,6 +25,7 @@ namespace Selririx.Moefan.Managers
 		private AudioSource voiceSource;
 		private AudioSource loopedSeBuffer;
     private static Coroutine beforeFadeOutcoroutine = null;
+    private static Coroutine loopedSeFadeCoroutine = null;
 
     //音楽音量調整値。1.0f = 100％
     private static readonly float BGMVolumeAdjust = 1.0f;
@@ -181,6 +182,11 @@ namespace Selririx.Moefan.Managers
 		{
 			// 止める
 			StopLoopedSE();
+			if (loopedSeFadeCoroutine != null)
+			{
+				Instance.StopCoroutine(loopedSeFadeCoroutine);
+				loopedSeFadeCoroutine = null;
+			}
 
 			if (audio == null)
 			{
@@ -283,7 +289,11 @@ namespace Selririx.Moefan.Managers
       {
         if (fade)
         {
-          Instance.StartCoroutine(Instance.FadeOut(Instance.loopedSeBuffer));
+          if (loopedSeFadeCoroutine != null)
+          {
+            Instance.StopCoroutine(loopedSeFadeCoroutine);
+          }
+          loopedSeFadeCoroutine = Instance.StartCoroutine(Instance.FadeOut(Instance.loopedSeBuffer));
         }
         else
         {
