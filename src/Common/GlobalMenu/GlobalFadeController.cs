@@ -66,6 +66,9 @@ public class GlobalFadeController : SelririxMonoBehaviour {
 		if(Mathf.Approximately(time,0)) {
 			//Tween 再生できないようなので
 			image.color = ChangeAlpha(color,1);
+			if(callback != null) {
+				callback();
+			}
 			return;
 		}
 		tweenPlayer.Play("FadeOut", delegate {
