@@ -164,7 +164,12 @@ namespace Moefan.Tests
 		public void OptionsSaveTheVolumesOnTheDeviceAndChangeTheNickname()
 		{
 			Run("press optionButton", "wait 2");
+			var volume = GameConfigManager.Instance.CurrentGameConfig.VolumeBGM;
+			// a change cancelled is not saved when the window closes
+			Run("type sliderBGM 0.5", "call GameConfigController.OnCancel", "call GameConfigController.OnClose", "wait 2");
+			Assert.Equal(volume, GameConfigManager.Instance.CurrentGameConfig.VolumeBGM);
 			// the BGM slider dragged down, the window closed
+			Run("press optionButton", "wait 2");
 			Run("type sliderBGM 0.25", "call GameConfigController.OnClose", "wait 2");
 			Assert.Equal(0.25f, new Selririx.Moefan.Data.Dao.GameConfigDao().Load().Get().VolumeBGM);
 

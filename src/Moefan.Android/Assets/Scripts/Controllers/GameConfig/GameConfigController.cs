@@ -315,6 +315,10 @@ namespace Selririx.Moefan.Controllers.GameConfig
 		/// </summary>
 		public void OnCancel()
 		{
+			changedVolumeBGM = ApplicationSelririxMonoBehaviour<GameConfigManager>.Instance.CurrentGameConfig.VolumeBGM;
+			changedVolumeSE = ApplicationSelririxMonoBehaviour<GameConfigManager>.Instance.CurrentGameConfig.VolumeSE;
+			changedVolumeVoice = ApplicationSelririxMonoBehaviour<GameConfigManager>.Instance.CurrentGameConfig.VolumeVoice;
+			isChanged = false;
 			ResetVolume ();
 		}
 
