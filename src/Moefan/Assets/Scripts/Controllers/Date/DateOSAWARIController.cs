@@ -329,6 +329,7 @@ namespace Selririx.Moefan.Controllers.Date
 
             if (IsNadenade())
             {
+                tweenPlayer = GetComponent<BasicTweenPlayer>();
                 InitializeTouchController();
                 InitializeNeutralTimeLine();
                 touchActive = true;
