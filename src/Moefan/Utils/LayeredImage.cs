@@ -18,8 +18,14 @@ namespace Selririx.Moefan.Utils
         void Start()
         {
             Image target = this.GetComponent<Image>();
-            target.GetComponent<Renderer>().sortingLayerName = layerName;
-            target.GetComponent<Renderer>().sortingOrder = sortingOrder;
+            Canvas canvas = target.GetComponent<Canvas>();
+            if (canvas == null)
+            {
+                canvas = target.gameObject.AddComponent<Canvas>();
+            }
+            canvas.overrideSorting = true;
+            canvas.sortingLayerName = layerName;
+            canvas.sortingOrder = sortingOrder;
         }
 
 	}

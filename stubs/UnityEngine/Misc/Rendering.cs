@@ -152,6 +152,9 @@ namespace UnityEngine
 	public class Canvas : Behaviour
 	{
 		public Camera worldCamera;
+		public bool overrideSorting;
+		public string sortingLayerName = "Default";
+		public int sortingOrder;
 	}
 
 	// Stand-in for Unity's AnimationCurve and Keyframe: keys joined by straight lines.
