@@ -52,7 +52,10 @@ namespace Selririx.Moefan.Controllers.Battle
 
         private void ChangeSpeed(GameSpeed current)
         {
-            this.before = this.speed;
+            if (this.speed != GameSpeed.Pause)
+            {
+                this.before = this.speed;
+            }
             this.speed = current;
 
             SceneSelririxMonoBehaviour<TimeManager>.Instance.Accelerate((int)this.speed);
