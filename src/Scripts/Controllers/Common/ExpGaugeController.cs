@@ -134,12 +134,20 @@ namespace Selririx.Moefan.Controllers.Common
 		{
 			if (co != null) {
 				StopCoroutine (co);
+				co = null;
 				if (onLevelUp != null && CurrentLevel != afterLevel) {
 					onLevelUp (afterLevel);
 				}
+				onLevelUp = null;
 
-				if(onFinish != null) {
-					onFinish ();
+				CurrentLevel = afterLevel;
+				currentRateLong = afterRateLong;
+				ApplySliderValue ();
+
+				Action finish = onFinish;
+				onFinish = null;
+				if(finish != null) {
+					finish ();
 				}
 			}
 		}
