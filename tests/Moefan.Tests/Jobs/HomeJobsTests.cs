@@ -119,13 +119,17 @@ namespace Moefan.Tests
 		public void PresentsAreReceivedOneAndAllAndShownInTheHistory()
 		{
 			var user = ServerUser();
-			for (int i = 0; i < 3; i++) {
-				TestServer.Host.State.AddPresent(user.id, "Stone", 0, 10, "魔鉱石");
-			}
+			var presents = Enumerable.Range(0, 3).Select(i => TestServer.Host.State.AddPresent(user.id, "Stone", 0, 10, "魔鉱石")).ToList();
+			// two run out within the day: one in hours, one in minutes
+			presents[1].expiryTime = GameServer.State.Format(DateTime.Now.AddHours(5).AddMinutes(30));
+			presents[2].expiryTime = GameServer.State.Format(DateTime.Now.AddMinutes(30).AddSeconds(30));
 			Restart();
 			Run("call GlobalMenuController.ShowPresentBox", "wait 2");
 			// the day's login bonus is there too
-			Assert.Equal(3, Run("texts").Split('\n').Count(l => l.Contains("itemName: 魔鉱石")));
+			var box = Run("texts");
+			Assert.Equal(3, box.Split('\n').Count(l => l.Contains("itemName: 魔鉱石")));
+			Assert.Contains("itemExpiry: あと5時間", box);
+			Assert.Contains("itemExpiry: あと30分", box);
 
 			// one, then all
 			Run("press receiveButton", "wait 2");

@@ -86,9 +86,9 @@ namespace Selririx.Moefan.Controllers.PresentBox {
             if (timespan.Days != 0) {
                 itemExpiry.text = string.Format("あと{0}日", timespan.Days);
             } else if (timespan.Hours != 0) {
-                itemExpiry.text = string.Format("あと1時間");
+                itemExpiry.text = string.Format("あと{0}時間", timespan.Hours);
             } else if (timespan.Minutes != 0) {
-                itemExpiry.text = string.Format("あと1分");
+                itemExpiry.text = string.Format("あと{0}分", timespan.Minutes);
             } else if (timespan.Seconds != 0) {
                 itemExpiry.text = string.Format("あと1分");
             } else {
