@@ -28,7 +28,7 @@ namespace Selririx.Moefan.Views.Battle
             EffectAdditive3DCameraManager.Instance.On();
         }
 
-        void onDestroy()
+        void OnDestroy()
         {
             EffectAdditiveCameraManager.Instance.Off();
             EffectAdditive3DCameraManager.Instance.Off();
