@@ -16,7 +16,7 @@ namespace Selririx.Moefan.Views.Battle
             GameObject.Destroy(this.gameObject, this.effectSecond);
         }
 
-        private void onDestroy()
+        private void OnDestroy()
         {
             SceneSelririxMonoBehaviour<EffectAdditiveCameraManager>.Instance.Off();
             SceneSelririxMonoBehaviour<EffectAdditive3DCameraManager>.Instance.Off();
