@@ -232,10 +232,15 @@ namespace Selririx.Moefan.Controllers.Common.Story
 			lock (lockObj)
 			{
 				commandPlayer = CommandPlayerFactory.GetInstance(container);
+				CommandPlayer player = commandPlayer;
 				if (commandPlayer != null)
 				{
 					commandPlayer.Play(() =>
 					{
+						if (commandPlayer != player)
+						{
+							return;
+						}
 						this.nextCommandCallback(container.CurrentCommand());
 						container.Increment();
 						this.PlayNextCommand();
