@@ -148,6 +148,9 @@ namespace Selririx.Moefan.Models.Battle {
                             return new Tuple<BattleObject, SkillParameter.Target>(targets[index], target);
                         }else {
                             targets = team.GetMonsters().Filter(l => l.IsAlive());
+                            if (targets.Count == 0 && prev != null) {
+                                return new Tuple<BattleObject, SkillParameter.Target>(prev, target);
+                            }
                             var index2 = UnityEngine.Random.Range(0, targets.Count);
                             return new Tuple<BattleObject, SkillParameter.Target>(targets[index2], target);
                         }
