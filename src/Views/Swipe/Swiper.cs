@@ -102,6 +102,11 @@ namespace Selririx.Moefan.Views.Swipe
 
         public void Reset()
         {
+            this.StopAllCoroutines();
+            if (this.swipeControl != null)
+            {
+                Destroy(this.swipeControl);
+            }
             this.ExecuteInitialize();
         }
 
