@@ -40,7 +40,7 @@ namespace Selririx.Moefan.Views.UI {
 				return;
 			}
 			
-			if (this.canvasRect == null) {
+			if (this.canvasRect == null || this.canvasRect.gameObject != this.canvas.gameObject) {
 				this.canvasRect = this.canvas.GetComponent<RectTransform> ();
 			}
 
