@@ -27,6 +27,7 @@ namespace Selririx.Moefan.Views.UI {
 		private Vector2 lastUpdateCanvasSize;
 		private Vector2 lastRelativePixcel;
 		private Vector3 lastRelativeScale;
+		private float? defaultScaleZ;
 		
 		private void Awake () {
 			
@@ -84,7 +85,10 @@ namespace Selririx.Moefan.Views.UI {
 			float width = (worldWidthUnit * absoluteWidthRate / this.selfDefaultHeightUnit) * this.relativeScale.x;
 			float height = (worldHeightUnit * absoluteHeightRate / this.selfDefaultHeightUnit) * this.relativeScale.y;
 			
-			this.transform.localScale = new Vector3 (width, height, this.transform.localScale.z * relativeScale.z);
+			if (!this.defaultScaleZ.HasValue) {
+				this.defaultScaleZ = this.transform.localScale.z;
+			}
+			this.transform.localScale = new Vector3 (width, height, this.defaultScaleZ.Value * relativeScale.z);
 		}	
 	}
 }
