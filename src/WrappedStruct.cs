@@ -8,8 +8,8 @@ namespace Selririx.Moefan.Utils
     public class WrappedInt : WrappedStruct<int>
     {
         public int Value {
-            get;
-            private set;
+            get { return base.Value; }
+            private set { base.Value = value; }
         }
         public WrappedInt(int value) {
             this.Value = value;
@@ -18,8 +18,8 @@ namespace Selririx.Moefan.Utils
     public class WrappedLong : WrappedStruct<long>
     {
         public long Value {
-            get;
-            private set;
+            get { return base.Value; }
+            private set { base.Value = value; }
         }
         public WrappedLong(long value) {
             this.Value = value;
@@ -28,8 +28,8 @@ namespace Selririx.Moefan.Utils
     public class WrappedFloat : WrappedStruct<float>
     {
         public float Value {
-            get;
-            private set;
+            get { return base.Value; }
+            private set { base.Value = value; }
         }
         public WrappedFloat(float value) {
             this.Value = value;
