@@ -144,7 +144,7 @@ namespace Selririx.Moefan.Controllers.MonsterTest
         {
             int count = this.emotePlayer.diffTimelineLabels.Count() - 1;
 
-            if (count == -1)
+            if (count <= 0)
             {
                 return;
             }
@@ -179,7 +179,7 @@ namespace Selririx.Moefan.Controllers.MonsterTest
         {
             int count = this.emotePlayer.mainTimelineLabels.Count() - 1;
 
-            if (count == -1)
+            if (count <= 0)
             {
                 return;
             }
