@@ -120,7 +120,7 @@ namespace Selririx.Moefan.Models.Battle
         {
             UpdateTacticsSet();
 
-            bool isSet = this.nextTactics.parent.GetId() == enemyTactics.parent.GetId();
+            bool isSet = this.nextTactics != null && this.nextTactics.parent.GetId() == enemyTactics.parent.GetId();
 
             this.nextTactics = enemyTactics;
 
