@@ -187,7 +187,7 @@ namespace Selririx.Moefan.Controllers.MonsterList
 
                 UserDataManager.Instance.Renew(responseData.user);
                 // 売却完了後の処理
-                onFinish();
+                OnFinish();
             }, null, null);
             monsterSellApi.Send();
         }
