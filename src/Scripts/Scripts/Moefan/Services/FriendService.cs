@@ -283,7 +283,7 @@ namespace Selririx.Moefan.Services
             if (lastUpdatedTimeOption.IsDefined())
             {
                 DateTime lastUpdatedTime = lastUpdatedTimeOption.Get();
-                if (lastUpdatedTime.Hour != DateTime.Now.Hour)
+                if (lastUpdatedTime.Hour != DateTime.Now.Hour || lastUpdatedTime.Date != DateTime.Now.Date)
                 {
                     return false;
                 }

@@ -135,7 +135,7 @@ namespace Selririx.Moefan.Services
 			if (savedTime.IsDefined())
 			{
 				var time = savedTime.Get();
-				if (time.Hour != DateTime.Now.Hour)
+				if (time.Hour != DateTime.Now.Hour || time.Date != DateTime.Now.Date)
 				{
 					return false;
 				}
