@@ -145,6 +145,9 @@ namespace Moefan.Tests
 			var history = Run("texts");
 			Assert.Contains("labelText: 受け取り履歴", history);
 			Assert.Equal(3, history.Split('\n').Count(l => l.Contains("historyCellPrefab(Clone)/itemName: 魔鉱石")));
+			// back to the box with the button: the back key then closes the box
+			Run("press historyButton", "wait 1", "call AndroidBackKeyManager.ExecBackKeyAction", "wait 1");
+			Assert.False(TutorialTests.Shown<Selririx.Moefan.Controllers.PresentBox.PresentBoxController>());
 		}
 
 		[Fact]

@@ -179,6 +179,7 @@ namespace Selririx.Moefan.Controllers.PresentBox
 			{
 				HistoryToPresentBox();
 				isHistoryDisplay = false;
+				ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.DeleteFirstBackKeyAction();
 			}
 			else
 			{
@@ -189,7 +190,8 @@ namespace Selririx.Moefan.Controllers.PresentBox
 					isHistoryDisplay = true;
 
 					ApplicationSelririxMonoBehaviour<AndroidBackKeyManager>.Instance.PushBackKeyAction(() => {
-						OnHistoryButton();
+						HistoryToPresentBox();
+						isHistoryDisplay = false;
 					});
 				});
 				apiRequest.Send();
