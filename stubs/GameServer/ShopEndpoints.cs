@@ -38,8 +38,8 @@ namespace GameServer
 				}
 				u.drawnGachas.Add(gacha.id);
 				var got = s.GiveMonster(u, gacha.pool[s.Random.Next(gacha.pool.Count)], 1);
-				// the tutorial's gacha leads to the monster list's step (the client renews its user from this answer)
-				if (u.tutorialStatus != "Clear") u.tutorialStatus = "MonsterList1";
+				// the tutorial's gacha leads to its result's step (the client renews its user from this answer)
+				if (u.tutorialStatus != "Clear") u.tutorialStatus = "Gacha1Result";
 				return Req.Created(new { user = u, drawTradePatternMethod = method, gotUserMonsters = new[] { got }, gachas = GachasOf(r) });
 			}));
 

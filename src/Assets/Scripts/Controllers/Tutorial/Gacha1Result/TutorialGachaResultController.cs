@@ -17,7 +17,7 @@ namespace Selririx.Moefan.Controllers.Tutorial.Gacha1Result
 
         public bool IsTutorial()
         {
-            if (Selririx.Framework.ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.CurrentUser.tutorialStatus == User.TutorialStatus.MonsterList1)
+            if (Selririx.Framework.ApplicationSelririxMonoBehaviour<UserDataManager>.Instance.CurrentUser.tutorialStatus == User.TutorialStatus.Gacha1Result)
             {
                 return true;
             }
