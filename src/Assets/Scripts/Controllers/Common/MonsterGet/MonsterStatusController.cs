@@ -85,6 +85,10 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
 			if (!userMonster.GetNextLevel().IsDefined()) {
 				levelText = "MAX";
 				levelExpSlider.value = 1f;
+			} else {
+				levelExpSlider.minValue = userMonster.GetCurrentLevel().exp;
+				levelExpSlider.maxValue = userMonster.GetNextLevel().GetOrException(null).exp;
+				levelExpSlider.value = userMonster.UserMonster.exp;
 			}
 			levelValue.text = levelText;
 
