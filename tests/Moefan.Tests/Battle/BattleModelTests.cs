@@ -174,6 +174,21 @@ namespace Moefan.Tests
         }
 
         [Fact]
+        public void ASkillLevelsBonusIsCountedOnceWhenTheSameSavedMonsterIsBuiltTwice()
+        {
+            // a scene's DAO hands the same saved monster to each part that builds it (the team and the member list)
+            var skill = NewSkill("Attack", "Other", 150, 0);
+            var level2 = new SkillLevel();
+            level2.level = 2;
+            level2.power1 = 15;
+            skill.levels.Add(level2);
+            var saved = NewUserMonster(1, "Fire", 1000, 15, 0, 0, skill);
+            saved.skill1Level = 2;
+            Assert.Equal(165, new WrappedUserMonster(saved, OneLevel()).Skills[0].skillParameters[0].power);
+            Assert.Equal(165, new WrappedUserMonster(saved, OneLevel()).Skills[0].skillParameters[0].power);
+        }
+
+        [Fact]
         public void AChainedAttackAndHealGetTheChainBonus()
         {
             EngineHost.Reset();

@@ -102,6 +102,15 @@ namespace Selririx.Moefan.Models.Entities
             var t = GetTarget();
             return t == Target.Other;
         }
+        /// <summary>スキルレベル分を加えた複製。元のパラメータは同じスキルの他のUserSkillも使うため変えない。</summary>
+        public SkillParameter CopyWithLevel(int powerPlus, int durationPlus)
+        {
+            var copy = (SkillParameter)MemberwiseClone();
+            copy._power = new EncryptInt(power + powerPlus);
+            copy._duration = new EncryptInt(duration + durationPlus);
+            copy._actionCount = new EncryptInt(actionCount);
+            return copy;
+        }
         public static Ability GetAbility(string name)
         {
             var result = Enum<Ability>.ParseOption(name, true);

@@ -46,19 +46,13 @@ namespace Selririx.Moefan.Models.Entities {
       this.unlockLevel = unlockLevel;
 
       if (this.skill.skillParameter1 != null) {
-        this.skill.skillParameter1.power += this.skillLevel.power1;
-        this.skill.skillParameter1.duration += this.skillLevel.duration1;
-        this.skillParameters.Add (this.skill.skillParameter1);
+        this.skillParameters.Add (this.skill.skillParameter1.CopyWithLevel (this.skillLevel.power1, this.skillLevel.duration1));
       }
       if (this.skill.skillParameter2 != null) {
-        this.skill.skillParameter2.power += this.skillLevel.power2;
-        this.skill.skillParameter2.duration += this.skillLevel.duration2;
-        this.skillParameters.Add (this.skill.skillParameter2);
+        this.skillParameters.Add (this.skill.skillParameter2.CopyWithLevel (this.skillLevel.power2, this.skillLevel.duration2));
       }
       if (this.skill.skillParameter3 != null) {
-        this.skill.skillParameter3.power += this.skillLevel.power3;
-        this.skill.skillParameter3.duration += this.skillLevel.duration3;
-        this.skillParameters.Add (this.skill.skillParameter3);
+        this.skillParameters.Add (this.skill.skillParameter3.CopyWithLevel (this.skillLevel.power3, this.skillLevel.duration3));
       }
     }
 
