@@ -49,6 +49,7 @@ namespace Selririx.Moefan.Controllers.TeamOrganization {
 			for (int i = 0; i < this.teamCapacity; i++) {
 				UserMonsterCellController cell = this.OrganizeMonsterCells[i];
 				OrganizedMonsterCells.Add(cell);
+				cell.onTap += OnCellTap;
 
 				Utils.Option<TeamOrganizationDetail> teamOrgnaDetail =
 					 teamOrganizationDetailList
@@ -68,7 +69,6 @@ namespace Selririx.Moefan.Controllers.TeamOrganization {
 						cell.MarkableFavorite = false;
 						cell.DetailEnable = true;
 						cell.LoadImage();
-						cell.onTap += OnCellTap;
 
 						if (i == 0) {
 							SetLeaderSkillText(cell);
