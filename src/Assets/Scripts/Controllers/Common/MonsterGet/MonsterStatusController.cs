@@ -82,12 +82,13 @@ namespace Selririx.Moefan.Controllers.Common.MonsterGet
 			userMonsterCellController.InfoType = UserMonsterCellController.Info.Rarity;
 
 			string levelText = userMonster.UserMonster.level.ToString();
-			if (!userMonster.GetNextLevel().IsDefined()) {
+			Option<MonsterLevel> nextLevelOption = userMonster.GetNextLevel();
+			if (!nextLevelOption.IsDefined()) {
 				levelText = "MAX";
 				levelExpSlider.value = 1f;
 			} else {
 				levelExpSlider.minValue = userMonster.GetCurrentLevel().exp;
-				levelExpSlider.maxValue = userMonster.GetNextLevel().GetOrException(null).exp;
+				levelExpSlider.maxValue = nextLevelOption.GetOrException(null).exp;
 				levelExpSlider.value = userMonster.UserMonster.exp;
 			}
 			levelValue.text = levelText;
